@@ -1,0 +1,119 @@
+using Centurion_v1._0.Centurion.App;
+using Centurion_v1._0.Centurion.Core;
+using Centurion_v1._0.Centurion.Infrastructure;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace Centurion_v1._0.Centurion.GUI
+{
+    /// <summary>
+    /// Interaction logic for OrderOverview.xaml
+    /// </summary>
+    public partial class OrderOverview : UserControl
+    {
+        private async Task CreatePrintItem(dynamic item)
+        {
+            Brush foregroundColor = Brushes.Black;
+            if(item.DateTime != "")
+            {
+                foregroundColor = await FetchGreenLineBrush();
+            }
+            string material = "";
+            dynamic[] materialRaw = JsonModule.DeserializeIntoDynamicArray(item.Material.ToString());
+            foreach(dynamic rawMaterialLine in item.Material)
+            {
+                material += ", " + rawMaterialLine;
+            }
+            if (materialRaw.Any())
+            {
+                material = material.Substring(2); //Remove initial ", "
+            }
+            PrintItems.Add(new PrintItemModel()
+            {
+                Produkt = item.Produkt,
+                Mnozstvi = item.Mnozstvi,
+                Material = material,
+                MaterialRaw = materialRaw,
+                DateTime = item.DateTime,
+                RowForegroundColor = foregroundColor
+            });
+        }
+
+        private async Task DeletePrintItem()
+        {
+            PrintItemModel selectedItem = dataGridPrintItems.SelectedItem as PrintItemModel;
+            if (selectedItem != null)
+            {
+                PrintItems.Remove(selectedItem);
+            }
+            await UploadPrintItems();
+            this.Dispatcher.Invoke(() =>
+            {
+                mainWindow.HandleNotification("Alert", "Zadání bylo smazáno.");
+            });
+        }
+
+        private async Task UploadPrintItems()
+        {
+            Dictionary<string, dynamic> dataDictionary = new Dictionary<string, dynamic>();
+            int index = 0;
+            foreach (PrintItemModel printItem in PrintItems)
+            {
+                index += 1;
+                var inputDict = new Dictionary<string, dynamic>();
+                inputDict.Add("Produkt", printItem.Produkt);
+                inputDict.Add("Mnozstvi", printItem.Mnozstvi);
+                inputDict.Add("Material", printItem.MaterialRaw);
+                inputDict.Add("DateTime", printItem.DateTime);
+                dataDictionary.Add(index.ToString(), inputDict);
+            }
+            string jsonData = JsonModule.SerializeDynamic(dataDictionary);
+            string query = "UPDATE `" + MySQLDefaults.mysqlActiveOrdersTableName + "` SET `vyroba_print_items` = '" + EscapeSqlString(jsonData) + "' WHERE `" + MySQLDefaults.mysqlActiveOrdersTableName + "`.`id` = '" + EscapeSqlString(this.OrderId) + "';";
+            await MySQLConnector.CustomQuery(MySQLDefaults.ordersDatabaseName, query);
+            await LoadPrintItemsData();
+        }
+
+        private static string EscapeSqlString(string value)
+        {
+            if (value == null)
+            {
+                return "";
+            }
+            return value.Replace("\\", "\\\\").Replace("'", "''");
+        }
+
+        private async void PrintOverview_PrintItemCreated(object sender, object printItem)
+        {
+            await CreatePrintItem(printItem);
+            await UploadPrintItems();
+        }
+
+        private async void PrintOverview_PrintItemEdited(object sender, object printItem)
+        {
+            PrintItems.Remove(dataGridPrintItems.SelectedItem as PrintItemModel);
+            await CreatePrintItem(printItem);
+            await UploadPrintItems();
+            this.Dispatcher.Invoke(() =>
+            {
+                mainWindow.HandleNotification("Alert", "Zadání bylo změněno.");
+            });
+        }
+
+        private void PrintOverview_OverviewCancelled(object sender, EventArgs e)
+        {
+            PrintOverview printOverview = sender as PrintOverview;
+            if (printOverview != null)
+            {
+                printOverview.PrintItem -= PrintOverview_PrintItemCreated;
+                printOverview.PrintItem -= PrintOverview_PrintItemEdited;
+                printOverview.OverviewCanceled -= PrintOverview_OverviewCancelled;
+            }
+        }
+    }
+}

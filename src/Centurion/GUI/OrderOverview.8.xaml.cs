@@ -1,0 +1,96 @@
+using Centurion_v1._0.Centurion.Core;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Centurion_v1._0.Centurion.GUI
+{
+    /// <summary>
+    /// Interaction logic for OrderOverview.xaml
+    /// </summary>
+    public partial class OrderOverview : UserControl
+    {
+        /// <summary>
+        /// Runs as an async void event handler, so an exception thrown after an await is not
+        /// returned to any caller; the sender and item are dynamic, so member lookups resolve at
+        /// runtime.
+        /// </summary>
+        private async void CreateGrafikaItem(dynamic sender, dynamic grafikaItem)
+        {
+            await CreateGrafikaItem(grafikaItem);
+
+            GrafikaOverview tabContent = sender as GrafikaOverview;
+            if (tabContent != null)
+            {
+                tabContent.GrafikaItem -= GrafikaOverview_GrafikaItemCreated;
+                tabContent.OverviewCanceled -= GrafikaOverview_OverviewCancelled;
+            }
+            await UploadGrafikaItems();
+            Dispatcher.Invoke(() =>
+            {
+                mainWindow.HandleNotification("Success", $"Nové zadání přidáno k zakázce {OrderId}");
+            });
+        }
+
+        private async void EditGrafikaItem(dynamic sender, dynamic grafikaItem)
+        {
+            // The previously selected item is dropped from the list before saving, so the edited
+            // version is not listed alongside the old one.
+            GrafikaItems.Remove(lastSelectedGrafikaItem);
+            var control = Grafika_Tab_Container.Children;
+
+            // Only the first child of the tab container is used as the editor; if it is not a
+            // GrafikaOverview, tabContent is null and the next call throws.
+            GrafikaOverview tabContent = control[0] as GrafikaOverview;
+            await tabContent.UploadGrafika();
+            // Handlers are removed after saving so a reused editor does not run this save twice on
+            // a later event.
+            tabContent.GrafikaItem -= GrafikaOverview_GrafikaItemEdited;
+            tabContent.OverviewCanceled -= GrafikaOverview_OverviewCancelled;
+            await UploadGrafikaItems();
+            Dispatcher.Invoke(() =>
+            {
+                mainWindow.HandleNotification("Alert", $"Zadání bylo upraveno");
+            });
+        }
+
+        private async void CreateDilnaItem(dynamic sender, dynamic dilnaItem)
+        {
+            await CreateDilnaItem(dilnaItem);
+
+            DilnaOverview tabContent = sender as DilnaOverview;
+            if (tabContent != null)
+            {
+                tabContent.DilnaItem -= DilnaOverview_DilnaItemCreated;
+                tabContent.OverviewCanceled -= DilnaOverview_OverviewCancelled;
+            }
+
+            await UploadDilnaItems();
+            Dispatcher.Invoke(() => mainWindow.HandleNotification("Success", $"Nové zadání přidáno k zakázce {OrderId}"));
+        }
+
+        private async void EditDilnaItem(dynamic sender, dynamic dilnaItem)
+        {
+            DilnaItems.Remove(lastSelectedDilnaItem);
+
+            // The edit is saved through the create path, unlike the graphics edit, which saves
+            // through the editor itself.
+            await CreateDilnaItem(dilnaItem);
+
+            DilnaOverview tabContent = sender as DilnaOverview;
+            if (tabContent != null)
+            {
+                tabContent.DilnaItem -= DilnaOverview_DilnaItemEdited;
+                tabContent.OverviewCanceled -= DilnaOverview_OverviewCancelled;
+            }
+
+            await UploadDilnaItems();
+
+            Dispatcher.Invoke(() =>
+            {
+                mainWindow.HandleNotification("Alert", $"Zadání bylo upraveno");
+            });
+        }
+    }
+}

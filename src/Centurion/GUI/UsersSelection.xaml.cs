@@ -1,0 +1,102 @@
+using Centurion_v1._0.Centurion.Infrastructure;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace Centurion_v1._0.Centurion.GUI {
+    /// <summary>
+    /// Interaction logic for UsersSelection.xaml
+    /// </summary>
+    public partial class UsersSelection : UserControl {
+
+        private string employeeValue;
+
+        public event EventHandler<string> ItemSelected;
+        public event EventHandler SelectionCanceled;
+
+        public List<object> ExceptionsList { get; set; }
+
+        public UsersSelection() {
+            InitializeComponent();
+        }
+
+        private async void UserControl_Loaded(object sender, RoutedEventArgs e) {
+
+            // Focus is taken before the await so key presses reach the list while rows are still
+            // loading.
+            usersListbox.Focus();
+            await LoadEmployees();
+        }
+
+        private async System.Threading.Tasks.Task LoadEmployees() {
+
+            List<Dictionary<string,string>> employeeList = (await MySQLConnector.ReadFullTable(
+                MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlUsersTableName)).Values.ToList();
+
+            // Drops every directory row whose username equals the string Tag of a Grid in
+            // ExceptionsList; items of any other type never exclude anyone. ExceptionsList must be
+            // set before Loaded fires.
+            employeeList.RemoveAll(doc => ExceptionsList.Any(ui => ui is Grid grid && grid.Tag is string tag && tag == doc["username"]));
+
+            foreach (var box in employeeList) {
+
+                ListBoxItem mailbox = new ListBoxItem();
+
+                mailbox.Content = box["fullname"];
+                mailbox.Tag = box["username"];
+                usersListbox.Items.Add(mailbox);
+            }
+
+        }
+
+        private void Users_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+
+            ListBoxItem me = usersListbox.SelectedItem as ListBoxItem;
+
+            if (me != null) {
+                buttonAdd.IsEnabled = true;
+                // Selection is remembered here so Add and Return report the login (Tag), not the
+                // displayed full name.
+                employeeValue = me.Tag.ToString();
+            }
+
+        }
+
+        private void buttonAdd_Click(object sender, System.EventArgs e) {
+            AddEmployee();
+        }
+
+        private void AddEmployee() {
+            ItemSelected?.Invoke(this, employeeValue);
+        }
+
+        private void ButtonClose_Click(object sender, EventArgs e) {
+            SelectionCanceled?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Escape cancels from anywhere in the panel because this handler is on the control itself.
+        /// </summary>
+        private void Box_PreviewKeyDown(object sender, KeyEventArgs e) {
+
+            if (e.Key == Key.Escape) {
+                SelectionCanceled?.Invoke(this, EventArgs.Empty);
+            }
+        
+        }
+
+        private void ListBox_PreviewKeyDown(object sender, KeyEventArgs e) {
+
+            // Return only adds once some item has been selected, since employeeValue stays null
+            // until then.
+            if (e.Key == Key.Return && employeeValue != null) {
+                AddEmployee();
+            }
+
+        }
+
+    }
+}

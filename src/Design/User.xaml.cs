@@ -1,0 +1,102 @@
+using Amazon.DynamoDBv2.DocumentModel;
+using Amazon.Runtime;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Centurion_v1._0.Design
+{
+    public partial class User : UserControl
+    {
+        MainWindow mainWindow = System.Windows.Application.Current.MainWindow as MainWindow;
+
+        private string username = null;
+        private Amazon.Runtime.AWSCredentials authToken = null;
+
+        public User()
+        {
+            InitializeComponent();
+
+            username = mainWindow.GetCurrentUsername();
+            mainWindow.lblWorkspace.Content = "Uživatel";
+
+            authToken = mainWindow.authToken;
+
+            LoadUserData();
+            LoadUserSettings();
+        }
+
+        private async void LoadUserData()
+        {
+            Document userDocument = await mainWindow.FetchUserInfo(authToken, username);
+
+            SetUserData(userDocument);
+        }
+
+        private void SetUserData(Document document)
+        {
+            if (document == null)
+            {
+                return;
+            }
+            textblockFullname.Text = (string)document["Fullname"];
+
+            if (document["Company"] != null)
+            {
+                textblockCompany.Text = (string)document["Company"];
+            }
+
+            if (document["JobTitle"] != null)
+            {
+                textblockJobTitle.Text = (string)document["JobTitle"];
+            }
+
+            textblockId.Text = "#" + (string)document["UserId"];
+        }
+
+
+        private async void LoadUserSettings()
+        {
+            // Settings live in a table named after the lower-cased username, with one item per
+            // setting keyed by Resource.
+            Document settingsDocument = await mainWindow.FetchTableItem(username.ToLower(), "Resource", "TestSettings", "string");
+
+            // A missing TestSettings item leaves the box unchecked.
+            if (settingsDocument == null) return;
+
+            // Bool
+            DynamoDBBool dynamoDBBoolValue = (DynamoDBBool)settingsDocument["IsActive"];
+            bool actualBoolValue = dynamoDBBoolValue.Value;
+
+            // Only ever sets the box on; unchecked is left as the default from XAML.
+            if (actualBoolValue)
+            {
+                checkboxUserTestSettings.IsChecked = true;
+            }
+        }
+
+
+        private void Checkbox_Clicked(object sender, RoutedEventArgs e)
+        {
+            CheckBox checkBox = (CheckBox)sender;
+            // Setting name comes from the control name minus its prefix, so
+            // "checkboxUserTestSettings" writes to "TestSettings"; renaming the control changes
+            // which item is written.
+            string chechBoxName = Tools.RemoveString(checkBox.Name, "checkboxUser");
+            // A null (indeterminate) state is stored as false.
+            bool value = checkBox.IsChecked.GetValueOrDefault();
+
+            Console.WriteLine("Clicked: " +  chechBoxName);
+            Console.WriteLine("Set to: " + value.ToString());
+
+            // Modify test setting.
+            mainWindow.ModifyTableItemBool(this.username.ToLower(), "Resource", chechBoxName, "IsActive", value, "string");
+        }
+
+        private void backButton_Clicked(object sender, EventArgs e)
+        {
+            mainWindow.HandleWorkspace("Dashboard", "Dashboard");
+        }
+    }
+}

@@ -1,0 +1,139 @@
+using Amazon.DynamoDBv2.Model;
+using Octokit;
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using System.Windows;
+
+using Credentials = Octokit.Credentials;
+
+namespace Centurion_v1._0
+{
+    public class GitHubUpdater
+    {
+        //
+        // INITIALIZE DATA
+        //
+        static readonly string currentVersion = AppInfo.version;
+        static string latestVersion;
+
+        static readonly string owner = "example-developer";
+        static readonly string repo = "Centurion";
+        static readonly string changelog = "version.txt";
+        static readonly string appFolder = $"/solutions/{AppInfo.company}";
+        static readonly string updateFolder = Directory.GetCurrentDirectory() + $"/Updates";
+
+        static readonly Credentials tokenAuth = new Credentials("YOUR_GITHUB_TOKEN");
+
+        //
+        // CHECK THE VERSION OF APPLICATION
+        //
+        public static async Task<bool> CheckVersion()
+        {
+            GitHubClient githubClient = new GitHubClient(new ProductHeaderValue("CenturionCRM"))
+            {
+                Credentials = tokenAuth
+            };
+            try
+            {
+                var fileContents = await githubClient.Repository.Content.GetAllContents(owner, repo, changelog);
+                if (fileContents.Count > 0)
+                {
+                    string content = fileContents[0].Content;
+                    latestVersion = content.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
+                    latestVersion = Tools.RemoveString(latestVersion, $"VERSION v");
+
+                    Console.WriteLine($"First line of {changelog} in {owner}/{repo}:\n{latestVersion}");
+                }
+                else
+                {
+                    Console.WriteLine($"File not found: {changelog}");
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine($"An error occurred in AFFR: {ex.Message}");
+            }
+
+            if (latestVersion != currentVersion)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        //
+        // USAGE OF AUTO UPDATE SYSTEM
+        //
+        public static async Task HandleNewVersion()
+        {
+            if (!Directory.Exists(updateFolder))
+            {
+                Directory.CreateDirectory(updateFolder);
+            }
+
+            GitHubClient githubClient = new GitHubClient(new ProductHeaderValue("CenturionCRM"))
+            {
+                Credentials = tokenAuth
+            };
+            try
+            {
+                var repoContents = await githubClient.Repository.Content.GetAllContents(owner, repo, appFolder);
+
+                var contents = repoContents;
+
+                await Task.Run(() =>
+                {
+                    foreach (var file in contents)
+                    {
+                        string fileUrl = file.DownloadUrl;
+                        string fileName = Path.Combine(updateFolder, file.Name);
+
+                        if (fileUrl != null && fileName != null)
+                        {
+                            try
+                            {
+                                using (WebClient webClient = new WebClient())
+                                {
+                                    webClient.DownloadFile(fileUrl, fileName);
+                                    fileName = Tools.RemoveString(fileName, updateFolder + $"\\");
+                                    Console.WriteLine($"{fileName} downloaded.");
+                                }
+                            }
+                            catch (Exception error)
+                            {
+                                Console.WriteLine($"An error occurred during file download: {error.Message}");
+                            }
+                        }
+                    }
+                });
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine($"An error occurred in AFFR: {ex.Message}");
+            }
+
+            System.Diagnostics.Process.Start(Directory.GetCurrentDirectory() + $"/Updater.exe");
+            Environment.Exit(0);
+        }
+
+        //
+        // CREATE NEW ISSUE
+        //
+        public static async void HandleNewIssue(string title, string description)
+        {
+            var newIssue = new NewIssue(title)
+            {
+                Body = description,
+            };
+
+            var githubClient = new GitHubClient(new ProductHeaderValue("CenturionCRM"))
+            {
+                Credentials = tokenAuth
+            };
+            await githubClient.Issue.Create(owner, repo, newIssue);
+        }
+    }
+}
