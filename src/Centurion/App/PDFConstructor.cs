@@ -1,9 +1,4 @@
-using iText.IO.Font.Constants;
-using iText.IO.Image;
-using iText.Kernel.Colors;
-using iText.Kernel.Font;
 using iText.Kernel.Pdf;
-using iText.Kernel.Pdf.Action;
 using iText.Layout;
 using iText.Layout.Element;
 using System;

@@ -1,6 +1,5 @@
 using Amazon.CognitoIdentityProvider;
 using Amazon.Runtime;
-using Centurion.Micro;
 using Centurion_v1._0.Centurion.Infrastructure;
 using System;
 using System.Collections.Generic;

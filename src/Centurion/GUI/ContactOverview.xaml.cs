@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Centurion_v1._0.Centurion.Core;
-using Centurion_v1._0.Databases.DynamoDB;
 
 namespace Centurion_v1._0.Centurion.GUI
 {

@@ -1,9 +1,6 @@
 using Centurion_v1._0.Centurion.App;
 using Centurion_v1._0.Centurion.Core;
 using Centurion_v1._0.Centurion.Infrastructure;
-using Centurion_v1._0.Centurion.Mail;
-using Centurion_v1._0.Scripts.Managers;
-using Centurion_v1._0.Scripts.Managers.Data;
 using System;
 using System.Collections.Generic;
 using System.Data;

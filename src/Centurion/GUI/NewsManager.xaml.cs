@@ -6,13 +6,8 @@ using Newtonsoft.Json.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Centurion.Resources;
 using System.Windows.Media.Animation;
-using Centurion.Wrappers.MicrosoftOffice;
-using Centurion_v1._0.Centurion.Resources;
 using Centurion_v1._0.Centurion.Infrastructure;
-using Centurion_v1._0.Centurion.Resources.GmailApi;
-using Centurion_v1._0.Centurion.Resources.AWS;
 using TextBlock = System.Windows.Controls.TextBlock;
 using Brushes = System.Windows.Media.Brushes;
 

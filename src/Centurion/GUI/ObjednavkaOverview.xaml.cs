@@ -1,7 +1,6 @@
 using Centurion_v1._0.Centurion.App;
 using Centurion_v1._0.Centurion.Core;
 using Centurion_v1._0.Centurion.Infrastructure;
-using Centurion_v1._0.Centurion.Statics;
 using Renci.SshNet;
 using System;
 using System.Collections.Generic;

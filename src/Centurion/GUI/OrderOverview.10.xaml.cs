@@ -1,5 +1,4 @@
 using Centurion_v1._0.Centurion.App;
-using Centurion_v1._0.Centurion.Infrastructure.GUI_Windows;
 using Centurion_v1._0.Centurion.Core;
 using System;
 using System.Collections.Generic;
@@ -8,7 +7,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Centurion_v1._0.Centurion.Infrastructure;
-using Centurion_v1._0.Centurion.App.Identity;
 
 namespace Centurion_v1._0.Centurion.GUI
 {

@@ -2,8 +2,6 @@ using Amazon.Auth.AccessControlPolicy;
 using Amazon.CognitoIdentityProvider.Model;
 using Amazon.Runtime.Internal.Util;
 using Centurion_v1._0.Centurion.Core;
-using Centurion_v1._0.Centurion.Core.Data;
-using Centurion_v1._0.Centurion.Messages;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,4 +1,3 @@
-using Centurion_v1._0.Centurion.AWS;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -8,8 +7,6 @@ using System.Windows.Media;
 using Centurion_v1._0.Centurion.Core;
 using Centurion_v1._0.Centurion.App;
 using Centurion_v1._0.Centurion.Infrastructure;
-using Centurion_v1._0.Centurion.Network;
-using Centurion_v1._0.Centurion.Others;
 
 namespace Centurion_v1._0.Centurion.GUI
 {

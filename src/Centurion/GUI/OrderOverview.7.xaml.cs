@@ -9,7 +9,6 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Centurion_v1._0.Centurion.App;
-using Centurion_v1._0.Centurion.Common;
 using MySqlConnector;
 
 namespace Centurion_v1._0.Centurion.GUI

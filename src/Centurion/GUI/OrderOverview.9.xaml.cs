@@ -1,14 +1,11 @@
 using Amazon.DynamoDBv2.Model;
-using Centurion_v1._0.Centurion.AWS;
 using Centurion_v1._0.Centurion.Core;
-using Centurion_v1._0.Centurion.Function;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Windows;
 using System.Windows.Controls;
-using Centurion_v1._0.Centurion.Core.Database;
 
 namespace Centurion_v1._0.Centurion.GUI
 {

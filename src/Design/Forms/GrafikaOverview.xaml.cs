@@ -5,7 +5,6 @@ using System.Windows.Markup;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows.Media;
-using Microsoft.IdentityModel.Tokens;
 
 namespace Centurion_v1._0.Design.Forms
 {

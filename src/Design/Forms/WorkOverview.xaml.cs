@@ -1,5 +1,4 @@
 using Amazon.DynamoDBv2.DocumentModel;
-using Microsoft.IdentityModel.Tokens;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
