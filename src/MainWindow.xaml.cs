@@ -446,7 +446,7 @@ namespace Centurion_v1._0
                 string settingsJson = JsonModule.SerializeDictionary(NewUserConstructor.BuildDefaultSettings());
 
                 string command = String.Format("INSERT INTO `{0}` (`id`, `username`, `fullname`, `job_title`, `company`, `status`, `permission_level`, `permission_access`, `orders`, `personal_settings`) VALUES (NULL, '{1}', '{2}', '{3}', '{4}', '1', '{5}', NULL, '{{}}', '{6}');",
-                    MySQLDefaults.mysqlUsersTableName, EscapeSqlValue(username), EscapeSqlValue(username), fullname, EscapeSqlValue(AppInfo.company), permissionLevel, EscapeSqlValue(settingsJson));
+                    MySQLDefaults.mysqlUsersTableName, EscapeSqlValue(username), fullname, "", EscapeSqlValue(AppInfo.company), permissionLevel, EscapeSqlValue(settingsJson));
 
                 await MySQLConnector.CustomQuery(MySQLDefaults.appIdentitiesDatabaseName, command);
             }

@@ -403,7 +403,7 @@ namespace Centurion_v1._0.Centurion.GUI
             Dictionary<string, string> database = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlMaterialItemTypesTableName, "id", button.Tag.ToString());
             ConfirmChange confirmForm = new ConfirmChange
             {
-                Description = "Možnost \"" + database["id"] + "\" bude odstraněna",
+                Description = "Možnost \"" + database["name"] + "\" bude odstraněna",
                 Value = database["id"]
             };
             confirmForm.InputConfirmed += MaterialConfirmRemoval_Confirmed;
@@ -423,7 +423,7 @@ namespace Centurion_v1._0.Centurion.GUI
 
             this.Dispatcher.Invoke(() =>
             {
-                this.mainWindow.HandleNotification("Alert", "Hodnota \"" + database["id"] + "\" byla odstraněna.");
+                this.mainWindow.HandleNotification("Alert", "Hodnota \"" + database["name"] + "\" byla odstraněna.");
             });
             await LoadMaterial();
         }
@@ -436,6 +436,8 @@ namespace Centurion_v1._0.Centurion.GUI
             {
                 inputValue.InputValue -= NewValue_ZadaniInputted;
                 inputValue.InputValue -= NewValue_MaterialInputted;
+                inputValue.InputValue -= NewValue_EvidenceContactTypeInputted;
+                inputValue.InputValue -= NewValue_EvidenceZarizeniItemInputted;
                 inputValue.InputCancelled -= NewValue_InputCancelled;
             }
         }
@@ -493,7 +495,7 @@ namespace Centurion_v1._0.Centurion.GUI
             ValueInput item = sender as ValueInput;
             if (item != null)
             {
-                item.InputValue -= NewValue_EvidenceZarizeniItemInputted;
+                item.InputValue -= NewValue_EvidenceContactTypeInputted;
                 item.InputCancelled -= NewValue_InputCancelled;
             }
 

@@ -348,7 +348,7 @@ namespace Centurion_v1._0.Centurion.GUI
 
             if (confirmChange != null)
             {
-                confirmChange.InputConfirmed -= RecordConfirmRemoval_Confirmed;
+                confirmChange.InputConfirmed -= ArchivedRecordConfirmRemoval_Confirmed;
                 confirmChange.InputCancelled -= ConfirmChange_Cancelled;
             }
 
