@@ -63,12 +63,13 @@ namespace Centurion_v1._0.Centurion.GUI
 
             string name = EscapeSql(textboxName.Text);
             string address = EscapeSql(textboxAddress.Text);
+            string mainContact = EscapeSql(textboxMainContact.Text);
             string contacts = EscapeSql(contactsSerialized);
 
-            var q = $"INSERT INTO `customers` (`id`, `name`, `owner`, `main_contact`, `matur`, `discount`, `status`, `address`, `contacts`, `orders`) VALUES (NULL, '{name}', '{name}', '{name}', '0', '0', '1', '{address}', '{contacts}', '{{}}');";
+            var q = $"INSERT INTO `customers` (`id`, `name`, `owner`, `main_contact`, `matur`, `discount`, `status`, `address`, `contacts`, `orders`) VALUES (NULL, '{name}', '{name}', '{mainContact}', '0', '0', '1', '{address}', '{contacts}', '{{}}');";
             await MySQLConnector.CustomQuery(MySQLDefaults.appIdentitiesDatabaseName, q);
 
-            mainWindow.HandleWorkspace("Customers", "Zákazníci");
+            mainWindow.HandleWorkspace("CustomersListing", "Zákazníci");
             mainWindow.ClearFormLoader();
         }
 

@@ -184,7 +184,7 @@ namespace Centurion_v1._0.Centurion.GUI
                 return false;
             }
 
-            if (!Tools.CheckDangerousSymbols(textboxPrice.Text) || textboxPrice.Text.Length < 0)
+            if (!Tools.CheckDangerousSymbols(textboxPrice.Text) || textboxPrice.Text.Length < 1)
             {
                 HandleIncorrectInput(textboxPrice);
                 return false;
@@ -308,7 +308,7 @@ namespace Centurion_v1._0.Centurion.GUI
                 // replacing what was stored. The list must therefore hold every file, not just the
                 // new ones.
                 var json = JsonModule.SerializeDynamic(ExistingValues.AdditionalFiles);
-                await MySQLConnector.UpdateTableValue(MySQLDefaults.documentsDatabaseName, MySQLDefaults.mysqlNabidkaItemsTableName, "id", ExistingValues.Id.ToString(), "additional_files", json);
+                await MySQLConnector.UpdateTableValue(MySQLDefaults.documentsDatabaseName, MySQLDefaults.mysqlObjednavkyItemsTableName, "id", ExistingValues.Id.ToString(), "additional_files", json);
             }
             ((Grid)sender).Opacity = 1.0;
 
@@ -402,7 +402,7 @@ namespace Centurion_v1._0.Centurion.GUI
                 // Přidání nového souboru do objektů k nabídce
                 ExistingValues.AdditionalFiles.Add(targetFile);
                 var json = JsonModule.SerializeDynamic(ExistingValues.AdditionalFiles);
-                await MySQLConnector.UpdateTableValue(MySQLDefaults.documentsDatabaseName, MySQLDefaults.mysqlNabidkaItemsTableName, "id", ExistingValues.Id.ToString(), "additional_files", json);
+                await MySQLConnector.UpdateTableValue(MySQLDefaults.documentsDatabaseName, MySQLDefaults.mysqlObjednavkyItemsTableName, "id", ExistingValues.Id.ToString(), "additional_files", json);
                 await LoadSoubory(ExistingValues.AdditionalFiles);
             };
 
