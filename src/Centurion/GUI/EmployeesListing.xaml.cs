@@ -82,7 +82,7 @@ namespace Centurion_v1._0.Centurion.GUI
             Core.UserItemModel? user = dataGridEmployees.SelectedItem as Core.UserItemModel;
             if (user != null)
             {
-                object id = user.Id;
+                object id = user.Username;
                 mainWindow.LoadUserOverview(id.ToString());
             }
         }

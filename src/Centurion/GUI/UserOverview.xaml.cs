@@ -49,7 +49,7 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             mainWindow.lblWorkspace.Content = "Uživatel";
 
-            Dictionary<string, string> columns = await UserItemHandler. GetUserDataById(
+            Dictionary<string, string> columns = await UserItemHandler. GetUserDataByUsername(
                 UsernameId);
 
             UserData = new UserItemModel(columns);
