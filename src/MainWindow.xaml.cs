@@ -412,7 +412,7 @@ namespace Centurion_v1._0
 
         public void HandleNotification(string type, string message)
         {
-            AlertUserControl alert = new AlertUserControl
+            Centurion.GUI.AlertUserControl alert = new Centurion.GUI.AlertUserControl
             {
                 Type = type,  // Nastavení typu alertu
                 Message = message  // Nastavení zprávy alertu

@@ -19,12 +19,13 @@ namespace Centurion_v1._0.Centurion.GUI
 		public AlertUserControl()
         {
             InitializeComponent();
-			DataContext = this;
 			Loaded += AlertUserControl_Loaded;
         }
 		
         private void AlertUserControl_Loaded(object sender, RoutedEventArgs e)
         {
+			// Message is set after construction, so the binding takes it only once it is loaded.
+			DataContext = this;
 			switch (Type)
 			{
 					case "Success":
