@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design
 {
@@ -53,7 +54,7 @@ namespace Centurion_v1._0.Design
         {
             // get table item 
 
-            Document customer = await mainWindow.FetchTableItem("Customers", "CustomerName", CustomerId, "string");
+            Document customer = await AWSConnector.FetchTableItem("Customers", "CustomerName", CustomerId, "string");
 
             // Load Header
             textBlockHeadline.Text = (string)customer["CustomerName"];
@@ -145,7 +146,7 @@ namespace Centurion_v1._0.Design
                 Button stackButton = new Button();
                 stackButton.Background = Brushes.Transparent;
 
-                Document orderrDetails = await mainWindow.FetchTableItem(ordersTableName, "Id", order, "number");
+                Document orderrDetails = await AWSConnector.FetchTableItem(ordersTableName, "Id", order, "number");
 
                 stackButton.HorizontalContentAlignment = HorizontalAlignment.Left;
                 stackButton.Content = order + $" - {(string)orderrDetails["Customer"]}" + $" - {(string)orderrDetails["Subject"]}";

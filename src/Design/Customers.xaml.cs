@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design
 {
@@ -40,7 +41,7 @@ namespace Centurion_v1._0.Design
         private async void LoadCustomersData()
         {
             BuildToolbar();
-            var dataDocuments = await mainWindow.FetchTableContent(tableName);
+            var dataDocuments = await AWSConnector.FetchTableContent(tableName);
             if (dataDocuments == null) return;
             BuildInfoRow();
             foreach (var document in dataDocuments)
@@ -232,7 +233,7 @@ namespace Centurion_v1._0.Design
             Console.WriteLine("Disabling: " + customerId?.ToString());
 
             string valueName = "CustomerActive";
-            await mainWindow.ModifyTableItemBool(tableName, "CustomerName", customerId.ToString(), valueName, false, "string");
+            await AWSConnector.ModifyTableItemBool(tableName, "CustomerName", customerId.ToString(), valueName, false, "string");
 
             mainWindow.HandleWorkspace("Customers", "Zákazníci");
         }
@@ -246,7 +247,7 @@ namespace Centurion_v1._0.Design
             Console.WriteLine("Disabling: " + customerId?.ToString());
 
             string valueName = "CustomerActive";
-            await mainWindow.ModifyTableItemBool(tableName, "CustomerName", customerId.ToString(), valueName, true, "string");
+            await AWSConnector.ModifyTableItemBool(tableName, "CustomerName", customerId.ToString(), valueName, true, "string");
 
             mainWindow.HandleWorkspace("Customers", "Zákazníci");
         }

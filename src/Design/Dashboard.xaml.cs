@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design
 {
@@ -56,7 +57,7 @@ namespace Centurion_v1._0.Design
         {
             // If the fetch yields null, both following calls return early and the dashboard stays
             // empty, with only the news header set.
-            Amazon.DynamoDBv2.DocumentModel.Document document = await mainWindow.FetchUserInfo(authToken, username); // Získání informací o aktuálním uživateli
+            Amazon.DynamoDBv2.DocumentModel.Document document = await AWSConnector.FetchTableItem("Users", "Username", username, "string"); // Získání informací o aktuálním uživateli
             SetDashboardData(document); // Nastavení dat pro dashboard na základě získaných informací o uživateli
             CreateBoards(document); // Vytvoření a načtení obsahu desek dashboardu
         }
@@ -100,7 +101,7 @@ namespace Centurion_v1._0.Design
         private async void LoadBoard(string tableName, StackPanel stackPanel)
         {
             // Načtení dat desky z databáze
-            List<Document> dataDocuments = await mainWindow.FetchTableContent(tableName);
+            List<Document> dataDocuments = await AWSConnector.FetchTableContent(tableName);
             if (dataDocuments == null) return;
 
             // Načtení desky z databáze a zobrazení obsahu
@@ -132,7 +133,7 @@ namespace Centurion_v1._0.Design
                 button.Background = Brushes.Transparent;
 
                 // Načtení informací o pro zobrazení o zakázce
-                Document document = await mainWindow.FetchTableItem(ordersTableName, "Id", ordersId, "number");
+                Document document = await AWSConnector.FetchTableItem(ordersTableName, "Id", ordersId, "number");
 
                 button.HorizontalContentAlignment = HorizontalAlignment.Left;
                 // A button reads as "Id - Customer - Subject", for example "42 - Acme - Oprava".

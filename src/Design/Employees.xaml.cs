@@ -10,6 +10,7 @@ using Amazon.DynamoDBv2.DocumentModel;
 using Amazon.DynamoDBv2.Model;
 using Amazon.Runtime;
 using Orientation = System.Windows.Controls.Orientation;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design
 {
@@ -47,7 +48,7 @@ namespace Centurion_v1._0.Design
 		private async void GetEmployeesData()
 		{
 			// Načtení dat uživatelů z tabulky
-			List<Document> dataDocuments = await mainWindow.FetchTableContent(tableName);
+			List<Document> dataDocuments = await AWSConnector.FetchTableContent(tableName);
 			// When the fetch returns null, even the header row is skipped and the list stays fully
 			// empty.
 			if (dataDocuments == null) return;

@@ -11,6 +11,7 @@ using Centurion_v1._0.Design.Prompts;
 using Amazon.DynamoDBv2.Model;
 using Amazon.DynamoDBv2.DocumentModel;
 using Amazon.Runtime;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design
 {
@@ -73,7 +74,7 @@ namespace Centurion_v1._0.Design
         /// </summary>
         private async void LoadOrderData()
         {
-            Document order = await mainWindow.FetchTableItem("Orders", "Id", OrderId, "number");
+            Document order = await AWSConnector.FetchTableItem("Orders", "Id", OrderId, "number");
             textBlockHeadline.Text = order["Id"].ToString() + " - " + (string)order["Customer"] + " - " + (string)order["Subject"];
             textBoxNumber.Text = order["Id"].ToString();
             textBoxSubject.Text = (string)order["Subject"];
@@ -92,7 +93,7 @@ namespace Centurion_v1._0.Design
             }
             // Orders keep the customer by name, not by id, so the customer record is looked up by
             // CustomerName.
-            Document customer = await mainWindow.FetchTableItem("Customers", "CustomerName", (string)order["Customer"], "string");
+            Document customer = await AWSConnector.FetchTableItem("Customers", "CustomerName", (string)order["Customer"], "string");
             LoadEmployees(order["Employees"].AsListOfString());
             LoadCustomers((string)customer["CustomerName"]);
             LoadContacts(customer);
@@ -118,7 +119,7 @@ namespace Centurion_v1._0.Design
 
         private async void LoadPriorities()
         {
-            List<Document> priorities = await mainWindow.FetchTableContent("Priorities");
+            List<Document> priorities = await AWSConnector.FetchTableContent("Priorities");
             // Ids are compared as integers so that, for example, 10 sorts after 9. Compared as
             // strings, "10" would come before "9".
             List<Document> sortedDocuments = priorities.OrderBy(doc => doc["Id"].AsInt()).ToList();
@@ -136,7 +137,7 @@ namespace Centurion_v1._0.Design
         }
         private async void LoadStatuses()
         {
-            List<Document> statuses = await mainWindow.FetchTableContent("Statuses");
+            List<Document> statuses = await AWSConnector.FetchTableContent("Statuses");
             // Sorted numerically so that each status's position matches its Id, which
             // LoadOrderData uses as the index.
             List<Document> sortedDocuments = statuses.OrderBy(doc => doc["Id"].AsInt()).ToList();
@@ -156,7 +157,7 @@ namespace Centurion_v1._0.Design
             // itemIndex is incremented before the name check, so customerIndex ends up 1-based.
             // For example, a match on the third customer gives 3, which selects index 2.
             int itemIndex = 0;
-            List<Document> customers = await mainWindow.FetchTableContent("Customers");
+            List<Document> customers = await AWSConnector.FetchTableContent("Customers");
             foreach (Document document in customers)
             {
                 ComboBoxItem customer = new ComboBoxItem
@@ -187,7 +188,7 @@ namespace Centurion_v1._0.Design
             buttonGrafikaItemEdit.IsEnabled = false;
             buttonGrafikaItemDelete.IsEnabled = false;
             GrafikaItems.Clear();
-            Document order = await mainWindow.FetchTableItem("Orders", "Id", OrderId, "number");
+            Document order = await AWSConnector.FetchTableItem("Orders", "Id", OrderId, "number");
             // Each entry is stored as "Popis | Checked | Completed". Fields are split on '|' and
             // trimmed, so no field may contain a '|' and every entry needs at least three parts.
             List<string> list = order["GrafikaItems"].AsListOfString();
@@ -210,7 +211,7 @@ namespace Centurion_v1._0.Design
             buttonPrintItemEdit.IsEnabled = false;
             buttonPrintItemDelete.IsEnabled = false;
             PrintItems.Clear();
-            Document order = await mainWindow.FetchTableItem("Orders", "Id", OrderId, "number");
+            Document order = await AWSConnector.FetchTableItem("Orders", "Id", OrderId, "number");
             // Same three-field format as graphics items: "Popis | Checked | Completed".
             List<string> list = order["PrintItems"].AsListOfString();
             if (!list.Any()) return;
@@ -231,7 +232,7 @@ namespace Centurion_v1._0.Design
             buttonWorkItemEdit.IsEnabled = false;
             buttonWorkItemDelete.IsEnabled = false;
             WorkItems.Clear();
-            Document order = await mainWindow.FetchTableItem("Orders", "Id", OrderId, "number");
+            Document order = await AWSConnector.FetchTableItem("Orders", "Id", OrderId, "number");
             // Work items carry five fields: "Popis | Checked | Completed | Rozmery | Mnozstvi".
             // The order must match UploadWorkItems and EditWorkButton_Clicked.
             List<string> list = order["WorkItems"].AsListOfString();
@@ -277,7 +278,7 @@ namespace Centurion_v1._0.Design
             ComboBoxItem selectedStatus = comboboxStatus.SelectedItem as ComboBoxItem;
             // Status is saved as a DynamoDB number, unlike Priority, which is a string.
             string itemStatus = selectedStatus.Tag.ToString();
-            Document order = await mainWindow.FetchTableItem("Orders", "Id", OrderId, "number");
+            Document order = await AWSConnector.FetchTableItem("Orders", "Id", OrderId, "number");
             List<string> orderChat = order["Chat"].AsListOfString();
             List<AttributeValue> listChats = orderChat.Select(tag => new AttributeValue { S = tag }).ToList();
             List<string> orderWorkItems = order["WorkItems"].AsListOfString();
@@ -305,7 +306,7 @@ namespace Centurion_v1._0.Design
             {
                 orderData["WorkItems"] = new AttributeValue { IsLSet = true };
             }
-            await mainWindow.ModifyTableItem("Orders", orderData, "Id", OrderId, "number");
+            await AWSConnector.ModifyTableItem("Orders", orderData, "Id", OrderId, "number");
             this.Dispatcher.Invoke(() => mainWindow.HandleNotification("Success", "Uloženo"));
             btnSave.IsEnabled = false;
         }
@@ -322,7 +323,7 @@ namespace Centurion_v1._0.Design
             {
                 Grid userObject = user as Grid;
                 string username = userObject.Tag.ToString();
-                Document userDoc = await mainWindow.FetchTableItem("Users", "Username", username, "string");
+                Document userDoc = await AWSConnector.FetchTableItem("Users", "Username", username, "string");
                 List<string> userOrdersList = userDoc["Orders"].AsListOfString();
                 // Users store order ids as numbers, so the remaining ids are written back with N
                 // rather than S.
@@ -330,11 +331,11 @@ namespace Centurion_v1._0.Design
                 List<AttributeValue> userOrders = userOrdersList.Select(tag => new AttributeValue { N = tag }).ToList();
                 // Each user's Orders list is replaced whole with the filtered copy. The users are
                 // updated one after another, before the order itself.
-                await mainWindow.ModifyTableItemListReplace("Users", "Username", username, "Orders", userOrders, "string");
+                await AWSConnector.ModifyTableItemListReplace("Users", "Username", username, "Orders", userOrders, "string");
             }
             ComboBoxItem selectedCustomer = comboboxCustomers.SelectedItem as ComboBoxItem;
             string itemCustomer = selectedCustomer.Content.ToString();
-            Document order = await mainWindow.FetchTableItem("Orders", "Id", OrderId, "number");
+            Document order = await AWSConnector.FetchTableItem("Orders", "Id", OrderId, "number");
             List<string> orderChat = order["Chat"].AsListOfString();
             List<AttributeValue> listChats = orderChat.Select(tag => new AttributeValue { S = tag }).ToList();
             Dictionary<string, AttributeValue> orderData = new Dictionary<string, AttributeValue>
@@ -351,7 +352,7 @@ namespace Centurion_v1._0.Design
                 { "PrintItems", new AttributeValue { IsLSet = true } },
                 { "WorkItems", new AttributeValue { IsLSet = true } }
             };
-            await mainWindow.ModifyTableItem("Orders", orderData, "Id", OrderId, "number");
+            await AWSConnector.ModifyTableItem("Orders", orderData, "Id", OrderId, "number");
             this.Dispatcher.Invoke(() => mainWindow.HandleNotification("Alert", "Zakázka zrušena."));
             btnSave.IsEnabled = false;
         }
@@ -363,7 +364,7 @@ namespace Centurion_v1._0.Design
         private async void LoadChatData()
         {
             stackpanelChat.Children.Clear();
-            Document order = await mainWindow.FetchTableItem("Orders", "Id", OrderId, "number");
+            Document order = await AWSConnector.FetchTableItem("Orders", "Id", OrderId, "number");
             List<string> list = order["Chat"].AsListOfString();
             if (!list.Any())
             {
@@ -380,7 +381,7 @@ namespace Centurion_v1._0.Design
                 // The parts are number | username | text | time. Only the username is trimmed,
                 // because it is a lookup key. The text and time keep the spaces around the
                 // separators.
-                Document user = await mainWindow.FetchTableItem("Users", "Username", substrings[1].Trim(), "string");
+                Document user = await AWSConnector.FetchTableItem("Users", "Username", substrings[1].Trim(), "string");
                 // One Users lookup per message, made one after another, to show the full name
                 // rather than the stored username.
                 CreateChatMessage((string)user["Fullname"], substrings[2], substrings[3]);
@@ -447,7 +448,7 @@ namespace Centurion_v1._0.Design
             // '|' separates the stored fields, so it is stripped from the text. Otherwise a '|'
             // typed by the user would shift the parts LoadChatData reads.
             message = Tools.RemoveString(message, "|");
-            Document order = await mainWindow.FetchTableItem("Orders", "Id", OrderId, "number");
+            Document order = await AWSConnector.FetchTableItem("Orders", "Id", OrderId, "number");
             // The new message number is the current count plus one. For example, with 11 stored
             // messages the next is 12, padded to "012".
             int number = order["Chat"].AsListOfString().Count + 1;
@@ -472,7 +473,7 @@ namespace Centurion_v1._0.Design
             List<AttributeValue> listMessage = itemList.Select(tag => new AttributeValue { S = tag }).ToList();
             // Appended to the Chat list in the database, not replaced, so the message is added to
             // the end of what is stored.
-            await mainWindow.ModifyTableItemListAdd("Orders", "Id", OrderId, "Chat", listMessage, "number");
+            await AWSConnector.ModifyTableItemListAdd("Orders", "Id", OrderId, "Chat", listMessage, "number");
             LoadChatData();
             // The box is cleared only after the message has been stored and the reload has
             // started.
@@ -491,7 +492,7 @@ namespace Centurion_v1._0.Design
             dockUsers.Children.Clear();
             foreach (string item in users)
             {
-                Document user = await mainWindow.FetchTableItem("Users", "Username", item, "string");
+                Document user = await AWSConnector.FetchTableItem("Users", "Username", item, "string");
                 AddEmployee(user);
             }
         }
@@ -549,9 +550,9 @@ namespace Centurion_v1._0.Design
             Grid removedGrid = employeeList[position - 1] as Grid;
             // Lower-cased so it matches the form stored in the Employees list and the Users key.
             string removedUsername = removedGrid.Tag.ToString().ToLower();
-            Document temporaryDoc = await mainWindow.FetchTableItem("Users", "Username", removedUsername, "string");
+            Document temporaryDoc = await AWSConnector.FetchTableItem("Users", "Username", removedUsername, "string");
             Document userDoc = temporaryDoc;
-            Document orderDoc = await mainWindow.FetchTableItem("Orders", "Id", OrderId, "number");
+            Document orderDoc = await AWSConnector.FetchTableItem("Orders", "Id", OrderId, "number");
             List<string> userOrdersList = userDoc["Orders"].AsListOfString();
             List<string> orderUsersList = orderDoc["Employees"].AsListOfString();
             // List.Remove drops only the first match. If the id or name is absent, the list is
@@ -560,10 +561,10 @@ namespace Centurion_v1._0.Design
             orderUsersList.Remove(removedUsername);
             // uloz pracovniku zakazky
             List<AttributeValue> userOrders = userOrdersList.Select(tag => new AttributeValue { N = tag }).ToList();
-            await mainWindow.ModifyTableItemListReplace("Users", "Username", removedUsername, "Orders", userOrders, "string");
+            await AWSConnector.ModifyTableItemListReplace("Users", "Username", removedUsername, "Orders", userOrders, "string");
             // uloz zakaznika pracovnika
             List<AttributeValue> orderEmplyees = orderUsersList.Select(tag => new AttributeValue { S = tag }).ToList();
-            await mainWindow.ModifyTableItemListReplace("Orders", "Id", OrderId, "Employees", orderEmplyees, "number");
+            await AWSConnector.ModifyTableItemListReplace("Orders", "Id", OrderId, "Employees", orderEmplyees, "number");
             // aktualizuj zakazku
             employeeList.RemoveAt(position - 1);
             List<string> userList = new List<string>();
@@ -582,18 +583,18 @@ namespace Centurion_v1._0.Design
         /// </summary>
         private async void UsersSelection_ItemSelected(object sender, string selectedItem)
         {
-            Document temporaryDoc = await mainWindow.FetchTableItem("Users", "Username", selectedItem, "string");
+            Document temporaryDoc = await AWSConnector.FetchTableItem("Users", "Username", selectedItem, "string");
             Document user = temporaryDoc;
             // aktualizuj uzivatelovo
             AddEmployee(user);
             // uloz uzivateli
             List<string> itemIdList = new List<string> { OrderId };
             List<AttributeValue> listIds= itemIdList.Select(tag => new AttributeValue { N = tag }).ToList();
-            await mainWindow.ModifyTableItemListAdd("Users", "Username", selectedItem, "Orders", listIds, "string");
+            await AWSConnector.ModifyTableItemListAdd("Users", "Username", selectedItem, "Orders", listIds, "string");
             // uloz objednavku
             List<string> itemEmployees = new List<string> { selectedItem };
             List<AttributeValue> listEmployees = itemEmployees.Select(tag => new AttributeValue { S = tag }).ToList();
-            await mainWindow.ModifyTableItemListAdd("Orders", "Id", OrderId, "Employees", listEmployees, "number");
+            await AWSConnector.ModifyTableItemListAdd("Orders", "Id", OrderId, "Employees", listEmployees, "number");
             // poslech eventu
             if (sender is UsersSelection usersSelection)
             {
@@ -667,7 +668,7 @@ namespace Centurion_v1._0.Design
             }
             // uloz do zakazky
             List<AttributeValue> listGrafikaItems = grafikaItemsList.Select(tag => new AttributeValue { S = tag }).ToList();
-            await mainWindow.ModifyTableItemListReplace("Orders", "Id", OrderId, "GrafikaItems", listGrafikaItems, "number");
+            await AWSConnector.ModifyTableItemListReplace("Orders", "Id", OrderId, "GrafikaItems", listGrafikaItems, "number");
         }
         /// <summary>
         /// Called once when the add form confirms. Handlers are detached so a later event from the
@@ -739,7 +740,7 @@ namespace Centurion_v1._0.Design
             }
             // uloz do zakazky
             List<AttributeValue> listPrintItems = printItemsList.Select(tag => new AttributeValue { S = tag }).ToList();
-            await mainWindow.ModifyTableItemListReplace("Orders", "Id", OrderId, "PrintItems", listPrintItems, "number");
+            await AWSConnector.ModifyTableItemListReplace("Orders", "Id", OrderId, "PrintItems", listPrintItems, "number");
         }
         private void PrintOverview_PrintItemCreated(object sender, Dictionary<string, string> printItem)
         {
@@ -807,7 +808,7 @@ namespace Centurion_v1._0.Design
             }
             // uloz do zakazky
             List<AttributeValue> listWorkItems = workItemsList.Select(tag => new AttributeValue { S = tag }).ToList();
-            await mainWindow.ModifyTableItemListReplace("Orders", "Id", OrderId, "WorkItems", listWorkItems, "number");
+            await AWSConnector.ModifyTableItemListReplace("Orders", "Id", OrderId, "WorkItems", listWorkItems, "number");
         }
         private void WorkOverview_WorkItemCreated(object sender, Dictionary<string, string> workItem)
         {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 
 namespace Centurion_v1._0.Design
@@ -49,7 +50,7 @@ namespace Centurion_v1._0.Design
             // returns null.
             BuildToolbar();
 
-            var dataDocuments = await mainWindow.FetchTableContent(tableName);
+            var dataDocuments = await AWSConnector.FetchTableContent(tableName);
             if (dataDocuments == null) return;
 
             BuildInfoRow();
@@ -105,7 +106,7 @@ namespace Centurion_v1._0.Design
                 // One extra lookup per order, awaited in sequence, so rows appear one at a time
                 // and later rows wait on earlier ones. The priority is looked up as a number key
                 // using its string form.
-                var priorityDocument = await mainWindow.FetchTableItem("Priorities", "Id", (string)document["Priority"], "number");
+                var priorityDocument = await AWSConnector.FetchTableItem("Priorities", "Id", (string)document["Priority"], "number");
                 // The label needs the Priorities item to exist; a missing item makes
                 // priorityDocument unusable here.
                 SetTextBlock(priorityTextBlock, (string)document["Priority"] + " - " + (string)priorityDocument["Value"], false);

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design
 {
@@ -29,7 +30,7 @@ namespace Centurion_v1._0.Design
 
         private async void LoadUserData()
         {
-            Document userDocument = await mainWindow.FetchUserInfo(authToken, username);
+            Document userDocument = await AWSConnector.FetchTableItem("Users", "Username", username, "string");
 
             SetUserData(userDocument);
         }
@@ -60,7 +61,7 @@ namespace Centurion_v1._0.Design
         {
             // Settings live in a table named after the lower-cased username, with one item per
             // setting keyed by Resource.
-            Document settingsDocument = await mainWindow.FetchTableItem(username.ToLower(), "Resource", "TestSettings", "string");
+            Document settingsDocument = await AWSConnector.FetchTableItem(username.ToLower(), "Resource", "TestSettings", "string");
 
             // A missing TestSettings item leaves the box unchecked.
             if (settingsDocument == null) return;
@@ -91,7 +92,7 @@ namespace Centurion_v1._0.Design
             Console.WriteLine("Set to: " + value.ToString());
 
             // Modify test setting.
-            mainWindow.ModifyTableItemBool(this.username.ToLower(), "Resource", chechBoxName, "IsActive", value, "string");
+            AWSConnector.ModifyTableItemBool(this.username.ToLower(), "Resource", chechBoxName, "IsActive", value, "string");
         }
 
         private void backButton_Clicked(object sender, EventArgs e)

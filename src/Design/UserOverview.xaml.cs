@@ -6,6 +6,7 @@ using System.Windows;
 using Amazon.DynamoDBv2.DocumentModel;
 using Centurion_v1._0.Design.Workplaces;
 using System.Windows.Media;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design
 {
@@ -45,7 +46,7 @@ namespace Centurion_v1._0.Design
         {
             // The document is used before SetUserData's null check, so a missing user fails here
             // rather than showing an empty view.
-            Document userDocument = await mainWindow.FetchTableItem("Users", "Username", UsernameId, "string");
+            Document userDocument = await AWSConnector.FetchTableItem("Users", "Username", UsernameId, "string");
             // Orders must be a list of string Ids; they are also used as number keys into the
             // Orders table.
             orders = userDocument["Orders"].AsListOfString();
@@ -88,7 +89,7 @@ namespace Centurion_v1._0.Design
             {
                 Button button = new Button();
                 button.Background = Brushes.Transparent;
-                Document workitemDocument = await mainWindow.FetchTableItem(ordersTableName, "Id", item, "number");
+                Document workitemDocument = await AWSConnector.FetchTableItem(ordersTableName, "Id", item, "number");
 
                 button.HorizontalContentAlignment = HorizontalAlignment.Left;
                 // Customer and Subject are read without checks, so each listed Id must exist in

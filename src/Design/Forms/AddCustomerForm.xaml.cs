@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design.Forms
 {
@@ -46,10 +47,10 @@ namespace Centurion_v1._0.Design.Forms
             if (!Tools.CheckReturnTrue(itemSince)) { Console.WriteLine("Error itemSince"); return; }
 
             string tableName = "Customers";
-            List<Document> customers = await mainWindow.FetchTableContent(tableName);
+            List<Document> customers = await AWSConnector.FetchTableContent(tableName);
             // The new CustomerId is the highest existing one plus one. Two forms saving at the
             // same time can produce the same id.
-            int highestId = mainWindow.ProcessInt(customers, "CustomerId", "Highest");
+            int highestId = AWSConnector.ProcessInt(customers, "CustomerId", "Highest");
             int itemId = highestId + 1;
             bool itemActive = true;
             if (checkboxInactive.IsChecked == true) { itemActive = false; }
@@ -70,7 +71,7 @@ namespace Centurion_v1._0.Design.Forms
                { "CustomerDiscount", new Amazon.DynamoDBv2.Model.AttributeValue { N = itemDiscount } },
                { "CustomerOrders", new Amazon.DynamoDBv2.Model.AttributeValue { IsLSet = true } }
             };
-            await mainWindow.AddTableItem(tableName, itemData, "CustomerName", primaryKey, "string");
+            await AWSConnector.AddTableItem(tableName, itemData, "CustomerName", primaryKey, "string");
             mainWindow.HandleWorkspace("Customers", "Zákazníci");
             mainWindow.ClearFormLoader();
         }

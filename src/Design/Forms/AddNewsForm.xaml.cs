@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design.Forms
 {
@@ -54,10 +55,10 @@ namespace Centurion_v1._0.Design.Forms
                 return;
             }
 
-            var newsList = await mainWindow.FetchTableContent("News");
+            var newsList = await AWSConnector.FetchTableContent("News");
             // The new Id is the highest existing Id plus one. For example, if the highest Id is
             // 41, the new item gets 42.
-            int latestId = mainWindow.ProcessInt(newsList, "Id", "Highest");
+            int latestId = AWSConnector.ProcessInt(newsList, "Id", "Highest");
             int finalId = latestId + 1;
 
             // Id is written as a DynamoDB number attribute (N), matching the "number" key type
@@ -68,7 +69,7 @@ namespace Centurion_v1._0.Design.Forms
                 { "Date", new Amazon.DynamoDBv2.Model.AttributeValue { S = Tools.TodaysDate()} },
                 { "Obsah", new Amazon.DynamoDBv2.Model.AttributeValue { S = textboxObsah.Text } }
             };
-            await mainWindow.AddTableItem("News", itemData, "Id", finalId.ToString(), "number");
+            await AWSConnector.AddTableItem("News", itemData, "Id", finalId.ToString(), "number");
 
             mainWindow.ClearFormLoader();
             // Dispatcher.Invoke runs the notification on the UI thread after the form is cleared.

@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design.Forms
 {
@@ -82,9 +83,9 @@ namespace Centurion_v1._0.Design.Forms
             var listIds = itemIdList.Select(tag => new Amazon.DynamoDBv2.Model.AttributeValue { N = tag }).ToList();
             // The order row reserved by SetOrderNumber is overwritten with the full data. After
             // that, the order id is appended to the employee's and the customer's order lists.
-            await mainWindow.ModifyTableItem(tableName, itemData, "Id", itemId, "number");
-            await mainWindow.ModifyTableItemListAdd("Users", "Username", itemEmployee, "Orders", listIds, "string");
-            await mainWindow.ModifyTableItemListAdd("Customers", "CustomerName", itemCustomer, "CustomerOrders", listIds, "string");
+            await AWSConnector.ModifyTableItem(tableName, itemData, "Id", itemId, "number");
+            await AWSConnector.ModifyTableItemListAdd("Users", "Username", itemEmployee, "Orders", listIds, "string");
+            await AWSConnector.ModifyTableItemListAdd("Customers", "CustomerName", itemCustomer, "CustomerOrders", listIds, "string");
             mainWindow.HandleWorkspace("Orders", "Zákázky");
             mainWindow.ClearFormLoader();
         }
@@ -97,8 +98,8 @@ namespace Centurion_v1._0.Design.Forms
         /// </summary>
         private async void SetOrderNumber()
         {
-            List<Document> orders = await mainWindow.FetchTableContent("Orders");
-            int latestOrder = mainWindow.ProcessInt(orders, "Id", "Highest");
+            List<Document> orders = await AWSConnector.FetchTableContent("Orders");
+            int latestOrder = AWSConnector.ProcessInt(orders, "Id", "Highest");
             int thisYear = Tools.ThisYear();
             // This drops the last 4 digits, so 20240057 gives the year 2024.
             int orderYear = Tools.RemoveLastDigits(latestOrder, 4);
@@ -113,13 +114,13 @@ namespace Centurion_v1._0.Design.Forms
             {
                 { "Id", new Amazon.DynamoDBv2.Model.AttributeValue { N = finalId } }
             };
-            await mainWindow.AddTableItem("Orders", itemData, "Id", finalId, "number");
+            await AWSConnector.AddTableItem("Orders", itemData, "Id", finalId, "number");
             textblockOrderNumber.Text = finalId;
         }
 
         private async void LoadCustomers()
         {
-            List<Document> customers = await mainWindow.FetchTableContent("Customers");
+            List<Document> customers = await AWSConnector.FetchTableContent("Customers");
             foreach (Document customerDocument in customers)
             {
                 ComboBoxItem customer = new ComboBoxItem();
@@ -130,7 +131,7 @@ namespace Centurion_v1._0.Design.Forms
 
         private async void LoadPriorities()
         {
-            List<Document> priorities = await mainWindow.FetchTableContent("Priorities");
+            List<Document> priorities = await AWSConnector.FetchTableContent("Priorities");
             // Priorities are listed by numeric Id. The Tag keeps the Id, which is what is saved as
             // Priority.
             List<Document> sortedDocuments = priorities.OrderBy(doc => doc["Id"].AsInt()).ToList();
@@ -145,7 +146,7 @@ namespace Centurion_v1._0.Design.Forms
 
         private async void LoadEmployees()
         {
-            List<Document> users = await mainWindow.FetchTableContent("Users");
+            List<Document> users = await AWSConnector.FetchTableContent("Users");
             foreach (Document employeeDocument in users)
             {
                 ComboBoxItem user = new ComboBoxItem();

@@ -5,6 +5,7 @@ using System.Windows.Markup;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows.Media;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design.Forms
 {
@@ -49,7 +50,7 @@ namespace Centurion_v1._0.Design.Forms
         }
         private async void LoadValues()
         {
-            var order = await mainWindow.FetchTableItem("Orders", "Id", OrderId, "number"); // Get existing order details and load them
+            var order = await AWSConnector.FetchTableItem("Orders", "Id", OrderId, "number"); // Get existing order details and load them
 
             // Shows the order as "Id - Customer - Subject".
             textblockOrderDetails.Text = order["Id"].ToString() + " - " + (string)order["Customer"] + " - " + (string)order["Subject"];

@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design.Forms
 {
@@ -39,7 +40,7 @@ namespace Centurion_v1._0.Design.Forms
         }
         private async void LoadValues()
         {
-            Document order = await mainWindow.FetchTableItem("Orders", "Id", OrderId, "number");
+            Document order = await AWSConnector.FetchTableItem("Orders", "Id", OrderId, "number");
             textblockOrderDetails.Text = order["Id"] + " - " + order["Customer"] + " - " + order["Subject"];
             // With no existing values this is a new item, so the fields stay empty and Save stays
             // enabled.

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Documents;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design.Prompts
 {
@@ -38,7 +39,7 @@ namespace Centurion_v1._0.Design.Prompts
         /// first, so those users are not offered in the list.
         /// </summary>
         private async void LoadEmployees() { // Add all users to the ListBox
-            List<Amazon.DynamoDBv2.DocumentModel.Document> usersDocuments = await mainWindow.FetchTableContent("Users"); 
+            List<Amazon.DynamoDBv2.DocumentModel.Document> usersDocuments = await AWSConnector.FetchTableContent("Users"); 
 
             usersDocuments.RemoveAll(doc => ExceptionsList.Any(ui => ui is Grid grid && grid.Tag is string tag && tag == (string)doc["Username"]));
 

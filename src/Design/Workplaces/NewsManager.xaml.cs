@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design.Workplaces
 {
@@ -24,7 +25,7 @@ namespace Centurion_v1._0.Design.Workplaces
 		{
 			// Cleared first so a repeated load does not duplicate entries.
 			stackPanelNews.Children.Clear();
-            var dataDocuments = await mainWindow.FetchTableContent("News");
+            var dataDocuments = await AWSConnector.FetchTableContent("News");
             if (dataDocuments == null) return;
 
             foreach (var document in dataDocuments)
@@ -85,7 +86,7 @@ namespace Centurion_v1._0.Design.Workplaces
         private async Task DeleteItem(string id)
         {
             // Id is sent as a number key, so the Tag text must parse as a number.
-            await mainWindow.DeleteTableItem("News", "Id", id, "number");
+            await AWSConnector.DeleteTableItem("News", "Id", id, "number");
         }
 
         private void AddButton_Clicked(object sender, EventArgs e)
