@@ -56,7 +56,7 @@ namespace Centurion_v1._0.Design.Forms
             textblockOrderDetails.Text = order["Id"].ToString() + " - " + (string)order["Customer"] + " - " + (string)order["Subject"];
 
             // A null or empty value means a new entry: the box stays empty and Save stays enabled.
-            if (ExistingValues.IsNullOrEmpty()) { return; }
+            if (string.IsNullOrEmpty(ExistingValues)) { return; }
 
             // ExistingValues is split on '|' and only the first part is used, trimmed. For
             // example, " logo | x" becomes "logo".

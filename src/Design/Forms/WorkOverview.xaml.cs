@@ -44,7 +44,7 @@ namespace Centurion_v1._0.Design.Forms
             textblockOrderDetails.Text = order["Id"] + " - " + order["Customer"] + " - " + order["Subject"];
             // With no existing values this is a new item, so the fields stay empty and Save stays
             // enabled.
-            if (ExistingValues.IsNullOrEmpty()) return;
+            if (string.IsNullOrEmpty(ExistingValues)) return;
             char delimiter = '|';
             // ExistingValues is split on '|'. Index 0 is the description, 3 the dimensions and 4
             // the quantity. Fewer than five parts throws IndexOutOfRangeException.
