@@ -253,8 +253,8 @@ namespace Centurion_v1._0.Design
         }
         /// <summary>
         /// Writes the header fields back to the Orders item. The employee list comes from the rows
-        /// shown on screen. Chat and WorkItems are re-read from the database just before the write,
-        /// so they are written back as currently stored.
+        /// shown on screen. Chat, GrafikaItems, PrintItems and WorkItems are re-read from the database
+        /// just before the write, so they are written back as currently stored.
         /// </summary>
         private async void SaveOrder()
         {
@@ -283,6 +283,10 @@ namespace Centurion_v1._0.Design
             List<AttributeValue> listChats = orderChat.Select(tag => new AttributeValue { S = tag }).ToList();
             List<string> orderWorkItems = order["WorkItems"].AsListOfString();
             List<AttributeValue> listWorkItems = orderWorkItems.Select(tag => new AttributeValue { S = tag }).ToList();
+            List<string> orderGrafikaItems = order["GrafikaItems"].AsListOfString();
+            List<AttributeValue> listGrafikaItems = orderGrafikaItems.Select(tag => new AttributeValue { S = tag }).ToList();
+            List<string> orderPrintItems = order["PrintItems"].AsListOfString();
+            List<AttributeValue> listPrintItems = orderPrintItems.Select(tag => new AttributeValue { S = tag }).ToList();
             Dictionary<string, AttributeValue> orderData = new Dictionary<string, AttributeValue>();
             orderData = new Dictionary<string, AttributeValue>
             {
@@ -294,6 +298,8 @@ namespace Centurion_v1._0.Design
                 { "Status", new AttributeValue { N = itemStatus } },
                 { "Subject", new AttributeValue { S = textBoxSubject.Text } },
                 { "Chat", new AttributeValue { L = listChats } },
+                { "GrafikaItems", new AttributeValue { L = listGrafikaItems } },
+                { "PrintItems", new AttributeValue { L = listPrintItems } },
                 { "WorkItems", new AttributeValue { L = listWorkItems } }
             };
             // An AttributeValue with an empty L is not sent by the SDK. IsLSet marks it as an
@@ -305,6 +311,14 @@ namespace Centurion_v1._0.Design
             if (!listWorkItems.Any())
             {
                 orderData["WorkItems"] = new AttributeValue { IsLSet = true };
+            }
+            if (!listGrafikaItems.Any())
+            {
+                orderData["GrafikaItems"] = new AttributeValue { IsLSet = true };
+            }
+            if (!listPrintItems.Any())
+            {
+                orderData["PrintItems"] = new AttributeValue { IsLSet = true };
             }
             await AWSConnector.ModifyTableItem("Orders", orderData, "Id", OrderId, "number");
             this.Dispatcher.Invoke(() => mainWindow.HandleNotification("Success", "Uloženo"));
