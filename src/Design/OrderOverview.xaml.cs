@@ -114,7 +114,7 @@ namespace Centurion_v1._0.Design
                 };
                 comboboxContacts.Items.Add(contact);
             }
-            comboboxContacts.SelectedIndex = 1;
+            comboboxContacts.SelectedIndex = 0;
         }
 
         private async void LoadPriorities()
