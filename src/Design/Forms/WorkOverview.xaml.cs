@@ -46,8 +46,9 @@ namespace Centurion_v1._0.Design.Forms
             // enabled.
             if (string.IsNullOrEmpty(ExistingValues)) return;
             char delimiter = '|';
-            // ExistingValues is split on '|'. Index 0 is the description, 3 the dimensions and 4
-            // the quantity. Fewer than five parts throws IndexOutOfRangeException.
+            // ExistingValues is split on '|'. Index 0 is the description, 1 and 2 the Vyrobeno and
+            // Pripraveno flags, 3 the dimensions and 4 the quantity. Fewer than five parts throws
+            // IndexOutOfRangeException.
             string[] substrings = ExistingValues.Split(delimiter);
             SetWorkItemValues(substrings);
             // Filling the text boxes fires TextBoxChanged, which enables Save. Save is disabled
@@ -57,6 +58,8 @@ namespace Centurion_v1._0.Design.Forms
         private void SetWorkItemValues(string[] substrings)
         {
             textboxPopis.Text = substrings[0].Trim();
+            checkboxVyrobeno.IsChecked = substrings[1].Trim() == "True";
+            checkboxPripraveno.IsChecked = substrings[2].Trim() == "True";
             textboxRozmery.Text = substrings[3].Trim();
             textboxMnozstvi.Text = substrings[4].Trim();
         }
