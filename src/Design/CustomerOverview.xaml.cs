@@ -74,7 +74,7 @@ namespace Centurion_v1._0.Design
             contacts = customer["CustomerContact"].AsListOfString();
 
             // Load orders list
-            if (customer["CustomerOrders"] != null)
+            if (customer.ContainsKey("CustomerOrders"))
             {
                 orders = customer["CustomerOrders"].AsListOfString();
             }

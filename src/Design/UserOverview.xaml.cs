@@ -65,12 +65,12 @@ namespace Centurion_v1._0.Design
             }
             textblockFullname.Text = (string)document["Fullname"];            
 
-            if (document["Company"] != null)
+            if (document.ContainsKey("Company"))
             {
                 textblockCompany.Text = (string)document["Company"];
             }
 
-            if (document["JobTitle"] != null)
+            if (document.ContainsKey("JobTitle"))
             {
                 textblockJobTitle.Text = (string)document["JobTitle"];
             }
