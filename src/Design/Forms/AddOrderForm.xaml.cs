@@ -86,7 +86,7 @@ namespace Centurion_v1._0.Design.Forms
             await AWSConnector.ModifyTableItem(tableName, itemData, "Id", itemId, "number");
             await AWSConnector.ModifyTableItemListAdd("Users", "Username", itemEmployee, "Orders", listIds, "string");
             await AWSConnector.ModifyTableItemListAdd("Customers", "CustomerName", itemCustomer, "CustomerOrders", listIds, "string");
-            mainWindow.HandleWorkspace("Orders", "Zákázky");
+            mainWindow.HandleWorkspace("Orders", "Zakázky");
             mainWindow.ClearFormLoader();
         }
 
