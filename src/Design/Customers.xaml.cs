@@ -244,7 +244,7 @@ namespace Centurion_v1._0.Design
             Button clickedButton = (Button)sender;
             object customerId = clickedButton.Tag;
 
-            Console.WriteLine("Disabling: " + customerId?.ToString());
+            Console.WriteLine("Enabling: " + customerId?.ToString());
 
             string valueName = "CustomerActive";
             await AWSConnector.ModifyTableItemBool(tableName, "CustomerName", customerId.ToString(), valueName, true, "string");
