@@ -5,6 +5,7 @@ using System.Windows.Markup;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows.Media;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design.Forms
 {
@@ -49,13 +50,13 @@ namespace Centurion_v1._0.Design.Forms
         }
         private async void LoadValues()
         {
-            var order = await mainWindow.FetchTableItem("Orders", "Id", OrderId, "number"); // Get existing order details and load them
+            var order = await AWSConnector.FetchTableItem("Orders", "Id", OrderId, "number"); // Get existing order details and load them
 
             // Shows the order as "Id - Customer - Subject".
             textblockOrderDetails.Text = order["Id"].ToString() + " - " + (string)order["Customer"] + " - " + (string)order["Subject"];
 
             // A null or empty value means a new entry: the box stays empty and Save stays enabled.
-            if (ExistingValues.IsNullOrEmpty()) { return; }
+            if (string.IsNullOrEmpty(ExistingValues)) { return; }
 
             // ExistingValues is split on '|' and only the first part is used, trimmed. For
             // example, " logo | x" becomes "logo".

@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Centurion_v1._0.Centurion.Infrastructure;
 
 namespace Centurion_v1._0.Design.Forms
 {
@@ -39,14 +40,15 @@ namespace Centurion_v1._0.Design.Forms
         }
         private async void LoadValues()
         {
-            Document order = await mainWindow.FetchTableItem("Orders", "Id", OrderId, "number");
+            Document order = await AWSConnector.FetchTableItem("Orders", "Id", OrderId, "number");
             textblockOrderDetails.Text = order["Id"] + " - " + order["Customer"] + " - " + order["Subject"];
             // With no existing values this is a new item, so the fields stay empty and Save stays
             // enabled.
-            if (ExistingValues.IsNullOrEmpty()) return;
+            if (string.IsNullOrEmpty(ExistingValues)) return;
             char delimiter = '|';
-            // ExistingValues is split on '|'. Index 0 is the description, 3 the dimensions and 4
-            // the quantity. Fewer than five parts throws IndexOutOfRangeException.
+            // ExistingValues is split on '|'. Index 0 is the description, 1 and 2 the Vyrobeno and
+            // Pripraveno flags, 3 the dimensions and 4 the quantity. Fewer than five parts throws
+            // IndexOutOfRangeException.
             string[] substrings = ExistingValues.Split(delimiter);
             SetWorkItemValues(substrings);
             // Filling the text boxes fires TextBoxChanged, which enables Save. Save is disabled
@@ -56,6 +58,8 @@ namespace Centurion_v1._0.Design.Forms
         private void SetWorkItemValues(string[] substrings)
         {
             textboxPopis.Text = substrings[0].Trim();
+            checkboxVyrobeno.IsChecked = substrings[1].Trim() == "True";
+            checkboxPripraveno.IsChecked = substrings[2].Trim() == "True";
             textboxRozmery.Text = substrings[3].Trim();
             textboxMnozstvi.Text = substrings[4].Trim();
         }
