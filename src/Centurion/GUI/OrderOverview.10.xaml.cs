@@ -86,25 +86,5 @@ namespace Centurion_v1._0.Centurion.GUI
 
             await LoadObjednavkaData();
         }
-
-        private async void PrintItemsOverview_PrintItemCreated(object sender, dynamic printItem)
-        {
-            await PrintHandler.AppendPrintItem(OrderId, printItem);
-
-            if (sender is PrintItemOverview printOverview)
-            {
-                printOverview.PrintItemCreated -= PrintItemsOverview_PrintItemCreated;
-                printOverview.OverviewCancelled -= PrintItemsOverview_OverviewCancelled;
-            }
-
-            Dispatcher.Invoke(new Action(() =>
-            {
-                mainWindow.HandleNotification("Success", $"Tisková položka přidána k zakázce {OrderId}");
-            }));
-
-            // The full list is reloaded from the database so the new item appears exactly as
-            // stored.
-            await LoadOrderPrintItems();
-        }
     }
 }

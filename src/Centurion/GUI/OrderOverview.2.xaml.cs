@@ -20,15 +20,6 @@ namespace Centurion_v1._0.Centurion.GUI
     /// </summary>
     public partial class OrderOverview : UserControl
     {
-        private static string EscapeSqlValue(string value)
-        {
-            if (value == null)
-            {
-                return "";
-            }
-            return value.Replace("\\", "\\\\").Replace("'", "\\'");
-        }
-
         async void RemoveEmployee(object sender, EventArgs e)
         {
             var button = sender as Button;

@@ -114,7 +114,7 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             // When the user check fails, nothing is saved and the handlers stay subscribed to the
             // overview.
-            if (mainWindow.currentUser.username == AwsCognito.currentUsername)
+            if (mainWindow.UserData.Username == mainWindow.GetCurrentUsername())
             {
                 //Create new grafika item
                 await CreateGrafikaItem(grafikaItem);
@@ -145,7 +145,7 @@ namespace Centurion_v1._0.Centurion.GUI
             // The edit is done as delete-then-append, so the edited row ends up at the end of the
             // list. The selected row must still be the one being edited when this runs. The list
             // is uploaded twice: once without the row and once with it.
-            if (mainWindow.currentUser.username == AwsCognito.currentUsername)
+            if (mainWindow.UserData.Username == mainWindow.GetCurrentUsername())
             {
                 //Delete old grafika item
                 await DeleteGrafikaItem();

@@ -88,23 +88,6 @@ namespace Centurion_v1._0.Centurion.GUI
             return value.Replace("\\", "\\\\").Replace("'", "''");
         }
 
-        private async void PrintOverview_PrintItemCreated(object sender, object printItem)
-        {
-            await CreatePrintItem(printItem);
-            await UploadPrintItems();
-        }
-
-        private async void PrintOverview_PrintItemEdited(object sender, object printItem)
-        {
-            PrintItems.Remove(dataGridPrintItems.SelectedItem as PrintItemModel);
-            await CreatePrintItem(printItem);
-            await UploadPrintItems();
-            this.Dispatcher.Invoke(() =>
-            {
-                mainWindow.HandleNotification("Alert", "Zadání bylo změněno.");
-            });
-        }
-
         private void PrintOverview_OverviewCancelled(object sender, EventArgs e)
         {
             PrintOverview printOverview = sender as PrintOverview;

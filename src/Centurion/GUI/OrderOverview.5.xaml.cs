@@ -17,18 +17,6 @@ namespace Centurion_v1._0.Centurion.GUI
 {
     public partial class OrderOverview : System.Windows.Controls.UserControl
     {
-        private bool customerComboBoxOpened;
-        private bool priorityComboBoxOpened;
-        private bool statusesComboBoxOpened;
-        private WorkItemModel lastSelectedWorkItem;
-        private GrafikaItemModel lastSelectedGrafikaItem;
-        private PrintItemModel lastSelectedPrintItem;
-        private DilnaItemModel lastSelectedDilnaItem;
-        private InstalaceItemModel lastSelectedInstalaceItem;
-        private MainWindow mainWindow;
-        public string OrderId { get; set; }
-
-        private ObservableCollection<DilnaItemModel> DilnaItems;
         private async Task CreateDilnaItem(dynamic item)
         {
             Brush dateTimeColor = Brushes.Black;
@@ -94,20 +82,6 @@ namespace Centurion_v1._0.Centurion.GUI
             await LoadDilnaItemsData();
         }
 
-        private async void DilnaOverview_DilnaItemCreated(object sender, dynamic dilnaItem)
-        {
-            await UploadDilnaItems();
-
-            HidePlaceholderOverlay();
-        }
-
-        private async void DilnaOverview_DilnaItemEdited(object sender, dynamic dilnaItem)
-        {
-            await UploadDilnaItems();
-
-            HidePlaceholderOverlay();
-        }
-
         private void DilnaOverview_OverviewCancelled(object sender, EventArgs e)
         {
             if (sender is DilnaOverview dilnaOverview)
@@ -118,7 +92,6 @@ namespace Centurion_v1._0.Centurion.GUI
             }
         }
 
-        private ObservableCollection<InstalaceItemModel> InstalaceItems;
         private async Task CreateInstalaceItem(dynamic item)
         {
             string materialLine = "";
@@ -188,22 +161,6 @@ namespace Centurion_v1._0.Centurion.GUI
 
             // Refresh the grid
             await LoadInstalaceItemsData();
-        }
-
-        private async void InstalaceOverview_InstalaceItemCreated(object sender, dynamic instalaceItem)
-        {
-
-            await UploadInstalaceItems();
-
-            HidePlaceholderOverlay();
-        }
-
-        private async void InstalaceOverview_InstalaceItemEdited(object sender, dynamic instalaceItem)
-        {
-
-            await UploadInstalaceItems();
-
-            HidePlaceholderOverlay();
         }
 
         private void InstalaceOverview_OverviewCancelled(object sender, EventArgs e)

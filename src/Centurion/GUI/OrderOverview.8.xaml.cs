@@ -33,29 +33,7 @@ namespace Centurion_v1._0.Centurion.GUI
             });
         }
 
-        private async void EditGrafikaItem(dynamic sender, dynamic grafikaItem)
-        {
-            // The previously selected item is dropped from the list before saving, so the edited
-            // version is not listed alongside the old one.
-            GrafikaItems.Remove(lastSelectedGrafikaItem);
-            var control = Grafika_Tab_Container.Children;
-
-            // Only the first child of the tab container is used as the editor; if it is not a
-            // GrafikaOverview, tabContent is null and the next call throws.
-            GrafikaOverview tabContent = control[0] as GrafikaOverview;
-            await tabContent.UploadGrafika();
-            // Handlers are removed after saving so a reused editor does not run this save twice on
-            // a later event.
-            tabContent.GrafikaItem -= GrafikaOverview_GrafikaItemEdited;
-            tabContent.OverviewCanceled -= GrafikaOverview_OverviewCancelled;
-            await UploadGrafikaItems();
-            Dispatcher.Invoke(() =>
-            {
-                mainWindow.HandleNotification("Alert", $"Zadání bylo upraveno");
-            });
-        }
-
-        private async void CreateDilnaItem(dynamic sender, dynamic dilnaItem)
+        private async void DilnaOverview_DilnaItemCreated(dynamic sender, dynamic dilnaItem)
         {
             await CreateDilnaItem(dilnaItem);
 
@@ -70,7 +48,7 @@ namespace Centurion_v1._0.Centurion.GUI
             Dispatcher.Invoke(() => mainWindow.HandleNotification("Success", $"Nové zadání přidáno k zakázce {OrderId}"));
         }
 
-        private async void EditDilnaItem(dynamic sender, dynamic dilnaItem)
+        private async void DilnaOverview_DilnaItemEdited(dynamic sender, dynamic dilnaItem)
         {
             DilnaItems.Remove(lastSelectedDilnaItem);
 

@@ -58,26 +58,5 @@ namespace Centurion_v1._0.Centurion.GUI
                 mainWindow.HandleNotification("Alert", "Zadání bylo upraveno");
             });
         }
-
-        private async void GrafikaOverview_GrafikaItemEdited(object sender, dynamic grafikaItem)
-        {
-            // Same replace-then-add order as for installation items, using
-            // lastSelectedGrafikaItem.
-            GrafikaItems.Remove(lastSelectedGrafikaItem);
-            await CreateGrafikaItem(grafikaItem);
-
-            // Odebrání obslužné rutiny
-            if (sender is GrafikaOverview grafikaOverview)
-            {
-                grafikaOverview.GrafikaItem -= GrafikaOverview_GrafikaItemEdited;
-                grafikaOverview.OverviewCanceled -= GrafikaOverview_OverviewCancelled;
-            }
-
-            await UploadGrafikaItems();
-            this.Dispatcher.Invoke(() =>
-            {
-                mainWindow.HandleNotification("Alert", "Zadání bylo upraveno");
-            });
-        }
     }
 }
