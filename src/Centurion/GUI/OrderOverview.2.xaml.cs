@@ -304,7 +304,7 @@ namespace Centurion_v1._0.Centurion.GUI
             var item = sender as ObjednavkaOverview;
             if (item != null)
             {
-                item.ObjednavkaItem -= ObjednavkaOverview_ObjednavkaItemCreated;
+                item.ObjednavkaItem -= ObjednavkaOverview_ObjednavkaItemEdited;
                 item.OverviewCancelled -= ObjednavkaOverview_OverviewCancelled;
             }
 

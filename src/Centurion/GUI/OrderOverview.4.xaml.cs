@@ -26,7 +26,7 @@ namespace Centurion_v1._0.Centurion.GUI
             }
             string material = "";
             dynamic[] materialRaw = JsonModule.DeserializeIntoDynamicArray(item.Material.ToString());
-            foreach(dynamic rawMaterialLine in item.Material)
+            foreach(dynamic rawMaterialLine in materialRaw)
             {
                 material += ", " + rawMaterialLine;
             }

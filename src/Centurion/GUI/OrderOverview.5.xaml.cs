@@ -26,7 +26,7 @@ namespace Centurion_v1._0.Centurion.GUI
             }
             string materialLine = "";
             object[] materialInDynamics = JsonModule.DeserializeIntoDynamicArray(item.Material.ToString());
-            foreach (var material in item.Material)
+            foreach (var material in materialInDynamics)
             {
                 materialLine += ", " + material;
             }
