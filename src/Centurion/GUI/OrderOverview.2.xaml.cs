@@ -168,7 +168,7 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             stackpanelFiles.Children.Clear();
 
-            string path = $"//fileserver.example/production/orders/{OrderId}";
+            string path = $"//docker/production/orders/{OrderId}";
             await FileItemHandler.LoadFilesIntoStackpanel(stackpanelFiles, $"{path}/misc/");
         }
 
@@ -239,7 +239,7 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             stackPanelEvidencePodklady.Children.Clear();
 
-            string path = $"//fileserver.example/production/orders/{OrderId}";
+            string path = $"//docker/production/orders/{OrderId}";
             await FileItemHandler.LoadFilesIntoStackpanel(stackPanelEvidencePodklady, $"{path}/evidence/");
         }
 

@@ -224,7 +224,7 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private async void TabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (sender is TabControl tabControl)
+            if (sender is TabControl tabControl && e.OriginalSource == sender)
             {
                 string selectedTabItemName = ((tabControl.SelectedItem as TabItem).Header).ToString();
                 switch (selectedTabItemName)

@@ -206,8 +206,7 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private void MoreContactsButton_Clicked(object sender, EventArgs e)
         {
-            // The selection view receives the customer id stored by LoadOrderData, or the id set
-            // there before a later customer change.
+            // The selection view receives the id of the order's current customer.
             var contactsWindow = new ContactsSelection { CustomerId = this.CustomerId };
             contactsWindow.SelectionCanceled += ContactsSelection_SelectionCanceled;
             mainWindow.frameFormLoader.Content = contactsWindow;
@@ -611,6 +610,7 @@ namespace Centurion_v1._0.Centurion.GUI
             // The order row stores the customer id taken from the item Tag, not the displayed
             // name.
             await MySQLConnector.UpdateTableValue(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId, "customer", item.Tag.ToString());
+            CustomerId = item.Tag.ToString();
             this.Dispatcher.Invoke(() =>
             {
                 mainWindow.HandleNotification("Success", "Zákazník změněn na " + customerData["name"]);
