@@ -52,8 +52,7 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             DilnaItems.Remove(lastSelectedDilnaItem);
 
-            // The edit is saved through the create path, unlike the graphics edit, which saves
-            // through the editor itself.
+            // The edit is saved through the create path.
             await CreateDilnaItem(dilnaItem);
 
             DilnaOverview tabContent = sender as DilnaOverview;
