@@ -20,15 +20,6 @@ namespace Centurion_v1._0.Centurion.GUI
     /// </summary>
     public partial class OrderOverview : UserControl
     {
-        private static string EscapeSqlValue(string value)
-        {
-            if (value == null)
-            {
-                return "";
-            }
-            return value.Replace("\\", "\\\\").Replace("'", "\\'");
-        }
-
         async void RemoveEmployee(object sender, EventArgs e)
         {
             var button = sender as Button;
@@ -177,7 +168,7 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             stackpanelFiles.Children.Clear();
 
-            string path = $"//fileserver.example/production/orders/{OrderId}";
+            string path = $"//docker/production/orders/{OrderId}";
             await FileItemHandler.LoadFilesIntoStackpanel(stackpanelFiles, $"{path}/misc/");
         }
 
@@ -248,7 +239,7 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             stackPanelEvidencePodklady.Children.Clear();
 
-            string path = $"//fileserver.example/production/orders/{OrderId}";
+            string path = $"//docker/production/orders/{OrderId}";
             await FileItemHandler.LoadFilesIntoStackpanel(stackPanelEvidencePodklady, $"{path}/evidence/");
         }
 
@@ -313,7 +304,7 @@ namespace Centurion_v1._0.Centurion.GUI
             var item = sender as ObjednavkaOverview;
             if (item != null)
             {
-                item.ObjednavkaItem -= ObjednavkaOverview_ObjednavkaItemCreated;
+                item.ObjednavkaItem -= ObjednavkaOverview_ObjednavkaItemEdited;
                 item.OverviewCancelled -= ObjednavkaOverview_OverviewCancelled;
             }
 

@@ -26,7 +26,7 @@ namespace Centurion_v1._0.Centurion.GUI
             }
             string material = "";
             dynamic[] materialRaw = JsonModule.DeserializeIntoDynamicArray(item.Material.ToString());
-            foreach(dynamic rawMaterialLine in item.Material)
+            foreach(dynamic rawMaterialLine in materialRaw)
             {
                 material += ", " + rawMaterialLine;
             }
@@ -86,23 +86,6 @@ namespace Centurion_v1._0.Centurion.GUI
                 return "";
             }
             return value.Replace("\\", "\\\\").Replace("'", "''");
-        }
-
-        private async void PrintOverview_PrintItemCreated(object sender, object printItem)
-        {
-            await CreatePrintItem(printItem);
-            await UploadPrintItems();
-        }
-
-        private async void PrintOverview_PrintItemEdited(object sender, object printItem)
-        {
-            PrintItems.Remove(dataGridPrintItems.SelectedItem as PrintItemModel);
-            await CreatePrintItem(printItem);
-            await UploadPrintItems();
-            this.Dispatcher.Invoke(() =>
-            {
-                mainWindow.HandleNotification("Alert", "Zadání bylo změněno.");
-            });
         }
 
         private void PrintOverview_OverviewCancelled(object sender, EventArgs e)

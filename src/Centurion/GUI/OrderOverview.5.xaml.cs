@@ -17,18 +17,6 @@ namespace Centurion_v1._0.Centurion.GUI
 {
     public partial class OrderOverview : System.Windows.Controls.UserControl
     {
-        private bool customerComboBoxOpened;
-        private bool priorityComboBoxOpened;
-        private bool statusesComboBoxOpened;
-        private WorkItemModel lastSelectedWorkItem;
-        private GrafikaItemModel lastSelectedGrafikaItem;
-        private PrintItemModel lastSelectedPrintItem;
-        private DilnaItemModel lastSelectedDilnaItem;
-        private InstalaceItemModel lastSelectedInstalaceItem;
-        private MainWindow mainWindow;
-        public string OrderId { get; set; }
-
-        private ObservableCollection<DilnaItemModel> DilnaItems;
         private async Task CreateDilnaItem(dynamic item)
         {
             Brush dateTimeColor = Brushes.Black;
@@ -38,7 +26,7 @@ namespace Centurion_v1._0.Centurion.GUI
             }
             string materialLine = "";
             object[] materialInDynamics = JsonModule.DeserializeIntoDynamicArray(item.Material.ToString());
-            foreach (var material in item.Material)
+            foreach (var material in materialInDynamics)
             {
                 materialLine += ", " + material;
             }
@@ -94,20 +82,6 @@ namespace Centurion_v1._0.Centurion.GUI
             await LoadDilnaItemsData();
         }
 
-        private async void DilnaOverview_DilnaItemCreated(object sender, dynamic dilnaItem)
-        {
-            await UploadDilnaItems();
-
-            HidePlaceholderOverlay();
-        }
-
-        private async void DilnaOverview_DilnaItemEdited(object sender, dynamic dilnaItem)
-        {
-            await UploadDilnaItems();
-
-            HidePlaceholderOverlay();
-        }
-
         private void DilnaOverview_OverviewCancelled(object sender, EventArgs e)
         {
             if (sender is DilnaOverview dilnaOverview)
@@ -118,7 +92,6 @@ namespace Centurion_v1._0.Centurion.GUI
             }
         }
 
-        private ObservableCollection<InstalaceItemModel> InstalaceItems;
         private async Task CreateInstalaceItem(dynamic item)
         {
             string materialLine = "";
@@ -190,22 +163,6 @@ namespace Centurion_v1._0.Centurion.GUI
             await LoadInstalaceItemsData();
         }
 
-        private async void InstalaceOverview_InstalaceItemCreated(object sender, dynamic instalaceItem)
-        {
-
-            await UploadInstalaceItems();
-
-            HidePlaceholderOverlay();
-        }
-
-        private async void InstalaceOverview_InstalaceItemEdited(object sender, dynamic instalaceItem)
-        {
-
-            await UploadInstalaceItems();
-
-            HidePlaceholderOverlay();
-        }
-
         private void InstalaceOverview_OverviewCancelled(object sender, EventArgs e)
         {
             if (sender is InstalaceOverview instalaceOverview)
@@ -267,7 +224,7 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private async void TabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (sender is TabControl tabControl)
+            if (sender is TabControl tabControl && e.OriginalSource == sender)
             {
                 string selectedTabItemName = ((tabControl.SelectedItem as TabItem).Header).ToString();
                 switch (selectedTabItemName)
