@@ -65,6 +65,27 @@ namespace Centurion_v1._0
         }
 
         //
+        // READ A FILE OF THE REPOSITORY LINE BY LINE (empty when it cannot be read)
+        //
+        public static async Task<string[]> FetchFileContent(string path)
+        {
+            GitHubClient githubClient = new GitHubClient(new ProductHeaderValue("CenturionCRM"))
+            {
+                Credentials = tokenAuth
+            };
+            try
+            {
+                var fileContents = await githubClient.Repository.Content.GetAllContents(owner, repo, path);
+                return fileContents[0].Content.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine($"An error occurred in FetchFileContent: {ex.Message}");
+            }
+            return new string[0];
+        }
+
+        //
         // USAGE OF AUTO UPDATE SYSTEM
         //
         public static async Task HandleNewVersion()
