@@ -17,7 +17,7 @@ namespace Centurion_v1._0
         // INITIALIZE DATA
         //
         static readonly string currentVersion = AppInfo.version;
-        static string latestVersion;
+        static string latestVersion = currentVersion;
 
         static readonly string owner = "example-developer";
         static readonly string repo = "Centurion";

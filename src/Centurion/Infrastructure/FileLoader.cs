@@ -273,16 +273,14 @@ namespace Centurion_v1._0.Centurion.Infrastructure
                     BorderThickness = new Thickness(0)
                 };
                 WPFConstructors.SetSmallButtonValues(deleteFileBtn, "close");
-                deleteFileBtn.Click += (sender, args) =>
+                deleteFileBtn.Click += async (sender, args) =>
                 {
                     var mainWindow = Application.Current.MainWindow as MainWindow;
                     if (MessageBox.Show("Opravdu chcete smazat " + file + "?", "Odstranit soubor", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
                     {
                         try
                         {
-                            // Not awaited, so the row is removed and success is shown before the
-                            // remote delete finishes, and delete errors never reach this catch.
-                            SFTPConnector.DeleteTheFile(path);
+                            await SFTPConnector.DeleteTheFile(path);
                             mainWindow.Dispatcher.Invoke(() => mainWindow.HandleNotification("Alert", "Soubor byl odstraněn."));
                             outputPanel.Children.Remove(filePanel);
                         }
