@@ -17,7 +17,7 @@ namespace Centurion_v1._0
         // INITIALIZE DATA
         //
         static readonly string currentVersion = AppInfo.version;
-        static string latestVersion;
+        static string latestVersion = currentVersion;
 
         static readonly string owner = "example-developer";
         static readonly string repo = "Centurion";
@@ -62,6 +62,27 @@ namespace Centurion_v1._0
                 return false;
             }
             return true;
+        }
+
+        //
+        // READ A FILE OF THE REPOSITORY LINE BY LINE (empty when it cannot be read)
+        //
+        public static async Task<string[]> FetchFileContent(string path)
+        {
+            GitHubClient githubClient = new GitHubClient(new ProductHeaderValue("CenturionCRM"))
+            {
+                Credentials = tokenAuth
+            };
+            try
+            {
+                var fileContents = await githubClient.Repository.Content.GetAllContents(owner, repo, path);
+                return fileContents[0].Content.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine($"An error occurred in FetchFileContent: {ex.Message}");
+            }
+            return new string[0];
         }
 
         //
