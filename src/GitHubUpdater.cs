@@ -25,6 +25,9 @@ namespace Centurion_v1._0
         static readonly string appFolder = $"/solutions/{AppInfo.company}";
         static readonly string updateFolder = Directory.GetCurrentDirectory() + $"/Updates";
 
+        // CENTURION_GITHUB_URL points the client at another GitHub (e.g. the stand-in in stubs/github); unset = github.com
+        static readonly Uri apiAddress = new Uri(Environment.GetEnvironmentVariable("CENTURION_GITHUB_URL") ?? "https://api.github.com/");
+
         static readonly Credentials tokenAuth = new Credentials("YOUR_GITHUB_TOKEN");
 
         //
@@ -32,7 +35,7 @@ namespace Centurion_v1._0
         //
         public static async Task<bool> CheckVersion()
         {
-            GitHubClient githubClient = new GitHubClient(new ProductHeaderValue("CenturionCRM"))
+            GitHubClient githubClient = new GitHubClient(new ProductHeaderValue("CenturionCRM"), apiAddress)
             {
                 Credentials = tokenAuth
             };
@@ -74,7 +77,7 @@ namespace Centurion_v1._0
                 Directory.CreateDirectory(updateFolder);
             }
 
-            GitHubClient githubClient = new GitHubClient(new ProductHeaderValue("CenturionCRM"))
+            GitHubClient githubClient = new GitHubClient(new ProductHeaderValue("CenturionCRM"), apiAddress)
             {
                 Credentials = tokenAuth
             };
@@ -129,7 +132,7 @@ namespace Centurion_v1._0
                 Body = description,
             };
 
-            var githubClient = new GitHubClient(new ProductHeaderValue("CenturionCRM"))
+            var githubClient = new GitHubClient(new ProductHeaderValue("CenturionCRM"), apiAddress)
             {
                 Credentials = tokenAuth
             };
