@@ -38,7 +38,8 @@ http.createServer((req, res) => {
   if (m[2] === 'issues' && req.method === 'POST') {
     let body = ''
     req.on('data', c => { body += c }).on('end', () => {
-      const sent = JSON.parse(body || '{}')
+      let sent
+      try { sent = JSON.parse(body) } catch { return send(res, 400, { message: 'Problems parsing JSON' }) }
       if (!sent.title) return send(res, 422, { message: 'Validation Failed' })
       const number = fs.existsSync(issuesFile) ? fs.readFileSync(issuesFile, 'utf8').split('\n').filter(Boolean).length + 1 : 1
       const now = new Date().toISOString().replace(/\.\d+/, '')
