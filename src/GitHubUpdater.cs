@@ -72,7 +72,7 @@ namespace Centurion_v1._0
         //
         public static async Task<string[]> FetchFileContent(string path)
         {
-            GitHubClient githubClient = new GitHubClient(new ProductHeaderValue("CenturionCRM"))
+            GitHubClient githubClient = new GitHubClient(new ProductHeaderValue("CenturionCRM"), apiAddress)
             {
                 Credentials = tokenAuth
             };
