@@ -101,9 +101,35 @@ namespace Centurion_v1._0.Centurion.GUI
             await ChangePriorityColor(tag, rgbValue);
         }
         // Remove priority item
-        private void RemovePriorityItem(object sender, EventArgs e)
+        private async void RemovePriorityItem(object sender, EventArgs e)
         {
-            Console.WriteLine("Odstranuji");
+            Button button = (Button)sender;
+            Dictionary<string, string> database = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlPrioritiesTableName, "id", button.Tag.ToString());
+            ConfirmChange confirmForm = new ConfirmChange
+            {
+                Description = "Priorita \"" + database["value"] + "\" bude odstraněna",
+                Value = database["id"]
+            };
+            confirmForm.InputConfirmed += PriorityConfirmRemoval_Confirmed;
+            confirmForm.InputCancelled += ConfirmChange_Cancelled;
+            this.mainWindow.frameFormLoader.Content = confirmForm;
+        }
+        private async void PriorityConfirmRemoval_Confirmed(object sender, string value)
+        {
+            var database = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlPrioritiesTableName, "id", value);
+            await MySQLConnector.DeleteTableRecord(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlPrioritiesTableName, "id", value);
+            ConfirmChange item = sender as ConfirmChange;
+            if (item != null)
+            {
+                item.InputConfirmed -= PriorityConfirmRemoval_Confirmed;
+                item.InputCancelled -= ConfirmChange_Cancelled;
+            }
+
+            this.Dispatcher.Invoke(() =>
+            {
+                this.mainWindow.HandleNotification("Alert", "Priorita \"" + database["value"] + "\" byla odstraněna.");
+            });
+            await LoadPriorities();
         }
 
         // Load statuses
@@ -136,9 +162,35 @@ namespace Centurion_v1._0.Centurion.GUI
                 }
             }
         }
-        private void RemoveStatusItem(object sender, EventArgs e)
+        private async void RemoveStatusItem(object sender, EventArgs e)
         {
-            Console.WriteLine("Odstranuji");
+            Button button = (Button)sender;
+            Dictionary<string, string> database = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlStatusesTableName, "id", button.Tag.ToString());
+            ConfirmChange confirmForm = new ConfirmChange
+            {
+                Description = "Status \"" + database["value"] + "\" bude odstraněn",
+                Value = database["id"]
+            };
+            confirmForm.InputConfirmed += StatusConfirmRemoval_Confirmed;
+            confirmForm.InputCancelled += ConfirmChange_Cancelled;
+            this.mainWindow.frameFormLoader.Content = confirmForm;
+        }
+        private async void StatusConfirmRemoval_Confirmed(object sender, string value)
+        {
+            var database = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlStatusesTableName, "id", value);
+            await MySQLConnector.DeleteTableRecord(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlStatusesTableName, "id", value);
+            ConfirmChange item = sender as ConfirmChange;
+            if (item != null)
+            {
+                item.InputConfirmed -= StatusConfirmRemoval_Confirmed;
+                item.InputCancelled -= ConfirmChange_Cancelled;
+            }
+
+            this.Dispatcher.Invoke(() =>
+            {
+                this.mainWindow.HandleNotification("Alert", "Status \"" + database["value"] + "\" byl odstraněn.");
+            });
+            await LoadStatuses();
         }
 
 
@@ -437,6 +489,8 @@ namespace Centurion_v1._0.Centurion.GUI
                 inputValue.InputValue -= NewValue_ZadaniInputted;
                 inputValue.InputValue -= NewValue_MaterialInputted;
                 inputValue.InputValue -= NewValue_EvidenceContactTypeInputted;
+                inputValue.InputValue -= NewValue_PriorityInputted;
+                inputValue.InputValue -= NewValue_StatusInputted;
                 inputValue.InputValue -= NewValue_EvidenceZarizeniItemInputted;
                 inputValue.InputCancelled -= NewValue_InputCancelled;
             }
@@ -448,6 +502,8 @@ namespace Centurion_v1._0.Centurion.GUI
             ConfirmChange item = sender as ConfirmChange;
             if (item != null)
             {
+                item.InputConfirmed -= PriorityConfirmRemoval_Confirmed;
+                item.InputConfirmed -= StatusConfirmRemoval_Confirmed;
                 item.InputConfirmed -= EvidenceContactTypeConfirmRemoval_Confirmed;
                 item.InputConfirmed -= EvidenceZarizeniConfirmRemoval_Confirmed;
                 item.InputConfirmed -= ZadaniConfirmRemoval_Confirmed;
@@ -471,12 +527,54 @@ namespace Centurion_v1._0.Centurion.GUI
         // Add new priority item
         private void AddPriorityItemButton_Clicked(object sender, EventArgs e)
         {
-            Console.WriteLine("Kliknuto");
+            ValueInput newValue = new ValueInput();
+            newValue.InputValue += NewValue_PriorityInputted;
+            newValue.InputCancelled += NewValue_InputCancelled;
+            this.mainWindow.frameFormLoader.Content = newValue;
+        }
+        private async void NewValue_PriorityInputted(object sender, string newValue)
+        {
+            string query = "INSERT INTO `" + MySQLDefaults.mysqlPrioritiesTableName + "` (`id`, `value`, `colour`) VALUES (NULL, @value, '255,255,255');";
+            await MySQLConnector.CustomQuery(MySQLDefaults.appWorkflowDatabaseName, query, newValue);
+
+            ValueInput item = sender as ValueInput;
+            if (item != null)
+            {
+                item.InputValue -= NewValue_PriorityInputted;
+                item.InputCancelled -= NewValue_InputCancelled;
+            }
+
+            this.Dispatcher.Invoke(() =>
+            {
+                this.mainWindow.HandleNotification("Success", "Přidána nová priorita - " + newValue);
+            });
+            await LoadPriorities();
         }
         // Add new status item
         private void AddStatusItemButton_Clicked(object sender, EventArgs e)
         {
-            Console.WriteLine("Kliknuto");
+            ValueInput newValue = new ValueInput();
+            newValue.InputValue += NewValue_StatusInputted;
+            newValue.InputCancelled += NewValue_InputCancelled;
+            this.mainWindow.frameFormLoader.Content = newValue;
+        }
+        private async void NewValue_StatusInputted(object sender, string newValue)
+        {
+            string query = "INSERT INTO `" + MySQLDefaults.mysqlStatusesTableName + "` (`id`, `value`) VALUES (NULL, @value);";
+            await MySQLConnector.CustomQuery(MySQLDefaults.appWorkflowDatabaseName, query, newValue);
+
+            ValueInput item = sender as ValueInput;
+            if (item != null)
+            {
+                item.InputValue -= NewValue_StatusInputted;
+                item.InputCancelled -= NewValue_InputCancelled;
+            }
+
+            this.Dispatcher.Invoke(() =>
+            {
+                this.mainWindow.HandleNotification("Success", "Přidán nový status - " + newValue);
+            });
+            await LoadStatuses();
         }
         // Add new EvidenceContactType item
         private void AddEvidenceContactTypeButton_Clicked(object sender, EventArgs e)

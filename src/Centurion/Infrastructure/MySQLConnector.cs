@@ -56,9 +56,12 @@ namespace Centurion_v1._0.Centurion.Infrastructure
             return await ReadRows(database, $"SELECT {selectColumns} FROM `{table}` WHERE `{column}` = @value ORDER BY `id`", value);
         }
 
-        public static async Task CustomQuery(string database, string query)
+        /// <summary>
+        /// Runs the statement as given; a value, where given, fills its @value parameter.
+        /// </summary>
+        public static async Task CustomQuery(string database, string query, string value = null)
         {
-            await Execute(database, query, null, null);
+            await Execute(database, query, value, null);
         }
 
         /// <summary>
