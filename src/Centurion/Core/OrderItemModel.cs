@@ -21,6 +21,7 @@ namespace Centurion_v1._0.Centurion.Core
         public ObservableCollection<TextBlock> Priority { get; set; } = new();
         public Brush PriorityBackground { get; set; } = Brushes.White;
         public string Subject { get; set; } = string.Empty;
+        public string DeadlineWithTime { get; set; } = string.Empty;
         public string EmployeesData { get; set; } = string.Empty;
         public Dictionary<string, string> EmployeesDictionary { get; set; } = new();
         public ObservableCollection<Button> Employees { get; set; } = new();
@@ -59,6 +60,7 @@ namespace Centurion_v1._0.Centurion.Core
             Priority = new();
             PriorityBackground = Brushes.White;
             Subject = values["subject"];
+            DeadlineWithTime = values["deadline"];
             // The raw "employees" text is kept, while EmployeesDictionary and Employees start
             // empty.
             EmployeesData = values["employees"];

@@ -85,7 +85,7 @@ namespace Centurion_v1._0.Centurion.GUI
             if (!CheckPriznakyField())
                 return;
 
-            string selectedCustomer = comboboxCustomers.Text;
+            string selectedCustomer = ((ComboBoxItem)comboboxCustomers.SelectedItem).Tag.ToString();
             string selectedDeadline = datepickerDeadline.Text;
             string selectedPriority = priorityValue;
             string selectedSubject = textboxSubject.Text;
@@ -94,7 +94,7 @@ namespace Centurion_v1._0.Centurion.GUI
             // Each child is expected to be a StackPanel with a Tag; any other child makes the cast
             // yield null and the loop throws.
             List<UIElement> priznakyList = stackpanelEvidencePriznaky.Children.Cast<UIElement>().ToList();
-            Dictionary<string, AttributeValue> evidencePriznakyDB = new Dictionary<string, AttributeValue>();
+            Dictionary<string, string> evidencePriznakyDB = new Dictionary<string, string>();
             foreach (UIElement uIElement in priznakyList)
             {
                 StackPanel panel = uIElement as StackPanel;
@@ -112,13 +112,13 @@ namespace Centurion_v1._0.Centurion.GUI
                     }
                 }
                 // Keys come from panel tags, so two panels with the same tag throw on Add.
-                evidencePriznakyDB.Add(panel.Tag.ToString(), new AttributeValue { S = value.ToLower() });
+                evidencePriznakyDB.Add(panel.Tag.ToString(), value.ToLower());
             }
 
             // When production is unchecked this panel has been cleared, leaving an empty map that
             // is replaced below.
             List<UIElement> zarizeniList = stackPanelEvidenceStroje.Children.Cast<UIElement>().ToList();
-            Dictionary<string, AttributeValue> evidenceStrojeDB = new Dictionary<string, AttributeValue>();
+            Dictionary<string, string> evidenceStrojeDB = new Dictionary<string, string>();
             foreach (UIElement uIElement in zarizeniList)
             {
                 StackPanel panel = uIElement as StackPanel;
@@ -133,75 +133,72 @@ namespace Centurion_v1._0.Centurion.GUI
                         }
                     }
                 }
-                evidenceStrojeDB.Add(panel.Tag.ToString(), new AttributeValue { S = value.ToLower() });
+                evidenceStrojeDB.Add(panel.Tag.ToString(), value.ToLower());
             }
 
-            // List and map attributes start out flagged as set but empty, so the record carries
-            // those keys even before anything is added.
-            Dictionary<string, AttributeValue> docAttributes = new Dictionary<string, AttributeValue>
+            // The order's columns as OrderOverview and OrdersListing read them; JSON columns start empty.
+            var evidenceUser = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlUsersTableName, "username", mainWindow.username);
+            Dictionary<string, string> docAttributes = new Dictionary<string, string>
                 {
-                    { "Id", new AttributeValue { N = selectedOrderNumber } },
-                    { "Customer", new AttributeValue { S = selectedCustomer } },
-                    { "Deadline", new AttributeValue { S = selectedDeadline } },
-                    { "Priority", new AttributeValue { S = selectedPriority } },
-                    { "Employees", new AttributeValue { IsLSet = true } },
-                    { "Status", new AttributeValue { N = "1" } },
-                    { "Subject", new AttributeValue { S = selectedSubject} },
-                    { "Chat", new AttributeValue { IsLSet = true } },
-                    { "History", new AttributeValue { IsLSet = true } },
-                    { "EvidenceUser", new AttributeValue { S = mainWindow.username.ToLower() } },
-                    { "EvidenceDateTime", new AttributeValue { S = ServerTime.GetNetworkTime().ToString() } },
-                    { "EvidenceNotes", new AttributeValue { S = textboxNotes.Text } },
-                    { "EvidenceMaterials", new AttributeValue { IsLSet = true } },
-                    { "EvidenceCaller", new AttributeValue { IsMSet = true } },
-                    { "EvidenceContactType", new AttributeValue { S = comboboxEvidenceContactType.Text } },
-                    { "EvidenceJobType", new AttributeValue { M = evidencePriznakyDB } },
-                    { "EvidenceVyrobaMachines", new AttributeValue { M = evidenceStrojeDB } },
-                    { "VyrobaWorkItems", new AttributeValue { IsLSet = true } },
-                    { "VyrobaGrafikaItems", new AttributeValue { IsLSet = true } },
-                    { "VyrobaPrintItems", new AttributeValue { IsLSet = true } },
-                    { "VyrobaDilnaItems", new AttributeValue { IsLSet = true } },
-                    { "VyrobaInstalaceItems", new AttributeValue { IsLSet = true } },
+                    { "customer", selectedCustomer },
+                    { "deadline", selectedDeadline },
+                    { "priority", selectedPriority },
+                    { "employees", "{}" },
+                    { "status", "1" },
+                    { "subject", selectedSubject },
+                    { "chat", "{}" },
+                    { "history", "{}" },
+                    { "evidence_user", evidenceUser["id"] },
+                    { "evidence_datetime", ServerTime.GetNetworkTime().ToString() },
+                    { "evidence_notes", textboxNotes.Text },
+                    { "evidence_caller", "{}" },
+                    { "evidence_contact_type", comboboxEvidenceContactType.Text },
+                    { "evidence_job_type", App.JsonModule.SerializeDictionary(evidencePriznakyDB) },
+                    { "evidence_vyroba_machines", App.JsonModule.SerializeDictionary(evidenceStrojeDB) },
                 };
 
             // Add caller informations if checked
             if (checkboxEvidenceDiffCaller.IsChecked == true)
             {
-                Dictionary<string, AttributeValue> callerContent = new Dictionary<string, AttributeValue>
+                Dictionary<string, string> callerContent = new Dictionary<string, string>
                     {
-                        { "Name", new AttributeValue { S = textboxEvidenceDiffCallerName.Text } },
-                        { "Email", new AttributeValue { S = textboxEvidenceDiffCallerEmail.Text } },
-                        { "PhoneNumber", new AttributeValue { S = textboxEvidenceDiffCallerPhone.Text } },
+                        { "Name", textboxEvidenceDiffCallerName.Text },
+                        { "Email", textboxEvidenceDiffCallerEmail.Text },
+                        { "PhoneNumber", textboxEvidenceDiffCallerPhone.Text },
                     };
                 // Replaces the empty caller map set above only when a separate caller is given.
-                docAttributes["EvidenceCaller"] = new AttributeValue { M = callerContent };
+                docAttributes["evidence_caller"] = App.JsonModule.SerializeDictionary(callerContent);
             }
 
             // Delete obsolete machines
             if (checkBoxEvidencePriznakyVyroba.IsChecked == false)
             {
                 // Without production the machine selection is dropped and stored as an empty map.
-                docAttributes["EvidenceVyrobaMachines"] = new AttributeValue { IsMSet = true };
+                docAttributes["evidence_vyroba_machines"] = "{}";
             }
 
-            List<AttributeValue> workhistorychange = new List<string>() { selectedOrderNumber }.Select(tag => new AttributeValue { N = tag }).ToList();
+            await MySQLConnector.CustomQuery(MySQLDefaults.ordersDatabaseName, "INSERT INTO `" + MySQLDefaults.mysqlActiveOrdersTableName + "` (`id`) VALUES (@value);", selectedOrderNumber);
+            foreach (var column in docAttributes)
+            {
+                await MySQLConnector.UpdateTableValue(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", selectedOrderNumber, column.Key, column.Value);
+            }
 
-            // The entry has the form "<server time> | <lowercased user> | Evidence zakázky".
-            string changetext = ServerTime.GetNetworkTime().ToString() + " | " + mainWindow.username.ToLower() + " | Evidence zakázky";
-            List<AttributeValue> workhistorychangeList = new List<string>() { changetext }.Select(tag => new AttributeValue { S = tag }).ToList();
+            // The history entry is written as OrderOverview writes and reads its own.
+            await App.OrderItemHandler.CreateHistoryRecord(selectedOrderNumber, mainWindow.username, "Evidence zakázky");
 
-            mainWindow.HandleWorkspace("Orders", "Zákázky");
+            mainWindow.HandleWorkspace("OrdersListing", "Zakázky");
             mainWindow.ClearFormLoader();
         }
 
         /// <summary>
         /// Number format is year followed by a four-digit counter. For example, if the year is past
-        /// the stored prefix, the result is year plus "0001" (20250001). Otherwise the number is
-        /// the previous value plus one.
+        /// the last stored order number's prefix, the result is year plus "0001" (20250001).
+        /// Otherwise the number is the last stored one plus one.
         /// </summary>
         private async void SetOrderNumber()
         {
-            int code = 2025;
+            var orders = await MySQLConnector.ReadFullTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName);
+            int code = orders.Count > 0 ? int.Parse(orders.Keys.Last()) : 0;
             string NEW_VAL_NUMBER = "0";
 
             int thisYear = Tools.ThisYear();
@@ -219,9 +216,6 @@ namespace Centurion_v1._0.Centurion.GUI
                 int newVal = code + 1;
                 NEW_VAL_NUMBER = newVal.ToString();
             }
-
-            Dictionary<string, AttributeValue> orderIdItem = new Dictionary<string, AttributeValue>();
-            orderIdItem.Add("Id", new AttributeValue { N = NEW_VAL_NUMBER });
 
             textblockOrderNumber.Text = NEW_VAL_NUMBER;
         }
@@ -339,27 +333,49 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private async void LoadCustomers()
         {
+            var customers = await MySQLConnector.ReadFullTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName);
+            foreach (var customer in customers.Values)
+            {
+                comboboxCustomers.Items.Add(new ComboBoxItem { Content = customer["name"], Tag = customer["id"] });
+            }
         }
 
         private async void LoadPriorities()
         {
+            var priorities = await MySQLConnector.ReadFullTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlPrioritiesTableName);
+            foreach (var priority in priorities.Values)
+            {
+                comboboxPriority.Items.Add(new ComboBoxItem { Content = priority["value"], Tag = priority["id"] });
+            }
         }
 
         private async void LoadContactTypes()
         {
-            // Each document's Id becomes the item content, so the combo box text that gets saved
-            // is the Id value.
-            List<Document> documents = await AWSConnector.FetchTableContent("EvidenceContactTypes");
+            // Each type's name becomes the item content, so the combo box text that gets saved
+            // is the name, as the application settings keep it.
+            var contactTypes = await MySQLConnector.ReadFullTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlEvidenceContactTypesTableName);
 
-            // Iterate over the list of documents
-            foreach (Document doc in documents)
+            foreach (var contactType in contactTypes.Values)
             {
                 ComboBoxItem comboBoxItem = new ComboBoxItem
                 {
-                    Content = doc["Id"]
+                    Content = contactType["name"]
                 };
 
                 comboboxEvidenceContactType.Items.Add(comboBoxItem);
+            }
+        }
+
+        /// <summary>
+        /// The contacts combo lists the selected customer's contacts.
+        /// </summary>
+        private async void LoadContacts(string customerId)
+        {
+            comboboxContacts.Items.Clear();
+            var customer = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName, "id", customerId);
+            foreach (var contact in App.JsonModule.DeserializeIntoDynamicDictionary(customer["contacts"]).Values)
+            {
+                comboboxContacts.Items.Add(new ComboBoxItem { Content = (string)contact["Name"] });
             }
         }
 
@@ -372,18 +388,16 @@ namespace Centurion_v1._0.Centurion.GUI
             stackPanelEvidenceStroje.Children.Clear();
             panelEvidenceZarizeni.Visibility = Visibility.Visible;
 
-            List<Document> documents = await AWSConnector.FetchTableContent("WorkMachineTypes");
-            // Orders machines numerically by Id; a document whose Id is missing or not numeric
-            // throws here.
-            var orderedDocuments = documents.OrderBy(doc => doc["Id"].AsInt()).ToList();
+            // Machines come in id order, as the application settings keep them.
+            var machines = await MySQLConnector.ReadFullTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlWorkMachinesTypesTableName);
 
-            foreach (Document doc in orderedDocuments)
+            foreach (var doc in machines.Values)
             {
                 StackPanel print_zarizeniEvidenceItemPanel = new StackPanel();
                 print_zarizeniEvidenceItemPanel.Orientation = Orientation.Horizontal;
                 // The tag is the key under which this machine's flag is saved, so names must be
                 // unique.
-                print_zarizeniEvidenceItemPanel.Tag = doc["Name"].ToString();
+                print_zarizeniEvidenceItemPanel.Tag = doc["name"];
 
                 CheckBox print_zarizeniPrintCheckBox = new CheckBox();
                 print_zarizeniPrintCheckBox.Margin = new Thickness(5);
@@ -393,7 +407,7 @@ namespace Centurion_v1._0.Centurion.GUI
 
                 TextBlock print_zarizeniTextBlock = new TextBlock();
                 print_zarizeniTextBlock.Margin = new Thickness(5);
-                print_zarizeniTextBlock.Text = doc["Name"];
+                print_zarizeniTextBlock.Text = doc["name"];
 
                 print_zarizeniEvidenceItemPanel.Children.Add(print_zarizeniTextBlock);
 
@@ -418,6 +432,7 @@ namespace Centurion_v1._0.Centurion.GUI
         private void Customers_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             comboboxCustomers.BorderBrush = AppDefaults.grayBorder;
+            LoadContacts(((ComboBoxItem)comboboxCustomers.SelectedItem).Tag.ToString());
         }
 
         private void TextBox_TextChanged(object sender, TextChangedEventArgs e)

@@ -235,6 +235,7 @@ namespace Centurion_v1._0.Centurion.GUI
         /// <param name="e"></param>
         private void AddOrderItemButton_Clicked(object sender, RoutedEventArgs e)
         {
+            mainWindow.HandleForm("AddOrderForm");
         }
 
         /// <summary>
