@@ -6,7 +6,8 @@ namespace Centurion_v1._0.Centurion.Infrastructure
 {
     public class ServerTime
     {
-        static readonly string ntpServer = "pool.ntp.org";
+        // CENTURION_NTP_SERVER names another time server (CI points it at this machine).
+        static readonly string ntpServer = Environment.GetEnvironmentVariable("CENTURION_NTP_SERVER") ?? "pool.ntp.org";
 
         /// <summary>
         /// Local time from an NTP server; the local clock when the server does not answer.
