@@ -330,51 +330,9 @@ namespace Centurion_v1._0.Centurion.GUI
 
             if (grafikaitemids == null || grafikaitemids.Count() < 1) { return; }
 
-            // The completed-row brush is fetched once per load, not once for each item.
-            var greenBrush = await FetchGreenLineBrush();
-
             foreach (var item in grafikaitemids)
             {
-                // Each item triggers several sequential database reads, so load time grows
-                // linearly with the number of items.
-                var row = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlVyrobaGrafikaTableName, "id", item.Value);
-
-                // The customer row is looked up with the item's order id, the same key used for
-                // the order row below.
-                var customerData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName, "id", row["order"]);
-                var orderData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", row["order"]);
-                var grafikaData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appItemsDatabaseName, "vyroba_grafika_items", "id", row["item_grafika"]);
-                var grafikaSubtypeData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appItemsDatabaseName, "vyroba_grafika_subtype_items", "id", row["item_grafika_subtype"]);
-                // The machine name is read from the subtype table, keyed by item_grafika_machine.
-                var machineData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appItemsDatabaseName, "vyroba_grafika_subtype_items", "id", row["item_grafika_machine"]);
-                Dictionary<string, string> machineUsersData = new Dictionary<string, string> { };
-                if (row["item_user_grafika"] != "")
-                {
-                    machineUsersData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlUsersTableName, "id", row["item_user_grafika"]);
-                }
-                var priorityData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlPrioritiesTableName, "id", orderData["priority"]);
-                var fileIds = Centurion.App.JsonModule.DeserializeIntoDictionary(row["fileid"]);
-
-                var grafikaItem = new GrafikaItemModel
-                {
-                    GrafikaId = Int32.Parse(row["id"]),
-                    GrafikaOrderId = Int32.Parse(orderData["id"]),
-                    GrafikaRowColor = orderData["isCompleted"] == "true" ? greenBrush : Centurion.App.JsonModule.DeserializeIntoBrush(priorityData["color"]),
-                    GrafikaPriorityIcon = Centurion.App.JsonModule.DeserializeIntoImageSource(priorityData["icon"]),
-                    GrafikaSource = row["source"] == "PersonalniPrace" ? row["source"] + " (" + machineUsersData["fullname"] + ")" : row["source"],
-                    GrafikaCustomer = customerData["name"],
-                    GrafikaName = grafikaData["name"],
-                    GrafikaType = orderData["evidence_job_type"],
-                    GrafikaAmount = row["amount"],
-                    GrafikaSubtype = grafikaSubtypeData["name"],
-                    GrafikaMachine = machineData["name"],
-                    GrafikaNotes = row["notes"],
-                    FileIdOriginal = fileIds["id_original"],
-                    FileIdMask = fileIds["id_clone"],
-                    FileIdReplica = fileIds["id_replica"]
-                };
-
-                GrafikaItems.Add(grafikaItem);
+                await CreateGrafikaItem(item.Value);
             }
         }
 
@@ -387,43 +345,9 @@ namespace Centurion_v1._0.Centurion.GUI
 
             if (printitemids == null || printitemids.Count() < 1) { return; }
 
-            var greenBrush = await FetchGreenLineBrush();
-
             foreach (var item in printitemids)
             {
-                var row = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlVyrobaTiskTableName, "id", item.Value);
-
-                var customerData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName, "id", row["order"]);
-                var orderData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", row["order"]);
-                var machineData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appItemsDatabaseName, "vyroba_tisk_items", "id", row["item_print_machine"]);
-                var materialData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appItemsDatabaseName, "vyroba_tisk_subtype_items", "id", row["item_material"]);
-                Dictionary<string, string> machineUsersData = new Dictionary<string, string> { };
-                if (row["item_user_printer"] != "")
-                {
-                    machineUsersData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlUsersTableName, "id", row["item_user_printer"]);
-                }
-                var priorityData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlPrioritiesTableName, "id", orderData["priority"]);
-                var fileIds = Centurion.App.JsonModule.DeserializeIntoDictionary(row["fileid"]);
-
-                var printItem = new PrintItemModel
-                {
-                    PrintitemId = Int32.Parse(row["id"]),
-                    PrintOrderId = Int32.Parse(orderData["id"]),
-                    RowColor = orderData["isCompleted"] == "true" ? greenBrush : Centurion.App.JsonModule.DeserializeIntoBrush(priorityData["color"]),
-                    PriorityIcon = Centurion.App.JsonModule.DeserializeIntoImageSource(priorityData["icon"]),
-                    PrintSource = row["source"] == "PersonalniPrace" ? row["source"] + " (" + machineUsersData["fullname"] + ")" : row["source"],
-                    PrintCustomer = customerData["name"],
-                    PrintType = orderData["evidence_job_type"],
-                    PrintAmount = row["amount"],
-                    PrintMaterial = materialData["name"],
-                    PrintMachine = machineData["name"],
-                    Notes = row["notes"],
-                    FileIdPribal = fileIds["id_pribal"],
-                    FileIdVystup = fileIds["id_vystup"],
-                    FileIdNastriky = fileIds["id_nastriky"]
-                };
-
-                PrintItems.Add(printItem);
+                await CreatePrintItem(item.Value);
             }
         }
 
@@ -436,38 +360,9 @@ namespace Centurion_v1._0.Centurion.GUI
 
             if (dilnaitemids == null || dilnaitemids.Count() < 1) { return; }
 
-            var greenBrush = await FetchGreenLineBrush();
-
             foreach (var item in dilnaitemids)
             {
-                var row = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlVyrobaDilnaTableName, "id", item.Value);
-
-                var customerData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName, "id", row["order"]);
-                var orderData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", row["order"]);
-                var dilnaData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appItemsDatabaseName, "vyroba_dilna_items", "id", row["item_dilna"]);
-                var dilnaSubtypeData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appItemsDatabaseName, "vyroba_dilna_subtype_items", "id", row["item_dilna_subtype"]);
-                Dictionary<string, string> dilnaUsersData = new Dictionary<string, string> { };
-                if (row["item_user_dilna"] != "")
-                {
-                    dilnaUsersData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlUsersTableName, "id", row["item_user_dilna"]);
-                }
-                var priorityData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlPrioritiesTableName, "id", orderData["priority"]);
-
-                var dilnaItem = new DilnaItemModel
-                {
-                    DilnaId = Int32.Parse(row["id"]),
-                    DilnaOrderId = Int32.Parse(orderData["id"]),
-                    DilnaRowColor = orderData["isCompleted"] == "true" ? greenBrush : Centurion.App.JsonModule.DeserializeIntoBrush(priorityData["color"]),
-                    DilnaPriorityIcon = Centurion.App.JsonModule.DeserializeIntoImageSource(priorityData["icon"]),
-                    DilnaSource = row["source"] == "PersonalniPrace" ? row["source"] + " (" + dilnaUsersData["fullname"] + ")" : row["source"],
-                    DilnaCustomer = customerData["name"],
-                    DilnaName = dilnaData["name"] + ": " + dilnaSubtypeData["name"],
-                    DilnaType = orderData["evidence_job_type"],
-                    DilnaAmount = row["amount"],
-                    DilnaNotes = row["notes"]
-                };
-
-                DilnaItems.Add(dilnaItem);
+                await CreateDilnaItem(item.Value);
             }
         }
 
@@ -480,38 +375,9 @@ namespace Centurion_v1._0.Centurion.GUI
 
             if (instalaceitemids == null || instalaceitemids.Count() < 1) { return; }
 
-            var greenBrush = await FetchGreenLineBrush();
-
             foreach (var item in instalaceitemids)
             {
-                var row = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlVyrobaInstalaceTableName, "id", item.Value);
-
-                var customerData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName, "id", row["order"]);
-                var orderData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", row["order"]);
-                var instalaceData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appItemsDatabaseName, "vyroba_instalace_items", "id", row["item_instalace"]);
-                var instalaceSubtypeData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appItemsDatabaseName, "vyroba_instalace_subtype_items", "id", row["item_instalace_subtype"]);
-                Dictionary<string, string> instalaceUsersData = new Dictionary<string, string> { };
-                if (row["item_user_instalace"] != "")
-                {
-                    instalaceUsersData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlUsersTableName, "id", row["item_user_instalace"]);
-                }
-                var priorityData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlPrioritiesTableName, "id", orderData["priority"]);
-
-                var instalaceItem = new InstalaceItemModel
-                {
-                    InstalaceId = Int32.Parse(row["id"]),
-                    InstalaceOrderId = Int32.Parse(orderData["id"]),
-                    InstalaceRowColor = orderData["isCompleted"] == "true" ? greenBrush : Centurion.App.JsonModule.DeserializeIntoBrush(priorityData["color"]),
-                    InstalacePriorityIcon = Centurion.App.JsonModule.DeserializeIntoImageSource(priorityData["icon"]),
-                    InstalaceSource = row["source"] == "PersonalniPrace" ? row["source"] + " (" + instalaceUsersData["fullname"] + ")" : row["source"],
-                    InstalaceCustomer = customerData["name"],
-                    InstalaceName = instalaceData["name"] + ": " + instalaceSubtypeData["name"],
-                    InstalaceType = orderData["evidence_job_type"],
-                    InstalaceAmount = row["amount"],
-                    InstalaceNotes = row["notes"]
-                };
-
-                InstalaceItems.Add(instalaceItem);
+                await CreateInstalaceItem(item.Value);
             }
         }
 
