@@ -89,7 +89,7 @@ namespace Centurion_v1._0.Centurion.GUI
 
         /// <summary>
         /// Copies the form into zadani; it runs only after CheckInput passes, and Material is
-        /// always saved as an empty string.
+        /// always saved as an empty list serialised to JSON.
         /// </summary>
         private void NewDictionaries()
         {
@@ -114,7 +114,7 @@ namespace Centurion_v1._0.Centurion.GUI
             // form EmployeesRaw is read back from.
             zadani.Employees = JsonModule.SerializeDynamic(userstoString);
             zadani.RealTime = this.textboxRealTime.Text;
-            zadani.Material = "";
+            zadani.Material = JsonModule.SerializeDynamic(new List<string>());
             zadani.Doprava = this.textboxDoprava.Text;
         }
 
