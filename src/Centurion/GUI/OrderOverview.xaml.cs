@@ -406,14 +406,15 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private async Task RecordTextfieldChanges(Dictionary<string, string> order)
         {
-            // Only the subject is compared and saved here; customer, priority and status are saved
-            // immediately by their combo handlers.
+            // Only the subject and the deadline are saved here; customer, priority and status are
+            // saved immediately by their combo handlers.
             if (order["subject"] != textBoxSubject.Text)
             {
                 await MySQLConnector.UpdateTableValue(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId, "subject", textBoxSubject.Text);
                 // The history entry records both the old and the new subject.
                 await AddHistoryRecord("Subjekt zakázky změněn z " + order["subject"] + " na " + textBoxSubject.Text + ".");
             }
+            await MySQLConnector.UpdateTableValue(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId, "deadline", datepickerDeadline.Text);
         }
 
 
