@@ -345,11 +345,11 @@ namespace Centurion_v1._0.Centurion.GUI
 		}
 		private async void SaveButton_Clicked(object sender, System.EventArgs e)
 		{
-			// A status whose Tag is "0" takes the cancel path instead of saving. CancelOrder is
-			// not awaited, unlike SaveOrder.
-			if ((comboboxStatus.SelectedItem as ComboBoxItem).Tag.ToString() == "0")
+			// The cancelled status (Tag "99", the id LoadOrderData maps to the last status) takes
+			// the cancel path instead of saving.
+			if ((comboboxStatus.SelectedItem as ComboBoxItem).Tag.ToString() == "99")
 			{
-				CancelOrder();
+				await CancelOrder();
 			}
 			else
 			{

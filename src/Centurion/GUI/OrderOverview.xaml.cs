@@ -401,7 +401,35 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private async Task CancelOrder()
         {
-
+            // Cancelling first removes this order from every assigned user's orders, then marks the
+            // order cancelled (status 99, priority 5, deadline today) with no employees and no
+            // production items; history and chat stay.
+            var order = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId);
+            foreach (var userId in Centurion.App.JsonModule.DeserializeIntoDictionary(order["employees"]).Keys)
+            {
+                var user = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlUsersTableName, "id", userId);
+                var userOrders = Centurion.App.JsonModule.DeserializeIntoDictionary(user["orders"]);
+                userOrders.Remove(OrderId);
+                await MySQLConnector.UpdateTableValue(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlUsersTableName, "id", userId, "orders", Centurion.App.JsonModule.SerializeDictionary(userOrders));
+            }
+            var cancelledValues = new Dictionary<string, string>
+            {
+                { "deadline", DateTime.Today.ToShortDateString() },
+                { "employees", "{}" },
+                { "priority", "5" },
+                { "status", "99" },
+                { "subject", textBoxSubject.Text },
+                { "vyroba_work_items", "{}" },
+                { "vyroba_grafika_items", "{}" },
+                { "vyroba_print_items", "{}" },
+                { "vyroba_dilna_items", "{}" },
+                { "vyroba_instalace_items", "{}" }
+            };
+            foreach (var value in cancelledValues)
+            {
+                await MySQLConnector.UpdateTableValue(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId, value.Key, value.Value);
+            }
+            this.Dispatcher.Invoke(() => mainWindow.HandleNotification("Alert", "Zakázka zrušena."));
         }
 
         private async Task RecordTextfieldChanges(Dictionary<string, string> order)
@@ -450,6 +478,8 @@ namespace Centurion_v1._0.Centurion.GUI
             }
             var item = comboboxStatus.SelectedItem as ComboBoxItem;
             await Centurion.App.OrderItemHandler.UpdateOrderStatus(OrderId, item.Tag.ToString());
+            // Save then takes the cancel path when the new status is the cancelled one (99).
+            btnSave.IsEnabled = true;
             this.Dispatcher.Invoke(() =>
             {
                 mainWindow.HandleNotification("Success", "Status změněn na " + item.Content?.ToString());
