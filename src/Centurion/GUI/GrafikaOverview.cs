@@ -61,9 +61,11 @@ namespace Centurion_v1._0.Centurion.GUI
             textboxInternalCheckNote.Text     = values.InternalCheckNote;
             textboxCustomerCheckNote.Text     = values.CustomerCheckNote;
 
+            checkboxInternalCheck.IsChecked = values.InternalCheck.Length > 5;
             if (values.InternalCheck.Length > 5)
                 textblockInternalCheckDate.Text = values.InternalCheck;
 
+            checkboxCustomerCheck.IsChecked = values.CustomerCheck.Length > 5;
             if (values.CustomerCheck.Length > 5)
                 textblockCustomerCheckDate.Text = values.CustomerCheck;
         }
@@ -77,6 +79,9 @@ namespace Centurion_v1._0.Centurion.GUI
             zadani.Produkt               = textboxProdukt.Text;
             zadani.InternalCheckNote     = textboxInternalCheckNote.Text;
             zadani.CustomerCheckNote     = textboxCustomerCheckNote.Text;
+            // A check holds its date: the date already shown, or today's for a new check; "" when unchecked.
+            zadani.InternalCheck         = checkboxInternalCheck.IsChecked == true ? (textblockInternalCheckDate.Text.Length > 5 ? textblockInternalCheckDate.Text : Tools.TodaysDate()) : "";
+            zadani.CustomerCheck         = checkboxCustomerCheck.IsChecked == true ? (textblockCustomerCheckDate.Text.Length > 5 ? textblockCustomerCheckDate.Text : Tools.TodaysDate()) : "";
         }
 
         private bool CheckInput()
