@@ -9,13 +9,8 @@ namespace Centurion_v1._0
 
         public static readonly string documentsDatabaseName = "documents";
         public static readonly string ordersDatabaseName = "orders";
-        public static readonly string appItemsDatabaseName = "app_items";
 
         public static readonly string mysqlVyrobaGeneralTableName = "vyroba_general";
-        public static readonly string mysqlVyrobaGrafikaTableName = "vyroba_grafika";
-        public static readonly string mysqlVyrobaTiskTableName = "vyroba_tisk";
-        public static readonly string mysqlVyrobaDilnaTableName = "vyroba_dilna";
-        public static readonly string mysqlVyrobaInstalaceTableName = "vyroba_instalace";
         public static readonly string mysqlUsersTableName = "users";
         public static readonly string mysqlCustomersTableName = "customers";
         public static readonly string mysqlActiveOrdersTableName = "active";

@@ -1,11 +1,7 @@
 using Newtonsoft.Json;
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using System.Security.Cryptography;
-using System.Windows.Media;
-using System.Windows.Media.Imaging;
 
 namespace Centurion_v1._0.Centurion.App
 {
@@ -61,30 +57,6 @@ namespace Centurion_v1._0.Centurion.App
         {
             var deserializedObject = JsonConvert.DeserializeObject<Dictionary<string, dynamic>>(jsonString);
             return deserializedObject;
-        }
-
-        /// <summary>
-        /// Reads a colour stored as "r,g,b", like every other colour column; other text gives white.
-        /// </summary>
-        public static Brush DeserializeIntoBrush(string colourString)
-        {
-            return new SolidColorBrush(Tools.TranslateColorFromString(colourString));
-        }
-
-        /// <summary>
-        /// Reads an image stored as base64 text; an empty value means no image and gives null.
-        /// </summary>
-        public static ImageSource DeserializeIntoImageSource(string base64String)
-        {
-            if (string.IsNullOrEmpty(base64String)) return null;
-
-            BitmapImage bitmapImage = new BitmapImage();
-            bitmapImage.BeginInit();
-            bitmapImage.StreamSource = new MemoryStream(Convert.FromBase64String(base64String));
-            bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
-            bitmapImage.EndInit();
-            bitmapImage.Freeze();
-            return bitmapImage;
         }
     }
 }

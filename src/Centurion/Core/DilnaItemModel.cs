@@ -17,18 +17,6 @@ namespace Centurion_v1._0.Centurion.Core
         //graphical stuff
         public Brush RowForegroundColor { get; set; }
 
-        // production list row (OrderOverview)
-        public int DilnaId { get; set; }
-        public int DilnaOrderId { get; set; }
-        public Brush DilnaRowColor { get; set; }
-        public ImageSource DilnaPriorityIcon { get; set; }
-        public string DilnaSource { get; set; }
-        public string DilnaCustomer { get; set; }
-        public string DilnaName { get; set; }
-        public string DilnaType { get; set; }
-        public string DilnaAmount { get; set; }
-        public string DilnaNotes { get; set; }
-
         public DilnaItemModel()
         {
             this.Produkt = string.Empty;

@@ -26,23 +26,6 @@ namespace Centurion_v1._0.Centurion.Core
         //graphical stuff
         public Brush RowForegroundColor { get; set; }
 
-        // production list row (OrderOverview)
-        public int GrafikaId { get; set; }
-        public int GrafikaOrderId { get; set; }
-        public Brush GrafikaRowColor { get; set; }
-        public ImageSource GrafikaPriorityIcon { get; set; }
-        public string GrafikaSource { get; set; }
-        public string GrafikaCustomer { get; set; }
-        public string GrafikaName { get; set; }
-        public string GrafikaType { get; set; }
-        public string GrafikaAmount { get; set; }
-        public string GrafikaSubtype { get; set; }
-        public string GrafikaMachine { get; set; }
-        public string GrafikaNotes { get; set; }
-        public string FileIdOriginal { get; set; }
-        public string FileIdMask { get; set; }
-        public string FileIdReplica { get; set; }
-
         /// <summary>
         /// Every field starts as an empty string rather than null, so bindings never see null text.
         /// </summary>

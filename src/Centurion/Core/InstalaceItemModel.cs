@@ -18,18 +18,6 @@ namespace Centurion_v1._0.Centurion.Core
         //graphical stuff
         public Brush RowForegroundColor { get; set; }
 
-        // production list row (OrderOverview)
-        public int InstalaceId { get; set; }
-        public int InstalaceOrderId { get; set; }
-        public Brush InstalaceRowColor { get; set; }
-        public ImageSource InstalacePriorityIcon { get; set; }
-        public string InstalaceSource { get; set; }
-        public string InstalaceCustomer { get; set; }
-        public string InstalaceName { get; set; }
-        public string InstalaceType { get; set; }
-        public string InstalaceAmount { get; set; }
-        public string InstalaceNotes { get; set; }
-
         /// <summary>
         /// Every string starts empty and both raw arrays start null, so code reading EmployeesRaw
         /// or MaterialRaw must handle null.

@@ -14,22 +14,6 @@ namespace Centurion_v1._0.Centurion.Core
         //graphical stuff
         public Brush RowForegroundColor { get; set; }
 
-        // production list row (OrderOverview)
-        public int PrintitemId { get; set; }
-        public int PrintOrderId { get; set; }
-        public Brush RowColor { get; set; }
-        public ImageSource PriorityIcon { get; set; }
-        public string PrintSource { get; set; }
-        public string PrintCustomer { get; set; }
-        public string PrintType { get; set; }
-        public string PrintAmount { get; set; }
-        public string PrintMaterial { get; set; }
-        public string PrintMachine { get; set; }
-        public string Notes { get; set; }
-        public string FileIdPribal { get; set; }
-        public string FileIdVystup { get; set; }
-        public string FileIdNastriky { get; set; }
-
         /// <summary>
         /// MaterialRaw starts null while the text fields start empty.
         /// </summary>
