@@ -85,7 +85,7 @@ namespace Centurion_v1._0.Centurion.App
         {
             nabidkaItem.AdditionalFilesData = JsonModule.SerializeDynamic(nabidkaItem.AdditionalFiles);
 
-            string query = $"INSERT INTO `{MySQLDefaults.mysqlNabidkaItemsTableName}` (`status`, `order_id`, `author`, `platnost`, `vystaveni`, `price_untaxed`, `tax`, `additional_files`, `internal_note`, `customer_note`) VALUES ('{EscapeSqlValue(nabidkaItem.StatusRaw)}', '{EscapeSqlValue(OrderId)}', '{EscapeSqlValue(nabidkaItem.AuthorId)}','{EscapeSqlValue(nabidkaItem.DelkaPlatnosti)}', '{EscapeSqlValue(nabidkaItem.DatumVystaveni)}', '{EscapeSqlValue(nabidkaItem.PriceUntaxed)}', '{EscapeSqlValue(nabidkaItem.Tax)}', '{EscapeSqlValue(nabidkaItem.AdditionalFilesData)}', '{EscapeSqlValue(nabidkaItem.InternalNote)}', '{EscapeSqlValue(nabidkaItem.NoteForCustomer)}');";
+            string query = $"INSERT INTO `{MySQLDefaults.mysqlNabidkaItemsTableName}` (`status`, `order_id`, `author`, `platnost`, `vystaveni`, `price_untaxed`, `tax`, `price_taxed`, `additional_files`, `internal_note`, `customer_note`) VALUES ('{EscapeSqlValue(nabidkaItem.StatusRaw)}', '{EscapeSqlValue(OrderId)}', '{EscapeSqlValue(nabidkaItem.AuthorId)}','{EscapeSqlValue(nabidkaItem.DelkaPlatnosti)}', '{EscapeSqlValue(nabidkaItem.DatumVystaveni)}', '{EscapeSqlValue(nabidkaItem.PriceUntaxed)}', '{EscapeSqlValue(nabidkaItem.Tax)}', '{EscapeSqlValue(nabidkaItem.PriceTaxed)}', '{EscapeSqlValue(nabidkaItem.AdditionalFilesData)}', '{EscapeSqlValue(nabidkaItem.InternalNote)}', '{EscapeSqlValue(nabidkaItem.NoteForCustomer)}');";
 
             nabidkaItem.Id = await MySQLConnector.CustomIncrementalQuery(MySQLDefaults.documentsDatabaseName, query);
 

@@ -85,7 +85,7 @@ namespace Centurion_v1._0.Centurion.App
         {
             objednavkaItem.AdditionalFilesData = JsonModule.SerializeDynamic(objednavkaItem.AdditionalFiles);
 
-            string query = $"INSERT INTO `{MySQLDefaults.mysqlObjednavkyItemsTableName}` (`status`, `order_id`, `author`, `vystaveni`, `price_untaxed`, `tax`, `additional_files`, `internal_note`, `customer_note`) VALUES ('{EscapeSqlValue(objednavkaItem.StatusRaw)}', '{EscapeSqlValue(OrderId)}', '{EscapeSqlValue(objednavkaItem.AuthorId)}', '{EscapeSqlValue(objednavkaItem.DatumVystaveni)}', '{EscapeSqlValue(objednavkaItem.PriceUntaxed)}', '{EscapeSqlValue(objednavkaItem.Tax)}','{EscapeSqlValue(objednavkaItem.AdditionalFilesData)}', '{EscapeSqlValue(objednavkaItem.InternalNote)}', '{EscapeSqlValue(objednavkaItem.NoteForCustomer)}');";
+            string query = $"INSERT INTO `{MySQLDefaults.mysqlObjednavkyItemsTableName}` (`status`, `order_id`, `author`, `vystaveni`, `price_untaxed`, `tax`, `price_taxed`, `additional_files`, `internal_note`, `customer_note`) VALUES ('{EscapeSqlValue(objednavkaItem.StatusRaw)}', '{EscapeSqlValue(OrderId)}', '{EscapeSqlValue(objednavkaItem.AuthorId)}', '{EscapeSqlValue(objednavkaItem.DatumVystaveni)}', '{EscapeSqlValue(objednavkaItem.PriceUntaxed)}', '{EscapeSqlValue(objednavkaItem.Tax)}', '{EscapeSqlValue(objednavkaItem.PriceTaxed)}','{EscapeSqlValue(objednavkaItem.AdditionalFilesData)}', '{EscapeSqlValue(objednavkaItem.InternalNote)}', '{EscapeSqlValue(objednavkaItem.NoteForCustomer)}');";
 
             objednavkaItem.Id = await MySQLConnector.CustomIncrementalQuery(MySQLDefaults.documentsDatabaseName, query);
 
