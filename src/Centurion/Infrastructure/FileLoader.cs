@@ -40,6 +40,8 @@ namespace Centurion_v1._0.Centurion.Infrastructure
         private const uint SHGFI_ICON = 0x000000100;
         private const uint SHGFI_LARGEICON = 0x000000000;
         private const uint SHGFI_SMALLICON = 0x000000001;
+        private const uint SHGFI_USEFILEATTRIBUTES = 0x000000010;
+        private const uint FILE_ATTRIBUTE_NORMAL = 0x00000080;
 
         /// <summary>
         /// Lists only the top-level files. A missing directory just logs and leaves the panel
@@ -313,9 +315,10 @@ namespace Centurion_v1._0.Centurion.Infrastructure
         private static BitmapSource GetFileIcon(string fileName, bool largeIcon, out IntPtr iconHandle)
         {
             SHFILEINFO shfi = new SHFILEINFO();
-            // SHGFI_LARGEICON is 0, so for large icons the flags are just SHGFI_ICON.
-            uint flags = SHGFI_ICON | (largeIcon ? SHGFI_LARGEICON : SHGFI_SMALLICON);
-            IntPtr ret = SHGetFileInfo(fileName, 0, ref shfi, (uint)Marshal.SizeOf(shfi), flags);
+            // SHGFI_LARGEICON is 0; SHGFI_USEFILEATTRIBUTES makes the shell pick the icon from the
+            // name's extension without touching the (remote) path.
+            uint flags = SHGFI_ICON | SHGFI_USEFILEATTRIBUTES | (largeIcon ? SHGFI_LARGEICON : SHGFI_SMALLICON);
+            IntPtr ret = SHGetFileInfo(fileName, FILE_ATTRIBUTE_NORMAL, ref shfi, (uint)Marshal.SizeOf(shfi), flags);
 
             iconHandle = shfi.hIcon;
             if (ret != IntPtr.Zero && iconHandle != IntPtr.Zero)
