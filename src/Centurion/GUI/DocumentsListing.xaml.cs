@@ -28,14 +28,13 @@ namespace Centurion_v1._0.Centurion.GUI
         }
 
         /// <summary>
-        /// Clearing first prevents duplicates on reload; the folders are appended in this
-        /// order, offers first, then purchase orders, then misc.
+        /// Clearing first prevents duplicates on reload; the two folders are appended in this
+        /// order, offers first, then misc.
         /// </summary>
         private async Task LoadAllDocuments()
         {
             stackpanelDocuments.Children.Clear();
             await FileItemHandler.LoadFilesIntoStackpanel(stackpanelDocuments, "//docker/production/documents/nabidky");
-            await FileItemHandler.LoadFilesIntoStackpanel(stackpanelDocuments, "//docker/production/documents/objednavky");
             await FileItemHandler.LoadFilesIntoStackpanel(stackpanelDocuments, "//docker/production/documents/misc");
         }
 
