@@ -12,16 +12,20 @@ INSERT INTO users (username, fullname, job_title, status, permission_level) VALU
 
 CREATE DATABASE app_workflow CHARACTER SET utf8mb4;
 USE app_workflow;
--- colour is what the settings screen and the lists use; color and icon (base64 image) are what the production grids read.
-CREATE TABLE priorities (id INT AUTO_INCREMENT PRIMARY KEY, value VARCHAR(255), colour VARCHAR(255), color VARCHAR(255), icon LONGTEXT);
+CREATE TABLE priorities (id INT AUTO_INCREMENT PRIMARY KEY, value VARCHAR(255), colour VARCHAR(255));
 CREATE TABLE statuses (id INT AUTO_INCREMENT PRIMARY KEY, value VARCHAR(255));
 CREATE TABLE evidence_contact_types (id VARCHAR(255) PRIMARY KEY, name VARCHAR(255));
 CREATE TABLE work_machine_types (id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(255));
 CREATE TABLE material_item_types (id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(255));
 CREATE TABLE work_item_types (id INT AUTO_INCREMENT PRIMARY KEY, value VARCHAR(255));
--- Ids must run 1, 2, 3 … without gaps (the order screen selects id - 1); status 99 is a cancelled order.
-INSERT INTO priorities (id, value, colour, color) VALUES (1, 'Vysoká', '255,160,122', '255,160,122'), (2, 'Normální', '255,236,139', '255,236,139'), (3, 'Nízká', '255,255,255', '255,255,255');
+-- Ids must run 1, 2, 3 … without gaps (the order screen selects id - 1); a cancelled order gets priority 5 and status 99.
+INSERT INTO priorities (id, value, colour) VALUES (1, 'Nejvyšší', '255,99,71'), (2, 'Vysoká', '255,160,122'), (3, 'Normální', '255,236,139'), (4, 'Nízká', '255,255,255'), (5, 'Zrušená', '192,192,192');
 INSERT INTO statuses (id, value) VALUES (1, 'Nová'), (2, 'Ve výrobě'), (3, 'Dokončená'), (99, 'Zrušená');
+-- What a new order and a new work item offer to begin with (the settings screen adds more).
+INSERT INTO evidence_contact_types (id, name) VALUES ('telefon', 'Telefon'), ('e-mail', 'E-mail'), ('osobně', 'Osobně');
+INSERT INTO work_machine_types (name) VALUES ('Tiskárna');
+INSERT INTO material_item_types (name) VALUES ('Plast');
+INSERT INTO work_item_types (value) VALUES ('Laminace');
 
 CREATE DATABASE app_defaults CHARACTER SET utf8mb4;
 USE app_defaults;
@@ -49,24 +53,3 @@ CREATE TABLE active (id INT AUTO_INCREMENT PRIMARY KEY, customer INT, status INT
   evidence_vyroba_machines LONGTEXT DEFAULT '{}', evidence_caller LONGTEXT DEFAULT '{}', isCompleted BOOLEAN DEFAULT FALSE,
   vyroba_work_items LONGTEXT DEFAULT '{}', vyroba_grafika_items LONGTEXT DEFAULT '{}', vyroba_print_items LONGTEXT DEFAULT '{}',
   vyroba_dilna_items LONGTEXT DEFAULT '{}', vyroba_instalace_items LONGTEXT DEFAULT '{}');
-CREATE TABLE vyroba_grafika (id INT AUTO_INCREMENT PRIMARY KEY, `order` INT, source VARCHAR(255), amount VARCHAR(255), notes TEXT,
-  item_grafika INT, item_grafika_subtype INT, item_grafika_machine INT, item_user_grafika INT,
-  fileid LONGTEXT DEFAULT '{"id_original":"","id_clone":"","id_replica":""}');
-CREATE TABLE vyroba_tisk (id INT AUTO_INCREMENT PRIMARY KEY, `order` INT, source VARCHAR(255), amount VARCHAR(255), notes TEXT,
-  item_print_machine INT, item_material INT, item_user_printer INT, fileid LONGTEXT DEFAULT '{"id_pribal":"","id_vystup":"","id_nastriky":""}');
-CREATE TABLE vyroba_dilna (id INT AUTO_INCREMENT PRIMARY KEY, `order` INT, source VARCHAR(255), amount VARCHAR(255), notes TEXT,
-  item_dilna INT, item_dilna_subtype INT, item_user_dilna INT);
-CREATE TABLE vyroba_instalace (id INT AUTO_INCREMENT PRIMARY KEY, `order` INT, source VARCHAR(255), amount VARCHAR(255), notes TEXT,
-  item_instalace INT, item_instalace_subtype INT, item_user_instalace INT);
-
--- Names of the production items the order screen's grids show.
-CREATE DATABASE app_items CHARACTER SET utf8mb4;
-USE app_items;
-CREATE TABLE vyroba_grafika_items (id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(255));
-CREATE TABLE vyroba_grafika_subtype_items (id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(255));
-CREATE TABLE vyroba_tisk_items (id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(255));
-CREATE TABLE vyroba_tisk_subtype_items (id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(255));
-CREATE TABLE vyroba_dilna_items (id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(255));
-CREATE TABLE vyroba_dilna_subtype_items (id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(255));
-CREATE TABLE vyroba_instalace_items (id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(255));
-CREATE TABLE vyroba_instalace_subtype_items (id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(255));

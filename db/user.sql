@@ -5,6 +5,5 @@ GRANT SELECT, INSERT, UPDATE, DELETE ON app_identities.* TO 'centurion'@'%';
 GRANT SELECT, INSERT, UPDATE, DELETE ON app_workflow.* TO 'centurion'@'%';
 GRANT SELECT, INSERT, UPDATE, DELETE ON app_defaults.* TO 'centurion'@'%';
 GRANT SELECT, INSERT, UPDATE, DELETE ON app_utilities.* TO 'centurion'@'%';
-GRANT SELECT, INSERT, UPDATE, DELETE ON app_items.* TO 'centurion'@'%';
 GRANT SELECT, INSERT, UPDATE, DELETE ON documents.* TO 'centurion'@'%';
 GRANT SELECT, INSERT, UPDATE, DELETE ON orders.* TO 'centurion'@'%';

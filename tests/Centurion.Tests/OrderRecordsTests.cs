@@ -53,7 +53,7 @@ namespace Centurion.Tests
         public async Task ReadsGiveTextRowsInIdOrderAndNullForNoRow()
         {
             var priorities = await MySQLConnector.ReadFullTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlPrioritiesTableName);
-            Assert.Equal(new[] { "1", "2", "3" }, priorities.Keys);
+            Assert.Equal(new[] { "1", "2", "3", "4", "5" }, priorities.Keys);
 
             var admin = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlUsersTableName, "username", "admin");
             Assert.Equal("true", admin["status"]);
