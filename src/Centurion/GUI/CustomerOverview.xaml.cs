@@ -47,7 +47,7 @@ namespace Centurion_v1._0.Centurion.GUI {
             mainWindow.lblWorkspace.Content = CustomerName;
             textBlockHeadline.Text = customerData["name"];
             textBoxAddress.Text = customerData["address"];
-            if (Convert.ToBoolean(customerData["status"]) == false) {
+            if (Convert.ToBoolean(customerData["status"]) == true) {
                 checkBoxStatus.IsChecked = true;
             }
             textBoxOwner.Text = customerData["owner"];
@@ -75,7 +75,7 @@ namespace Centurion_v1._0.Centurion.GUI {
             string databaseName = MySQLDefaults.appIdentitiesDatabaseName;
 
             string statusValue = "0";
-            if (checkBoxStatus.IsChecked == false) {
+            if (checkBoxStatus.IsChecked == true) {
                 statusValue = "1";
             }
             string statement = "UPDATE `" + MySQLDefaults.mysqlCustomersTableName + "` SET " +
