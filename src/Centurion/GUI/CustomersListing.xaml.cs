@@ -37,9 +37,9 @@ namespace Centurion_v1._0.Centurion.GUI {
 
         private async Task LoadCustomersData() {
             Dictionary<string, Dictionary<string, string>> customers = await MySQLConnector.ReadFullTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName);
+            CustomerItems.Clear();
             if (customers == null || customers.Count < 1) { return; }
 
-            CustomerItems.Clear();
             foreach (Dictionary<string, string> item in customers.Values) {
                 CustomerItemModel customer = new CustomerItemModel(item);
                 await CreateNewLine(customer);
