@@ -183,6 +183,12 @@ namespace Centurion_v1._0.Centurion.GUI
                 await MySQLConnector.UpdateTableValue(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", selectedOrderNumber, column.Key, column.Value);
             }
 
+            // The customer's order history lists the order, as OrderOverview lists a user's orders.
+            var customerData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName, "id", selectedCustomer);
+            var customerOrders = App.JsonModule.DeserializeIntoDictionary(customerData["orders"]);
+            customerOrders.Add(selectedOrderNumber, Tools.TodaysDate());
+            await MySQLConnector.UpdateTableValue(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName, "id", selectedCustomer, "orders", App.JsonModule.SerializeDictionary(customerOrders));
+
             // The history entry is written as OrderOverview writes and reads its own.
             await App.OrderItemHandler.CreateHistoryRecord(selectedOrderNumber, mainWindow.username, "Evidence zakázky");
 

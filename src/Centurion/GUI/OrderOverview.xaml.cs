@@ -507,6 +507,14 @@ namespace Centurion_v1._0.Centurion.GUI
             // The order row stores the customer id taken from the item Tag, not the displayed
             // name.
             await MySQLConnector.UpdateTableValue(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId, "customer", item.Tag.ToString());
+            // The order moves from the previous customer's order history to the new one's.
+            var previousCustomer = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName, "id", CustomerId);
+            var previousOrders = Centurion.App.JsonModule.DeserializeIntoDictionary(previousCustomer["orders"]);
+            previousOrders.Remove(OrderId);
+            await MySQLConnector.UpdateTableValue(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName, "id", CustomerId, "orders", Centurion.App.JsonModule.SerializeDictionary(previousOrders));
+            var customerOrders = Centurion.App.JsonModule.DeserializeIntoDictionary(customerData["orders"]);
+            customerOrders[OrderId] = Tools.TodaysDate();
+            await MySQLConnector.UpdateTableValue(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName, "id", item.Tag.ToString(), "orders", Centurion.App.JsonModule.SerializeDictionary(customerOrders));
             CustomerId = item.Tag.ToString();
             this.Dispatcher.Invoke(() =>
             {
