@@ -449,6 +449,8 @@ namespace Centurion_v1._0
                     MySQLDefaults.mysqlUsersTableName, EscapeSqlValue(username), fullname, "", EscapeSqlValue(AppInfo.company), permissionLevel, EscapeSqlValue(settingsJson));
 
                 await MySQLConnector.CustomQuery(MySQLDefaults.appIdentitiesDatabaseName, command);
+                // The user's folder, where the profile picture is kept.
+                await SFTPConnector.CreateNewFolder("//docker/users", username.ToLower());
             }
         }
 

@@ -183,6 +183,11 @@ namespace Centurion_v1._0.Centurion.GUI
                 await MySQLConnector.UpdateTableValue(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", selectedOrderNumber, column.Key, column.Value);
             }
 
+            // The order's folders, where OrderOverview lists its evidence and other files.
+            await SFTPConnector.CreateNewFolder("//docker/production/orders", selectedOrderNumber);
+            await SFTPConnector.CreateNewFolder("//docker/production/orders/" + selectedOrderNumber, "evidence");
+            await SFTPConnector.CreateNewFolder("//docker/production/orders/" + selectedOrderNumber, "misc");
+
             // The customer's order history lists the order, as OrderOverview lists a user's orders.
             var customerData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName, "id", selectedCustomer);
             var customerOrders = App.JsonModule.DeserializeIntoDictionary(customerData["orders"]);
