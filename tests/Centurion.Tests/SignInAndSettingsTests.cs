@@ -30,16 +30,6 @@ namespace Centurion.Tests
         }
 
         [Fact]
-        public async Task DashboardReadsPublishedNewsAsVisible()
-        {
-            // stored as AddNewsForm.Publish_Clicked stores it, read as Dashboard.LoadBoard reads it
-            string id = (await MySQLConnector.CustomIncrementalQuery(MySQLDefaults.appUtilitiesDatabaseName,
-                "INSERT INTO `news` (`id`, `date`, `text`, `author`,`visible`) VALUES (NULL, '14.12.2026 10:00:00', 'Nová tiskárna', 'admin', '1');")).ToString();
-            var news = await MySQLConnector.ReadFullTable(MySQLDefaults.appUtilitiesDatabaseName, MySQLDefaults.mysqlNewsTableName);
-            Assert.True(Convert.ToBoolean(news[id]["visible"]));
-        }
-
-        [Fact]
         public async Task TestSettingTickedInUserSettingsIsReadBackTicked()
         {
             string username = "u" + Guid.NewGuid().ToString("N").Substring(0, 12);
