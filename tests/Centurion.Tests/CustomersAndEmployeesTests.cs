@@ -15,13 +15,8 @@ namespace Centurion.Tests
     /// as UserOverview reads them, and a customer's contacts as AddCustomerForm and CustomerOverview
     /// write and read them.
     /// </summary>
-    public class CustomersAndEmployeesTests
+    public class CustomersAndEmployeesTests : DatabaseTests
     {
-        public CustomersAndEmployeesTests()
-        {
-            MySQLConnector.connectionString = "Server=127.0.0.1;User ID=centurion;Password=centurion";
-        }
-
         [Fact]
         public async Task UserOverviewFindsTheUserByUsernameAndHisOrders()
         {

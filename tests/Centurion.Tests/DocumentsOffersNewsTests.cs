@@ -12,13 +12,8 @@ namespace Centurion.Tests
     /// the news' visible flag and the completed-item colour, against the MariaDB that .ci/run loads
     /// with db/schema.sql. (The documents list reaches only SFTP through MainWindow's settings.)
     /// </summary>
-    public class DocumentsOffersNewsTests
+    public class DocumentsOffersNewsTests : DatabaseTests
     {
-        public DocumentsOffersNewsTests()
-        {
-            MySQLConnector.connectionString = "Server=127.0.0.1;User ID=centurion;Password=centurion";
-        }
-
         [Fact]
         public void OfferTaxedPriceAddsTheTaxPercentage()
         {

@@ -10,13 +10,8 @@ namespace Centurion.Tests
     /// An order's history, chat and status as OrderOverview writes them and reads them back, against
     /// the MariaDB that .ci/run loads with db/schema.sql.
     /// </summary>
-    public class OrderRecordsTests
+    public class OrderRecordsTests : DatabaseTests
     {
-        public OrderRecordsTests()
-        {
-            MySQLConnector.connectionString = "Server=127.0.0.1;User ID=centurion;Password=centurion";
-        }
-
         private static async Task<string> NewOrder()
         {
             return (await MySQLConnector.CustomIncrementalQuery(MySQLDefaults.ordersDatabaseName,

@@ -14,13 +14,8 @@ namespace Centurion.Tests
     /// The parts of sign-in, the dashboard, the user's own settings and the support ticket that run
     /// without WPF, against the MariaDB and the GitHub stand-in that .ci/run starts.
     /// </summary>
-    public class SignInAndSettingsTests
+    public class SignInAndSettingsTests : DatabaseTests
     {
-        public SignInAndSettingsTests()
-        {
-            MySQLConnector.connectionString = "Server=127.0.0.1;User ID=centurion;Password=centurion";
-        }
-
         [Fact]
         public async Task SignInFindsTheSeededAdminWithTheAdminMenusLevel()
         {
