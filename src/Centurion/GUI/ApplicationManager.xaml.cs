@@ -560,7 +560,8 @@ namespace Centurion_v1._0.Centurion.GUI
         }
         private async void NewValue_StatusInputted(object sender, string newValue)
         {
-            string query = "INSERT INTO `" + MySQLDefaults.mysqlStatusesTableName + "` (`id`, `value`) VALUES (NULL, @value);";
+            // The next id after the highest one below the cancelled status (99), so that ids stay contiguous
+            string query = "INSERT INTO `" + MySQLDefaults.mysqlStatusesTableName + "` (`id`, `value`) SELECT COALESCE(MAX(`id`), 0) + 1, @value FROM `" + MySQLDefaults.mysqlStatusesTableName + "` WHERE `id` < 99;";
             await MySQLConnector.CustomQuery(MySQLDefaults.appWorkflowDatabaseName, query, newValue);
 
             ValueInput item = sender as ValueInput;
