@@ -169,7 +169,7 @@ namespace Centurion_v1._0.Centurion.GUI
             stackpanelFiles.Children.Clear();
 
             string path = $"//docker/production/orders/{OrderId}";
-            await FileItemHandler.LoadFilesIntoStackpanel(stackpanelFiles, $"{path}/misc/");
+            await FileItemHandler.LoadFilesIntoStackpanel(stackpanelFiles, $"{path}/evidence/");
         }
 
         ///////////////////////////////////////////////////////// evidence //
