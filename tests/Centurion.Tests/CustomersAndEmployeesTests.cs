@@ -21,8 +21,7 @@ namespace Centurion.Tests
         public async Task UserOverviewFindsTheUserByUsernameAndHisOrders()
         {
             string username = "pracovnik" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            string orderId = (await MySQLConnector.CustomIncrementalQuery(MySQLDefaults.ordersDatabaseName,
-                "INSERT INTO `active` (`customer`, `status`, `priority`, `subject`) VALUES (1, 1, 1, 'Cedule');")).ToString();
+            string orderId = await NewOrder();
             await MySQLConnector.CustomQuery(MySQLDefaults.appIdentitiesDatabaseName,
                 "INSERT INTO `users` (`username`, `fullname`, `status`, `orders`) VALUES (@value, 'Jan Dvořák', 1, '{\"" + orderId + "\":\"14.12.2026\"}');", username);
 

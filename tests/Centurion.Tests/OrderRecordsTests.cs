@@ -12,12 +12,6 @@ namespace Centurion.Tests
     /// </summary>
     public class OrderRecordsTests : DatabaseTests
     {
-        private static async Task<string> NewOrder()
-        {
-            return (await MySQLConnector.CustomIncrementalQuery(MySQLDefaults.ordersDatabaseName,
-                "INSERT INTO `active` (`customer`, `status`, `priority`, `subject`) VALUES (1, 1, 2, 'Polep výlohy');")).ToString();
-        }
-
         [Fact]
         public async Task HistoryAndChatRecordsComeBackWithTheUsersId()
         {
