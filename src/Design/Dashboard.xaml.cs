@@ -68,10 +68,10 @@ namespace Centurion_v1._0.Design
             // Nastavení dat pro dashboard na základě získaných informací o uživateli
             fullname = (string)document["Fullname"]; // Nastavení celého jména uživatele
             permLevel = (string)document["PermLevel"]; // Nastavení oprávnění uživatele
-            jobTitle = (string)document["JobTitle"]; // Nastavení pracovní pozice uživatele
+            if (document.ContainsKey("JobTitle")) jobTitle = (string)document["JobTitle"]; // Nastavení pracovní pozice uživatele
             // Orders must be assigned before CreateBoards runs, because LoadOrders reads this
-            // field and skips everything while it is still null.
-            orders = document["Orders"].AsListOfString(); // Nastavení seznamu zakázek uživatele
+            // field and skips everything while it is still null (as for a user without Orders).
+            if (document.ContainsKey("Orders")) orders = document["Orders"].AsListOfString(); // Nastavení seznamu zakázek uživatele
         }
         private void CreateBoards(Amazon.DynamoDBv2.DocumentModel.Document document)
         {

@@ -48,8 +48,8 @@ namespace Centurion_v1._0.Design
             // rather than showing an empty view.
             Document userDocument = await AWSConnector.FetchTableItem("Users", "Username", UsernameId, "string");
             // Orders must be a list of string Ids; they are also used as number keys into the
-            // Orders table.
-            orders = userDocument["Orders"].AsListOfString();
+            // Orders table. A user without Orders (a new employee) gets the no-orders placeholder.
+            orders = userDocument.ContainsKey("Orders") ? userDocument["Orders"].AsListOfString() : new List<string>();
 
             // Orders are fetched one at a time in list order and each button is added once its
             // fetch completes.

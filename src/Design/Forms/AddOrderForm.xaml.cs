@@ -150,7 +150,7 @@ namespace Centurion_v1._0.Design.Forms
             foreach (Document employeeDocument in users)
             {
                 ComboBoxItem user = new ComboBoxItem();
-                user.Content = employeeDocument["Fullname"] + " - " + employeeDocument["JobTitle"];
+                user.Content = employeeDocument["Fullname"] + (employeeDocument.ContainsKey("JobTitle") ? " - " + employeeDocument["JobTitle"] : "");
                 // The Tag carries the Username, the key used to update the Users table on save.
                 user.Tag = employeeDocument["Username"];
                 comboboxEmployees.Items.Add(user);
