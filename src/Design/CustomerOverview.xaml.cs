@@ -4,6 +4,7 @@ using Amazon.DynamoDBv2.Model;
 using Amazon.Runtime;
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -39,10 +40,10 @@ namespace Centurion_v1._0.Design
             ordersStackPanel = stackPanelOrders;
             this.Loaded += CustomerOverview_Loaded;
         }
-        private void CustomerOverview_Loaded(object sender, RoutedEventArgs e)
+        private async void CustomerOverview_Loaded(object sender, RoutedEventArgs e)
         {
             mainWindow.lblWorkspace.Content = CustomerId;
-            LoadCustomerData();
+            await LoadCustomerData();
 
             // Set first item in contacts list
             comboboxContacts.SelectedIndex = 0;
@@ -50,7 +51,7 @@ namespace Centurion_v1._0.Design
         //
         // LOAD ALL CUSTOMER DATA
         //
-        private async void LoadCustomerData()
+        private async Task LoadCustomerData()
         {
             // get table item 
 
