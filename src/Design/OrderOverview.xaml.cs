@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -50,17 +51,17 @@ namespace Centurion_v1._0.Design
 
         /// <summary>
         /// The grids are bound to the collections before any load starts, so items added later by
-        /// the async loaders show up without rebinding. Each loader is async void, so they all
-        /// start at once and finish in no fixed order.
+        /// the async loaders show up without rebinding. The priority and status lists are awaited
+        /// first, so that LoadOrderData selects the order's entries in filled combos. The other
+        /// loaders are async void, so they all start at once and finish in no fixed order.
         /// </summary>
-        private void OrderOverview_Loaded(object sender, RoutedEventArgs e)
+        private async void OrderOverview_Loaded(object sender, RoutedEventArgs e)
         {
             mainWindow.lblWorkspace.Content = OrderId;
             dataGridWorkItems.ItemsSource = WorkItems;
             dataGridGrafikaItems.ItemsSource = GrafikaItems;
             dataGridPrintItems.ItemsSource = PrintItems;
-            LoadPriorities();
-            LoadStatuses();
+            await Task.WhenAll(LoadPriorities(), LoadStatuses());
             LoadOrderData();
             LoadChatData();
             LoadGrafikaItemsData();
@@ -117,7 +118,7 @@ namespace Centurion_v1._0.Design
             comboboxContacts.SelectedIndex = 0;
         }
 
-        private async void LoadPriorities()
+        private async Task LoadPriorities()
         {
             List<Document> priorities = await AWSConnector.FetchTableContent("Priorities");
             // Ids are compared as integers so that, for example, 10 sorts after 9. Compared as
@@ -135,7 +136,7 @@ namespace Centurion_v1._0.Design
             // Adding items may fire the selection handler, so Save is turned off again here.
             btnSave.IsEnabled = false;
         }
-        private async void LoadStatuses()
+        private async Task LoadStatuses()
         {
             List<Document> statuses = await AWSConnector.FetchTableContent("Statuses");
             // Sorted numerically so that each status's position matches its Id, which
