@@ -47,6 +47,8 @@ namespace Centurion_v1._0.Design.Forms
             if (comboboxPriority.SelectedItem == null) { comboboxPriority.BorderBrush = redBorder; return; }
             if (comboboxEmployees.SelectedItem == null) { comboboxEmployees.BorderBrush = redBorder; return; }
             if (!datepickerDeadline.SelectedDate.HasValue) { datepickerDeadline.BorderBrush = redBorder; return; }
+            // A second click while this save is still writing would append the order id twice.
+            ((Button)sender).IsEnabled = false;
 
             // The stored customer is the displayed name, which is also the key of the Customers
             // table updated below.
