@@ -708,7 +708,7 @@ namespace Centurion_v1._0.Design
             CreateGrafikaItem(grafikaItem);
             if (sender is GrafikaOverview grafikaOverview)
             {
-                grafikaOverview.GrafikaItem -= GrafikaOverview_GrafikaItemCreated;
+                grafikaOverview.GrafikaItem -= GrafikaOverview_GrafikaItemEdited;
                 grafikaOverview.OverviewCanceled -= GrafikaOverview_OverviewCancelled;
             }
             UploadGrafikaItems();
@@ -719,6 +719,7 @@ namespace Centurion_v1._0.Design
             if (sender is GrafikaOverview grafikaOverview)
             {
                 grafikaOverview.GrafikaItem -= GrafikaOverview_GrafikaItemCreated;
+                grafikaOverview.GrafikaItem -= GrafikaOverview_GrafikaItemEdited;
                 grafikaOverview.OverviewCanceled -= GrafikaOverview_OverviewCancelled;
             }
         }
@@ -775,7 +776,7 @@ namespace Centurion_v1._0.Design
             CreatePrintItem(printItem);
             if (sender is PrintOverview printOverview)
             {
-                printOverview.PrintItem -= PrintOverview_PrintItemCreated;
+                printOverview.PrintItem -= PrintOverview_PrintItemEdited;
                 printOverview.OverviewCanceled -= PrintOverview_OverviewCancelled;
             }
             UploadPrintItems();
@@ -786,6 +787,7 @@ namespace Centurion_v1._0.Design
             if (sender is PrintOverview printOverview)
             {
                 printOverview.PrintItem -= PrintOverview_PrintItemCreated;
+                printOverview.PrintItem -= PrintOverview_PrintItemEdited;
                 printOverview.OverviewCanceled -= PrintOverview_OverviewCancelled;
             }
         }
@@ -843,7 +845,7 @@ namespace Centurion_v1._0.Design
             CreateWorkItem(workItem);
             if (sender is WorkOverview workOverview)
             {
-                workOverview.WorkItem -= WorkOverview_WorkItemCreated;
+                workOverview.WorkItem -= WorkOverview_WorkItemEdited;
                 workOverview.OverviewCanceled -= WorkOverview_OverviewCancelled;
             }
             UploadWorkItems();
@@ -854,6 +856,7 @@ namespace Centurion_v1._0.Design
             if (sender is WorkOverview workOverview)
             {
                 workOverview.WorkItem -= WorkOverview_WorkItemCreated;
+                workOverview.WorkItem -= WorkOverview_WorkItemEdited;
                 workOverview.OverviewCanceled -= WorkOverview_OverviewCancelled;
             }
         }
