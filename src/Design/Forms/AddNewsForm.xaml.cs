@@ -54,6 +54,8 @@ namespace Centurion_v1._0.Design.Forms
                 HandleIncorrectInput(textboxObsah);
                 return;
             }
+            // A second click while this one is still writing would publish the news twice.
+            btnSave.IsEnabled = false;
 
             var newsList = await AWSConnector.FetchTableContent("News");
             // The new Id is the highest existing Id plus one. For example, if the highest Id is
