@@ -47,6 +47,8 @@ namespace Centurion_v1._0.Design.Forms
             if (comboboxPriority.SelectedItem == null) { comboboxPriority.BorderBrush = redBorder; return; }
             if (comboboxEmployees.SelectedItem == null) { comboboxEmployees.BorderBrush = redBorder; return; }
             if (!datepickerDeadline.SelectedDate.HasValue) { datepickerDeadline.BorderBrush = redBorder; return; }
+            // A second click while this save is still writing would append the order id twice.
+            ((Button)sender).IsEnabled = false;
 
             // The stored customer is the displayed name, which is also the key of the Customers
             // table updated below.
@@ -150,7 +152,7 @@ namespace Centurion_v1._0.Design.Forms
             foreach (Document employeeDocument in users)
             {
                 ComboBoxItem user = new ComboBoxItem();
-                user.Content = employeeDocument["Fullname"] + " - " + employeeDocument["JobTitle"];
+                user.Content = employeeDocument["Fullname"] + (employeeDocument.ContainsKey("JobTitle") ? " - " + employeeDocument["JobTitle"] : "");
                 // The Tag carries the Username, the key used to update the Users table on save.
                 user.Tag = employeeDocument["Username"];
                 comboboxEmployees.Items.Add(user);
