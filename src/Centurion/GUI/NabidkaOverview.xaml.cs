@@ -154,9 +154,11 @@ namespace Centurion_v1._0.Centurion.GUI
             }
 
             // Input is parsed with the current culture, so the decimal separator follows system
-            // settings.
-            double price = double.Parse(textboxPrice.Text);
-            double tax = double.Parse(textboxTax.Text);
+            // settings; a partial or non-numeric value leaves the taxed fields as they are.
+            if (!double.TryParse(textboxPrice.Text, out double price) || !double.TryParse(textboxTax.Text, out double tax))
+            {
+                return;
+            }
             double taxedPrice = TaxesCalculationsHandler.CalculateTaxedPrice(price, tax);
 
             textboxPriceTaxed.Text = taxedPrice.ToString();
@@ -166,7 +168,7 @@ namespace Centurion_v1._0.Centurion.GUI
 
         /// <summary>
         /// The checks run in screen order and stop at the first failure, so only one field is
-        /// marked red at a time. Tax and the notes are not checked here.
+        /// marked red at a time. The notes are not checked here, and tax only when it is filled.
         /// </summary>
         private bool CheckInput()
         {
@@ -177,15 +179,21 @@ namespace Centurion_v1._0.Centurion.GUI
                 return false;
             }
 
-            if (!Tools.CheckDangerousSymbols(textboxPlatnost.Text) || textboxPlatnost.Text.Length < 1)
+            if (!Tools.CheckDangerousSymbols(textboxPlatnost.Text) || textboxPlatnost.Text.Length < 1 || !int.TryParse(textboxPlatnost.Text, out _))
             {
                 HandleIncorrectInput(textboxPlatnost);
                 return false;
             }
 
-            if (!Tools.CheckDangerousSymbols(textboxPrice.Text) || textboxPrice.Text.Length < 1)
+            if (!Tools.CheckDangerousSymbols(textboxPrice.Text) || textboxPrice.Text.Length < 1 || !double.TryParse(textboxPrice.Text, out _))
             {
                 HandleIncorrectInput(textboxPrice);
+                return false;
+            }
+
+            if (textboxTax.Text.Any() && !double.TryParse(textboxTax.Text, out _))
+            {
+                HandleIncorrectInput(textboxTax);
                 return false;
             }
 

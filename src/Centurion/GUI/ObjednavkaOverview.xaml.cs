@@ -162,11 +162,10 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private void CalculateTaxedPrice()
         {
-            // Recalculates only when both fields have text. Double.Parse uses the current culture
-            // and throws on non-numeric input.
+            // Recalculates only when both fields hold numbers, parsed with the current culture; a
+            // partial or non-numeric value leaves the taxed fields as they are.
             if (textboxPrice.Text == string.Empty || textboxTax.Text == string.Empty) return;
-            double priceUntaxed = Double.Parse(textboxPrice.Text);
-            double tax = Double.Parse(textboxTax.Text);
+            if (!Double.TryParse(textboxPrice.Text, out double priceUntaxed) || !Double.TryParse(textboxTax.Text, out double tax)) return;
             double priceTaxed = TaxesCalculationsHandler.CalculateTaxedPrice(priceUntaxed, tax);
             textboxPriceTaxed.Text = priceTaxed.ToString();
             // The difference is the tax amount. If the helper returns 1210 for a price of 1000,
@@ -184,9 +183,16 @@ namespace Centurion_v1._0.Centurion.GUI
                 return false;
             }
 
-            if (!Tools.CheckDangerousSymbols(textboxPrice.Text) || textboxPrice.Text.Length < 1)
+            if (!Tools.CheckDangerousSymbols(textboxPrice.Text) || textboxPrice.Text.Length < 1 || !Double.TryParse(textboxPrice.Text, out _))
             {
                 HandleIncorrectInput(textboxPrice);
+                return false;
+            }
+
+            // Tax is optional, but when filled it must be a number.
+            if (textboxTax.Text.Any() && !Double.TryParse(textboxTax.Text, out _))
+            {
+                HandleIncorrectInput(textboxTax);
                 return false;
             }
 
@@ -240,7 +246,7 @@ namespace Centurion_v1._0.Centurion.GUI
             objednavka.DatumVystaveni = textboxVystaveni.Text;
             objednavka.InternalNote = textboxInternalNote.Text;
             objednavka.NoteForCustomer = textboxCustomerNote.Text;
-            // CheckInput does not test that the price is numeric, so this parse can throw.
+            // CheckInput has made sure the price, and the tax when filled, are numbers.
             objednavka.PriceUntaxed = Double.Parse(textboxPrice.Text);
 
             // The same objednavka instance is reused across saves. When a field is empty, the
