@@ -60,7 +60,7 @@ namespace Centurion_v1._0.Centurion.GUI
             textblockOrderDetails.Text = orderData["id"].ToString() + " - " + customerData["name"] + " - " + orderData["subject"];
 
             // A new entry stops here with empty fields; an existing one is filled in and Save
-            // stays disabled until a field or checkbox changes.
+            // stays disabled until a field, checkbox or the employee list changes.
             if (ExistingValues == null) return;
             await SetInstalaceItemValues(ExistingValues);
             btnSave.IsEnabled = false;
@@ -80,8 +80,8 @@ namespace Centurion_v1._0.Centurion.GUI
                 Dictionary<string, string> user = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlUsersTableName, "username", employee.ToString());
                 AddEmployee(user);
             }
-            // Filling these text boxes raises no TextChanged, since only textboxProdukt has that
-            // handler; Save is re-disabled by the caller after this method returns.
+            // Filling the text boxes raises TextChanged, which enables Save; Save is re-disabled
+            // by the caller after this method returns.
             this.textboxRealTime.Text       = values.RealTime;
             this.textboxDoprava.Text        = values.Doprava;
         }
@@ -205,6 +205,7 @@ namespace Centurion_v1._0.Centurion.GUI
             if (uop != null)
             {
                 uop.Children.Remove(parentGrid);
+                btnSave.IsEnabled = true;
             }
         }
 
@@ -217,6 +218,7 @@ namespace Centurion_v1._0.Centurion.GUI
             Dictionary<string, string> newUser = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlUsersTableName, "username", selectedItem);
 
             AddEmployee(newUser);
+            btnSave.IsEnabled = true;
 
             // Remove container for user selection
             UsersSelection uos = sender as UsersSelection;

@@ -59,7 +59,7 @@ namespace Centurion_v1._0.Centurion.GUI {
             if (ExistingValues == null) return;
 
             SetPrintItemValues(ExistingValues);
-            // Filling the fields fires TextChanged on the product box, which enables Save;
+            // Filling the fields fires TextChanged on the product and quantity boxes, which enables Save;
             // disabling it here afterwards keeps an unedited item from being saved again.
             btnSave.IsEnabled = false;
         }
@@ -92,8 +92,8 @@ namespace Centurion_v1._0.Centurion.GUI {
             btnSave.IsEnabled = false;
         }
         private void TextBoxChanged(object sender, TextChangedEventArgs e) {
-            // Only the product box is wired to this handler, so editing the quantity alone does
-            // not re-enable Save.
+            // The product and quantity boxes are wired to this handler, so editing either
+            // re-enables Save.
             ResetError(sender);
             btnSave.IsEnabled = true;
         }
