@@ -66,6 +66,8 @@ namespace Centurion_v1._0.Centurion.GUI
                 return;
             }
 
+            // Off while the insert runs, so a second click does not publish the item twice.
+            btnSave.IsEnabled = false;
             string quary = string.Format("INSERT INTO `{0}` (`id`, `date`, `text`, `author`,`visible`) VALUES (NULL, '{1}', '{2}', '{3}', '1');",
                             MySQLDefaults.mysqlNewsTableName, ServerTime.GetNetworkTime(), EscapeSql(textboxObsah.Text), EscapeSql(mainWindow.username.ToLower()));
             await MySQLConnector.CustomQuery(MySQLDefaults.appUtilitiesDatabaseName, quary);

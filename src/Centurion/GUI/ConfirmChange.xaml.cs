@@ -55,13 +55,13 @@ namespace Centurion_v1._0.Centurion.GUI
         }
 
         /// <summary>
-        /// Escape closes the prompt without raising InputCancelled, so subscribers waiting on
-        /// cancel are not told.
+        /// Escape behaves like Cancel: InputCancelled is raised before the prompt closes.
         /// </summary>
         private void Box_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Escape)
             {
+                InputCancelled?.Invoke(this, EventArgs.Empty);
                 mainWindow.ClearFormLoader();
             }
         }
@@ -245,7 +245,7 @@ namespace Centurion_v1._0.Centurion.GUI
         }
 
         /// <summary>
-        /// Unlike ConfirmChange, Escape here also raises InputCancelled before closing.
+        /// As in ConfirmChange, Escape here also raises InputCancelled before closing.
         /// </summary>
         private void Box_PreviewKeyDown(object sender, KeyEventArgs e)
         {

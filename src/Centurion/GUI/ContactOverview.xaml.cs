@@ -123,7 +123,7 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private void Close_Click(object sender, RoutedEventArgs e)
         {
-            // Only the Cancel and X buttons raise OverviewCanceled; Escape just clears the form.
+            // The Cancel and X buttons and Escape raise OverviewCanceled before the form is cleared.
             OverviewCanceled?.Invoke(this, EventArgs.Empty);
             mainWindow.ClearFormLoader();
         }
@@ -145,6 +145,7 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             if (e.Key == Key.Escape)
             {
+                OverviewCanceled?.Invoke(this, EventArgs.Empty);
                 mainWindow.ClearFormLoader();
             }
         }

@@ -69,16 +69,14 @@ namespace Centurion_v1._0.Centurion.GUI
             // try asking for orders and leave scope if the list is null;
             // otherwise proceed with the assembly
             ObservableCollection<OrderItemModel> orders = await OrderItemHandler.LoadItems();
-            // On an empty or failed result the method returns before clearing, so rows from a
-            // previous load stay visible.
+            // clear collection always when user control is loaded, so an empty or failed result
+            // leaves no rows from a previous load
+            OrderItems.Clear();
             if (orders == null || orders.Count < 1)
             {
-                // Nothing to show; the grid keeps whatever it held before.
+                // Nothing to show; the grid stays empty.
                 return;
             }
-
-            // clear collection always when user control is loaded
-            OrderItems.Clear();
 
             // Iterate through the MySQL data and generate UI for it
             foreach (OrderItemModel order in orders)

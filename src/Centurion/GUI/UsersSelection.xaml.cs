@@ -61,6 +61,9 @@ namespace Centurion_v1._0.Centurion.GUI {
                 // Selection is remembered here so Add and Return report the login (Tag), not the
                 // displayed full name.
                 employeeValue = me.Tag.ToString();
+            } else {
+                buttonAdd.IsEnabled = false;
+                employeeValue = null;
             }
 
         }
@@ -90,8 +93,8 @@ namespace Centurion_v1._0.Centurion.GUI {
 
         private void ListBox_PreviewKeyDown(object sender, KeyEventArgs e) {
 
-            // Return only adds once some item has been selected, since employeeValue stays null
-            // until then.
+            // Return only adds while some item is selected, since employeeValue is null
+            // otherwise.
             if (e.Key == Key.Return && employeeValue != null) {
                 AddEmployee();
             }
