@@ -345,6 +345,10 @@ namespace Centurion_v1._0.Centurion.GUI
 		}
 		private async void SaveButton_Clicked(object sender, System.EventArgs e)
 		{
+			// Save is disabled before either path starts, so a second click while it runs does
+			// not repeat the same save or cancel.
+			btnSave.IsEnabled = false;
+
 			// The cancelled status (Tag "99", the id LoadOrderData maps to the last status) takes
 			// the cancel path instead of saving.
 			if ((comboboxStatus.SelectedItem as ComboBoxItem).Tag.ToString() == "99")
@@ -355,9 +359,6 @@ namespace Centurion_v1._0.Centurion.GUI
 			{
 				await SaveOrder();
 			}
-			// Save is disabled after either path, so a second click does not repeat the same save
-			// or cancel.
-			btnSave.IsEnabled = false;
 		}
 
 		private void CancelButton_Clicked(object sender, System.EventArgs e)
