@@ -370,8 +370,8 @@ namespace Centurion_v1._0.Centurion.GUI
                 panelZpracovani.Add(panel);
             }
 
-            int kpiAmount = celkovaZpracovaniKpi > 0 ? 100 / celkovaZpracovaniKpi : 0;
-            int progressBarValue = uspesneZpracovaniKpi * kpiAmount;
+            double kpiAmount = celkovaZpracovaniKpi > 0 ? 100.0 / celkovaZpracovaniKpi : 0;
+            int progressBarValue = (int)Math.Round(uspesneZpracovaniKpi * kpiAmount);
 
             var progressBarPanel = new ProgressBar();
             progressBarPanel.Value = progressBarValue;
