@@ -47,6 +47,9 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             if (!JsonModule.TrySerializeJsonStringIntoDynamicDictionary(item, out Dictionary<string, dynamic> deserializedArray))
                 return;
+            // Keys are looked up regardless of case, as the grid saves them under its property
+            // names, for example "Detail_stitek" for "detail_stitek".
+            deserializedArray = new Dictionary<string, dynamic>(deserializedArray, StringComparer.OrdinalIgnoreCase);
 
             DilnaItemCollection di = new DilnaItemCollection
             (
@@ -126,9 +129,9 @@ namespace Centurion_v1._0.Centurion.GUI
                 if (e.Column.Header.Equals("Detail_stitek") && ((TextBox)e.EditingElement).Text != item.Detail_stitek)
                     item.Detail_stitek = ((TextBox)e.EditingElement).Text;
 
-                // Keys are nameof of the properties, so they change with any property rename and
+                // Keys are nameof of the properties, so they change with any property rename; they
                 // differ in case from the loader's keys, for example "Detail_stitek" against
-                // "detail_stitek".
+                // "detail_stitek", which CreateDilnaItem looks up regardless of case.
                 Dictionary<string, string> dict = new Dictionary<string, string>
                 {
                     { nameof(item.Detail_stitek), item.Detail_stitek },

@@ -41,6 +41,9 @@ namespace Centurion_v1._0.Centurion.GUI
             // the remaining items.
             if (!JsonModule.TrySerializeJsonStringIntoDynamicDictionary(item, out Dictionary<string, dynamic> deserializedArray))
                 return;
+            // Keys are looked up regardless of case, as the grid saves them under its property
+            // names, for example "Detal" for "detal".
+            deserializedArray = new Dictionary<string, dynamic>(deserializedArray, StringComparer.OrdinalIgnoreCase);
 
             GrafikaItemCollection gi = new GrafikaItemCollection
             (
@@ -89,7 +92,7 @@ namespace Centurion_v1._0.Centurion.GUI
 
                 // Keys are nameof the properties, for example "Detal" and "CreatedItem", which
                 // differ in case from the keys the loader reads, such as "detal" and
-                // "createdItem".
+                // "createdItem"; CreateGrafikaItem looks them up regardless of case.
                 Dictionary<string, string> dict = new Dictionary<string, string>
                 {
                     { nameof(item.Detal), item.Detal },

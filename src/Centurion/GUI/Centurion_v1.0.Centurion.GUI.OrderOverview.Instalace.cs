@@ -42,6 +42,9 @@ namespace Centurion_v1._0.Centurion.GUI
             // and stops the load.
             if (!JsonModule.TrySerializeJsonStringIntoDynamicDictionary(item, out Dictionary<string, dynamic> deserializedArray))
                 return;
+            // Keys are looked up regardless of case, as the grid saves them under its property
+            // names, for example "Moduly_Value" for "moduly_value".
+            deserializedArray = new Dictionary<string, dynamic>(deserializedArray, StringComparer.OrdinalIgnoreCase);
 
             InstalaceItemCollection ii = new InstalaceItemCollection
             (
@@ -88,7 +91,8 @@ namespace Centurion_v1._0.Centurion.GUI
                     item.Detal = ((TextBox)e.EditingElement).Text;
 
                 // The saved key "Moduly_Value" comes from the property name, while the loader
-                // reads "moduly_value"; the other keys likewise differ only in case.
+                // reads "moduly_value"; the other keys likewise differ only in case, and
+                // CreateInstalaceItem looks them up regardless of case.
                 Dictionary<string, string> dict = new Dictionary<string, string>
                 {
                     { nameof(item.Detal), item.Detal },

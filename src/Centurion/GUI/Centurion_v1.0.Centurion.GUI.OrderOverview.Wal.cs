@@ -55,11 +55,14 @@ namespace Centurion_v1._0.Centurion.GUI
             // items than are stored.
             if (!JsonModule.TrySerializeJsonStringIntoDynamicDictionary(item, out Dictionary<string, dynamic> deserializedArray))
                 return;
+            // Keys are looked up regardless of case, as the grid saves most of them under its
+            // property names, for example "Detail_stitek" for "detail_stitek".
+            deserializedArray = new Dictionary<string, dynamic>(deserializedArray, StringComparer.OrdinalIgnoreCase);
 
             // Every key is read with the indexer, so one missing key throws and stops the whole
             // load. Stored key spellings differ from the constructor names, for example
-            // "TrueFalseSystema", "fixny_kridlo" and "vlastniPoznamka", and they must match the
-            // stored JSON exactly.
+            // "TrueFalseSystema", "fixny_kridlo" and "vlastniPoznamka", and apart from case they
+            // must match the stored JSON exactly.
             WalItemCollection wi = new WalItemCollection
             (
                 detail_stitek: deserializedArray["detail_stitek"],
@@ -183,8 +186,10 @@ namespace Centurion_v1._0.Centurion.GUI
                     item.Detail_stitek = ((TextBox)e.EditingElement).Text;
 
                 // Keys come from nameof of the properties, for example "Detail_stitek" and
-                // "TrueFalseSystema". They differ from the lower-case keys CreateWalItem reads,
-                // such as "detail_stitek". Renaming a property silently changes the saved key.
+                // "TrueFalseSystema". They differ in case from the keys CreateWalItem reads, such
+                // as "detail_stitek", which it looks up regardless of case; the keys it spells
+                // differently ("fixny_kridlo", "vlastniPoznamka", "barva_*") are written as it
+                // reads them. Renaming a property silently changes the saved key.
                 Dictionary<string, string> dict = new Dictionary<string, string>
                 {
                     { nameof(item.Detail_stitek), item.Detail_stitek },
@@ -206,10 +211,10 @@ namespace Centurion_v1._0.Centurion.GUI
                     { nameof(item.TrueFalseDecor), item.TrueFalseDecor },
                     { nameof(item.TrueFalseST62), item.TrueFalseST62 },
                     { nameof(item.TrueFalsePasky), item.TrueFalsePasky },
-                    { nameof(item.TrueFalseFixniKridlo), item.TrueFalseFixniKridlo },
+                    { "fixny_kridlo", item.TrueFalseFixniKridlo },
                     { nameof(item.TrueFalseZamek), item.TrueFalseZamek },
                     { nameof(item.TrueFalseFlipper), item.TrueFalseFlipper },
-                    { nameof(item.Vlastni_poznamka), item.Vlastni_poznamka },
+                    { "vlastniPoznamka", item.Vlastni_poznamka },
                     { nameof(item.Nazev_pouziteho_skla), item.Nazev_pouziteho_skla },
                     { nameof(item.Pasek_standard_value), item.Pasek_standard_value },
                     { nameof(item.Pasek_standard_true_false), item.Pasek_standard_true_false },
@@ -263,10 +268,10 @@ namespace Centurion_v1._0.Centurion.GUI
                     { nameof(item.Imported_true), item.Imported_true },
                     { nameof(item.Imported_false), item.Imported_false },
                     { nameof(item.Recalculated_true_false), item.Recalculated_true_false },
-                    { nameof(item.BarvaDilnaHlavni), item.BarvaDilnaHlavni },
-                    { nameof(item.BarvaDilnaVnitrek), item.BarvaDilnaVnitrek },
-                    { nameof(item.BarvaDilnaSpodni), item.BarvaDilnaSpodni },
-                    { nameof(item.BarvaDilnaVnejsi), item.BarvaDilnaVnejsi }
+                    { "barva_hlavni", item.BarvaDilnaHlavni },
+                    { "barva_vnitrek", item.BarvaDilnaVnitrek },
+                    { "barva_spodni", item.BarvaDilnaSpodni },
+                    { "barva_vnejsi", item.BarvaDilnaVnejsi }
                 };
 
                 // The list is serialized as a JSON array; the loader reads the column as a keyed
