@@ -144,6 +144,7 @@ namespace Centurion_v1._0.Centurion.GUI
                     { nameof(item.Hloubka), item.Hloubka },
                     { nameof(item.Rozmer_x), item.Rozmer_x },
                     { nameof(item.Rozmer_y), item.Rozmer_y },
+                    { nameof(item.Detail_full), item.Detail_full },
                     { nameof(item.Nazev_ks), item.Nazev_ks },
                     { nameof(item.Kod_koncovky), item.Kod_koncovky },
                     { nameof(item.A_delka_strany_pultu_pro_koncovku_vcetne_rezu), item.A_delka_strany_pultu_pro_koncovku_vcetne_rezu },
