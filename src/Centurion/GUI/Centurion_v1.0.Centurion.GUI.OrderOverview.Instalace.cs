@@ -118,7 +118,11 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private async Task SaveDataGridInstalaceStateAndUpdateDisplay()
         {
-            string serializedJsonArray = JsonModule.SerializeIntoJsonString(JsonArray);
+            // The column is a keyed dictionary of entry strings ("1", "2", ...), the form
+            // DataLoadInstalace reads.
+            string serializedJsonArray = JsonModule.SerializeIntoJsonString(JsonArray
+                .Select((entry, index) => KeyValuePair.Create((index + 1).ToString(), JsonModule.SerializeIntoJsonString(entry)))
+                .ToDictionary());
 
             await MySQLConnector.WriteRowOnTable(
                 MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId,

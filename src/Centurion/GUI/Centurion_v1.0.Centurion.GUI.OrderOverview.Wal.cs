@@ -274,8 +274,7 @@ namespace Centurion_v1._0.Centurion.GUI
                     { "barva_vnejsi", item.BarvaDilnaVnejsi }
                 };
 
-                // The list is serialized as a JSON array; the loader reads the column as a keyed
-                // dictionary of entries.
+                // The list is saved as a keyed dictionary of entries, the form the loader reads.
                 JsonArray.Add(dict);
             }
 
@@ -290,7 +289,11 @@ namespace Centurion_v1._0.Centurion.GUI
         /// </summary>
         private async Task SaveDataGridWalStateAndUpdateDisplay()
         {
-            string serializedJsonArray = JsonModule.SerializeIntoJsonString(JsonArray);
+            // The column is a keyed dictionary of entry strings ("1", "2", ...), the form
+            // DataLoadWal reads.
+            string serializedJsonArray = JsonModule.SerializeIntoJsonString(JsonArray
+                .Select((entry, index) => KeyValuePair.Create((index + 1).ToString(), JsonModule.SerializeIntoJsonString(entry)))
+                .ToDictionary());
 
             await MySQLConnector.WriteRowOnTable(
                 MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId,
