@@ -125,9 +125,10 @@ namespace Centurion_v1._0.Centurion.GUI
 
             foreach (DilnaItemCollection item in DilnaItems)
             {
-                // Workaround to get current value from cell bindings
-                if (e.Column.Header.Equals("Detail_stitek") && ((TextBox)e.EditingElement).Text != item.Detail_stitek)
-                    item.Detail_stitek = ((TextBox)e.EditingElement).Text;
+                // Workaround to get current value from cell bindings: the edited row's values are
+                // written into its item before it is serialized
+                if (e.Row.Item == item && e.EditAction == DataGridEditAction.Commit)
+                    e.Row.BindingGroup.UpdateSources();
 
                 // Keys are nameof of the properties, so they change with any property rename; they
                 // differ in case from the loader's keys, for example "Detail_stitek" against

@@ -86,9 +86,10 @@ namespace Centurion_v1._0.Centurion.GUI
 
             foreach (GrafikaItemCollection item in GrafikaItems)
             {
-                // Workaround to get current value from cell bindings
-                if (e.Column.Header.Equals("Detail") && ((TextBox)e.EditingElement).Text != item.Detal)
-                    item.Detal = ((TextBox)e.EditingElement).Text;
+                // Workaround to get current value from cell bindings: the edited row's values are
+                // written into its item before it is serialized
+                if (e.Row.Item == item && e.EditAction == DataGridEditAction.Commit)
+                    e.Row.BindingGroup.UpdateSources();
 
                 // Keys are nameof the properties, for example "Detal" and "CreatedItem", which
                 // differ in case from the keys the loader reads, such as "detal" and

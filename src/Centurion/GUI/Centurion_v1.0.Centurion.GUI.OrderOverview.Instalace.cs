@@ -86,9 +86,10 @@ namespace Centurion_v1._0.Centurion.GUI
 
             foreach (InstalaceItemCollection item in InstalaceItems)
             {
-                // Workaround to get current value from cell bindings
-                if (e.Column.Header.Equals("Detal") && ((TextBox)e.EditingElement).Text != item.Detal)
-                    item.Detal = ((TextBox)e.EditingElement).Text;
+                // Workaround to get current value from cell bindings: the edited row's values are
+                // written into its item before it is serialized
+                if (e.Row.Item == item && e.EditAction == DataGridEditAction.Commit)
+                    e.Row.BindingGroup.UpdateSources();
 
                 // The saved key "Moduly_Value" comes from the property name, while the loader
                 // reads "moduly_value"; the other keys likewise differ only in case, and

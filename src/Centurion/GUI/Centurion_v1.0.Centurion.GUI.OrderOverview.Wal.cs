@@ -175,15 +175,13 @@ namespace Centurion_v1._0.Centurion.GUI
             JsonArray.Clear();
 
             // The edit has not yet been committed to the binding when this event fires. Without
-            // copying the editor's text, the saved JSON would hold the old value of the edited
-            // cell. Only the "Detail_stitek" column is handled this way, and the value is written
-            // into every item that differs, not only the edited row. The cast to TextBox throws if
-            // that column uses another editor.
+            // writing the edited row's bindings into its item, the saved JSON would hold the old
+            // value of the edited cell.
             foreach (WalItemCollection item in WalItems)
             {
                 // Workaround to get current value from cell bindings
-                if (e.Column.Header.Equals("Detail_stitek") && ((TextBox)e.EditingElement).Text != item.Detail_stitek)
-                    item.Detail_stitek = ((TextBox)e.EditingElement).Text;
+                if (e.Row.Item == item && e.EditAction == DataGridEditAction.Commit)
+                    e.Row.BindingGroup.UpdateSources();
 
                 // Keys come from nameof of the properties, for example "Detail_stitek" and
                 // "TrueFalseSystema". They differ in case from the keys CreateWalItem reads, such
