@@ -47,6 +47,9 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             if (!JsonModule.TrySerializeJsonStringIntoDynamicDictionary(item, out Dictionary<string, dynamic> deserializedArray))
                 return;
+            // Keys are looked up regardless of case, as the grid saves them under its property
+            // names, for example "Detail_stitek" for "detail_stitek".
+            deserializedArray = new Dictionary<string, dynamic>(deserializedArray, StringComparer.OrdinalIgnoreCase);
 
             DilnaItemCollection di = new DilnaItemCollection
             (
@@ -122,13 +125,14 @@ namespace Centurion_v1._0.Centurion.GUI
 
             foreach (DilnaItemCollection item in DilnaItems)
             {
-                // Workaround to get current value from cell bindings
-                if (e.Column.Header.Equals("Detail_stitek") && ((TextBox)e.EditingElement).Text != item.Detail_stitek)
-                    item.Detail_stitek = ((TextBox)e.EditingElement).Text;
+                // Workaround to get current value from cell bindings: the edited row's values are
+                // written into its item before it is serialized
+                if (e.Row.Item == item && e.EditAction == DataGridEditAction.Commit)
+                    e.Row.BindingGroup.UpdateSources();
 
-                // Keys are nameof of the properties, so they change with any property rename and
+                // Keys are nameof of the properties, so they change with any property rename; they
                 // differ in case from the loader's keys, for example "Detail_stitek" against
-                // "detail_stitek".
+                // "detail_stitek", which CreateDilnaItem looks up regardless of case.
                 Dictionary<string, string> dict = new Dictionary<string, string>
                 {
                     { nameof(item.Detail_stitek), item.Detail_stitek },
@@ -141,6 +145,7 @@ namespace Centurion_v1._0.Centurion.GUI
                     { nameof(item.Hloubka), item.Hloubka },
                     { nameof(item.Rozmer_x), item.Rozmer_x },
                     { nameof(item.Rozmer_y), item.Rozmer_y },
+                    { nameof(item.Detail_full), item.Detail_full },
                     { nameof(item.Nazev_ks), item.Nazev_ks },
                     { nameof(item.Kod_koncovky), item.Kod_koncovky },
                     { nameof(item.A_delka_strany_pultu_pro_koncovku_vcetne_rezu), item.A_delka_strany_pultu_pro_koncovku_vcetne_rezu },
@@ -184,7 +189,11 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private async Task SaveDataGridDilnaStateAndUpdateDisplay()
         {
-            string serializedJsonArray = JsonModule.SerializeIntoJsonString(JsonArray);
+            // The column is a keyed dictionary of entry strings ("1", "2", ...), the form
+            // DataLoadDilna reads.
+            string serializedJsonArray = JsonModule.SerializeIntoJsonString(JsonArray
+                .Select((entry, index) => KeyValuePair.Create((index + 1).ToString(), JsonModule.SerializeIntoJsonString(entry)))
+                .ToDictionary());
 
             await MySQLConnector.WriteRowOnTable(
                 MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId,

@@ -41,6 +41,9 @@ namespace Centurion_v1._0.Centurion.GUI
             // the remaining items.
             if (!JsonModule.TrySerializeJsonStringIntoDynamicDictionary(item, out Dictionary<string, dynamic> deserializedArray))
                 return;
+            // Keys are looked up regardless of case, as the grid saves them under its property
+            // names, for example "Detal" for "detal".
+            deserializedArray = new Dictionary<string, dynamic>(deserializedArray, StringComparer.OrdinalIgnoreCase);
 
             GrafikaItemCollection gi = new GrafikaItemCollection
             (
@@ -83,13 +86,14 @@ namespace Centurion_v1._0.Centurion.GUI
 
             foreach (GrafikaItemCollection item in GrafikaItems)
             {
-                // Workaround to get current value from cell bindings
-                if (e.Column.Header.Equals("Detail") && ((TextBox)e.EditingElement).Text != item.Detal)
-                    item.Detal = ((TextBox)e.EditingElement).Text;
+                // Workaround to get current value from cell bindings: the edited row's values are
+                // written into its item before it is serialized
+                if (e.Row.Item == item && e.EditAction == DataGridEditAction.Commit)
+                    e.Row.BindingGroup.UpdateSources();
 
                 // Keys are nameof the properties, for example "Detal" and "CreatedItem", which
                 // differ in case from the keys the loader reads, such as "detal" and
-                // "createdItem".
+                // "createdItem"; CreateGrafikaItem looks them up regardless of case.
                 Dictionary<string, string> dict = new Dictionary<string, string>
                 {
                     { nameof(item.Detal), item.Detal },
@@ -117,7 +121,11 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private async Task SaveDataGridGrafikaStateAndUpdateDisplay()
         {
-            string serializedJsonArray = JsonModule.SerializeIntoJsonString(JsonArray);
+            // The column is a keyed dictionary of entry strings ("1", "2", ...), the form
+            // DataLoadGrafika reads.
+            string serializedJsonArray = JsonModule.SerializeIntoJsonString(JsonArray
+                .Select((entry, index) => KeyValuePair.Create((index + 1).ToString(), JsonModule.SerializeIntoJsonString(entry)))
+                .ToDictionary());
 
             await MySQLConnector.WriteRowOnTable(
                 MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId,

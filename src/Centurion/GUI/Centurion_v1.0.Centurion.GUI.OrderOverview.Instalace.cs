@@ -42,6 +42,9 @@ namespace Centurion_v1._0.Centurion.GUI
             // and stops the load.
             if (!JsonModule.TrySerializeJsonStringIntoDynamicDictionary(item, out Dictionary<string, dynamic> deserializedArray))
                 return;
+            // Keys are looked up regardless of case, as the grid saves them under its property
+            // names, for example "Moduly_Value" for "moduly_value".
+            deserializedArray = new Dictionary<string, dynamic>(deserializedArray, StringComparer.OrdinalIgnoreCase);
 
             InstalaceItemCollection ii = new InstalaceItemCollection
             (
@@ -83,12 +86,14 @@ namespace Centurion_v1._0.Centurion.GUI
 
             foreach (InstalaceItemCollection item in InstalaceItems)
             {
-                // Workaround to get current value from cell bindings
-                if (e.Column.Header.Equals("Detal") && ((TextBox)e.EditingElement).Text != item.Detal)
-                    item.Detal = ((TextBox)e.EditingElement).Text;
+                // Workaround to get current value from cell bindings: the edited row's values are
+                // written into its item before it is serialized
+                if (e.Row.Item == item && e.EditAction == DataGridEditAction.Commit)
+                    e.Row.BindingGroup.UpdateSources();
 
                 // The saved key "Moduly_Value" comes from the property name, while the loader
-                // reads "moduly_value"; the other keys likewise differ only in case.
+                // reads "moduly_value"; the other keys likewise differ only in case, and
+                // CreateInstalaceItem looks them up regardless of case.
                 Dictionary<string, string> dict = new Dictionary<string, string>
                 {
                     { nameof(item.Detal), item.Detal },
@@ -114,7 +119,11 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private async Task SaveDataGridInstalaceStateAndUpdateDisplay()
         {
-            string serializedJsonArray = JsonModule.SerializeIntoJsonString(JsonArray);
+            // The column is a keyed dictionary of entry strings ("1", "2", ...), the form
+            // DataLoadInstalace reads.
+            string serializedJsonArray = JsonModule.SerializeIntoJsonString(JsonArray
+                .Select((entry, index) => KeyValuePair.Create((index + 1).ToString(), JsonModule.SerializeIntoJsonString(entry)))
+                .ToDictionary());
 
             await MySQLConnector.WriteRowOnTable(
                 MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId,
