@@ -127,7 +127,7 @@ namespace Centurion_v1._0
             return stringWithReplacment;
         }
 
-        public static int RemoveFirstDigits(long number, int count)
+        public static long RemoveFirstDigits(long number, int count)
         {
             string numberStr = number.ToString();
 
@@ -137,7 +137,7 @@ namespace Centurion_v1._0
             }
 
             numberStr = numberStr.Substring(count);
-            return int.Parse(numberStr);
+            return long.Parse(numberStr);
         }
 
         public static int RemoveLastDigits(long number, int count)

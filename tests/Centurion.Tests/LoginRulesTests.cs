@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Centurion.Tests
 {
-    /// <summary>The input rules LoginAttempt applies before it asks the sign-in service.</summary>
+    /// <summary>The input rules LoginAttempt applies before it asks the sign-in service, and Tools' number helpers.</summary>
     public class LoginRulesTests
     {
         [Fact]
@@ -24,6 +24,12 @@ namespace Centurion.Tests
             Assert.False(Tools.CheckPasswordValidity("Adminxyz!"));
             Assert.False(Tools.CheckPasswordValidity("Admin1234"));
             Assert.False(Tools.CheckPasswordValidity("Admin123! "));
+        }
+
+        [Fact]
+        public void FirstDigitsRemovedFromALongNumberLeaveTheRest()
+        {
+            Assert.Equal(23456789012, Tools.RemoveFirstDigits(123456789012, 1));
         }
     }
 }
