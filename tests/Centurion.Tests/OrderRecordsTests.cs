@@ -27,6 +27,22 @@ namespace Centurion.Tests
         }
 
         [Fact]
+        public async Task HistoryAndChatKeepEveryRecordFromANullColumnAndWithinOneSecond()
+        {
+            string orderId = await NewOrder();
+            await MySQLConnector.CustomQuery(MySQLDefaults.ordersDatabaseName, "UPDATE `active` SET `history` = 'null', `chat` = 'null' WHERE `id` = " + orderId + ";");
+
+            await OrderItemHandler.CreateHistoryRecord(orderId, "admin", "Změna statusu");
+            await OrderItemHandler.CreateHistoryRecord(orderId, "admin", "Změna priority");
+            await OrderItemHandler.CreateChatRecord(orderId, "admin", "Hotovo");
+            await OrderItemHandler.CreateChatRecord(orderId, "admin", "Předáno");
+
+            var order = await OrderItemHandler.GetOrderDataById(orderId);
+            Assert.Equal(2, JsonModule.DeserializeIntoDictionary(order["history"]).Count);
+            Assert.Equal(2, JsonModule.DeserializeIntoDictionary(order["chat"]).Count);
+        }
+
+        [Fact]
         public async Task StatusAndPriorityChangesAreStored()
         {
             string orderId = await NewOrder();

@@ -204,14 +204,17 @@ namespace Centurion_v1._0.Centurion.App
 
             var orderdata = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId);
 
-            var history = JsonModule.DeserializeIntoDictionary(orderdata["history"]);
+            // A history column holding the JSON literal null starts an empty history.
+            var history = JsonModule.DeserializeIntoDictionary(orderdata["history"]) ?? new Dictionary<string, string>();
 
             // Stored as "userId | action"; the loader splits on '|' and trims the id.
             string parsedrecord = userData["id"] + " | " + action;
 
-            // The server time string is the dictionary key, so a second record with the identical
-            // time string throws on Add.
-            history.Add(ServerTime.GetNetworkTime().ToString(), parsedrecord);
+            // The server time string is the dictionary key; a second record within the same second
+            // takes a counter after the time, so neither is lost.
+            string time = ServerTime.GetNetworkTime().ToString(), key = time;
+            for (int i = 2; history.ContainsKey(key); i++) { key = time + " (" + i + ")"; }
+            history.Add(key, parsedrecord);
 
             string parsedhistory = JsonModule.SerializeDictionary(history);
 
@@ -337,12 +340,14 @@ namespace Centurion_v1._0.Centurion.App
             var orderdata = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId);
             var userData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlUsersTableName, "username", username);
 
-            var chatLog = JsonModule.DeserializeIntoDictionary(orderdata["chat"]);
+            var chatLog = JsonModule.DeserializeIntoDictionary(orderdata["chat"]) ?? new Dictionary<string, string>();
 
             string parsedrecord = userData["id"] + " | " + message;
 
-            // A duplicate timestamp key throws here, and nothing is written in that case.
-            chatLog.Add(ServerTime.GetNetworkTime().ToString(), parsedrecord);
+            // Two messages within the same second: the later one takes a counter after the time.
+            string time = ServerTime.GetNetworkTime().ToString(), key = time;
+            for (int i = 2; chatLog.ContainsKey(key); i++) { key = time + " (" + i + ")"; }
+            chatLog.Add(key, parsedrecord);
 
             string parsedChatLog = JsonModule.SerializeDictionary(chatLog);
 
