@@ -102,6 +102,8 @@ namespace Centurion_v1._0
             {
                 Credentials = tokenAuth
             };
+            // The updater is started only when the listing and every download succeeded.
+            bool downloaded = true;
             try
             {
                 var repoContents = await githubClient.Repository.Content.GetAllContents(owner, repo, appFolder);
@@ -129,6 +131,7 @@ namespace Centurion_v1._0
                             catch (Exception error)
                             {
                                 Console.WriteLine($"An error occurred during file download: {error.Message}");
+                                downloaded = false;
                             }
                         }
                     }
@@ -137,6 +140,13 @@ namespace Centurion_v1._0
             catch (Exception ex)
             {
                 Console.WriteLine($"An error occurred in AFFR: {ex.Message}");
+                downloaded = false;
+            }
+
+            if (!downloaded)
+            {
+                (System.Windows.Application.Current.MainWindow as MainWindow)?.HandleNotification("Error", "Aktualizaci se nepodařilo stáhnout.");
+                return;
             }
 
             System.Diagnostics.Process.Start(Directory.GetCurrentDirectory() + $"/Updater.exe");
