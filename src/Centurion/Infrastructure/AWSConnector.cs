@@ -122,7 +122,7 @@ namespace Centurion_v1._0.Centurion.Infrastructure
         }
 
         /// <summary>
-        /// Reads every record in the table with a single scan request. Returns null, not an empty
+        /// Reads every record in the table, scan page after scan page. Returns null, not an empty
         /// list, when there are no items, when there is no client and when the call fails.
         /// </summary>
         public static async Task<List<Document>> FetchTableContent(string tableName)
@@ -146,6 +146,14 @@ namespace Centurion_v1._0.Centurion.Infrastructure
             {
                 var response = await mainWindow.client.ScanAsync(request).ConfigureAwait(false);
                 var items = response.Items;
+
+                // A scan page ends at 1 MB; the next one starts after its last evaluated key.
+                while (response.LastEvaluatedKey?.Count > 0)
+                {
+                    request.ExclusiveStartKey = response.LastEvaluatedKey;
+                    response = await mainWindow.client.ScanAsync(request).ConfigureAwait(false);
+                    items.AddRange(response.Items);
+                }
 
                 // An empty table is reported as null. ProcessInt relies on this, because its null
                 // check is what keeps Max and Min away from an empty list.
@@ -373,7 +381,7 @@ namespace Centurion_v1._0.Centurion.Infrastructure
             }
 
             // Any error from the existence check reads as "absent", so creation is then attempted
-            // and a failure is only logged to the console.
+            // and a failure is reported like the other errors.
             if (await CheckTableExists(tableName))
             {
                 Console.WriteLine("Table already exists. Creation aborted.");
@@ -413,9 +421,13 @@ namespace Centurion_v1._0.Centurion.Infrastructure
             }
             catch (AmazonDynamoDBException ex)
             {
-                // Creation errors, such as a name that is already taken, are written to the
-                // console only and never shown to the user.
+                // Creation errors, such as a name that is already taken, are shown to the user.
                 Console.WriteLine("Error creating table: " + ex.Message);
+
+                mainWindow.Dispatcher.Invoke(() =>
+                {
+                    mainWindow.HandleNotification("Error", "Error: CreateTable - " + ex.Message);
+                });
             }
         }
 
@@ -453,13 +465,13 @@ namespace Centurion_v1._0.Centurion.Infrastructure
                 return;
             }
 
-            // The key here is always built as a string (S), whatever primaryVariableType says.
+            // The key follows primaryVariableType, as in the existence check above.
             var request = new UpdateItemRequest
             {
                 TableName = tableName,
                 Key = new Dictionary<string, AttributeValue>
                 {
-                    { primaryVariableName, new AttributeValue { S = primaryVariableId } }
+                    { primaryVariableName, primaryVariableType == "number" ? new AttributeValue { N = primaryVariableId } : new AttributeValue { S = primaryVariableId } }
                 },
                 UpdateExpression = "SET " + attributeName + " = :newValue",
                 ExpressionAttributeValues = new Dictionary<string, AttributeValue>
