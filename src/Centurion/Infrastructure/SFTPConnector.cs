@@ -466,6 +466,8 @@ namespace Centurion_v1._0.Centurion.Infrastructure
                             }
                             catch (Exception ex)
                             {
+                                // A file that does not decode leaves no half-built image behind.
+                                bitmapImage = null;
                                 Console.WriteLine($"Exception during file download: {ex.Message}");
                                 NotifyMainWindow("Error", $"Chyba SFTP konektoru: {ex.Message}");
                             }
