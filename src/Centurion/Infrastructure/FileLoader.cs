@@ -110,7 +110,16 @@ namespace Centurion_v1._0.Centurion.Infrastructure
                             {
                                 UseShellExecute = true
                             };
-                            Process.Start(startInfo);
+                            try
+                            {
+                                Process.Start(startInfo);
+                            }
+                            catch (Exception ex)
+                            {
+                                // A file removed since the listing, or one with no program to open it.
+                                var mainWindow = Application.Current.MainWindow as MainWindow;
+                                mainWindow.Dispatcher.Invoke(() => mainWindow.HandleNotification("Error", "Soubor se nepodařilo otevřít. Error: " + $"{ex}"));
+                            }
                         };
                         rightSidePanel.Children.Add(openFileBtn);
 
