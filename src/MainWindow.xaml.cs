@@ -157,6 +157,8 @@ namespace Centurion_v1._0
             if (loginCounter != 0){
                 HandleNotification("Success", "Uživatel úspěšně odhlášen.");
             }
+            // A signed-in session ends here, so the next sign-in has its five attempts again.
+            loginCounter = 0;
         }
 
         
