@@ -30,7 +30,7 @@ namespace Centurion.Tests
         public async Task HistoryAndChatKeepEveryRecordFromANullColumnAndWithinOneSecond()
         {
             string orderId = await NewOrder();
-            await MySQLConnector.CustomQuery(MySQLDefaults.ordersDatabaseName, "UPDATE `active` SET `history` = 'null', `chat` = 'null' WHERE `id` = " + orderId + ";");
+            await MySQLConnector.CustomQuery(MySQLDefaults.ordersDatabaseName, "UPDATE `active` SET `history` = 'null', `chat` = 'null' WHERE `id` = @value;", orderId);
 
             await OrderItemHandler.CreateHistoryRecord(orderId, "admin", "Změna statusu");
             await OrderItemHandler.CreateHistoryRecord(orderId, "admin", "Změna priority");
