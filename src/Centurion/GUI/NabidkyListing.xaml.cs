@@ -78,6 +78,8 @@ namespace Centurion_v1._0.Centurion.GUI
         /// </summary>
         private void DataGrid_PreviewMouseDoubleClick(object sender, RoutedEventArgs e)
         {
+            // A double-click outside the rows (header, empty space) leaves the selected row closed.
+            if (ItemsControl.ContainerFromElement(dataGridNabidkaItems, e.OriginalSource as DependencyObject) == null) return;
             NabidkaItemModel item = dataGridNabidkaItems.SelectedItem as NabidkaItemModel;
             if (item != null) {
                 NabidkaOverview nabidkaOverview = new NabidkaOverview {
