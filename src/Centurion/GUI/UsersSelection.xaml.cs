@@ -41,6 +41,8 @@ namespace Centurion_v1._0.Centurion.GUI {
             // set before Loaded fires.
             employeeList.RemoveAll(doc => ExceptionsList.Any(ui => ui is Grid grid && grid.Tag is string tag && tag == doc["username"]));
 
+            // Loaded runs again when the control is re-added, so the list is refilled, not appended to.
+            usersListbox.Items.Clear();
             foreach (var box in employeeList) {
 
                 ListBoxItem mailbox = new ListBoxItem();
