@@ -282,11 +282,6 @@ namespace Centurion_v1._0.Centurion.GUI
         // Item controls
         private async Task AddNewMaterialItem(string materialType)
         {
-            var list = stackpanelMaterialItems.Children.Cast<UIElement>().ToList();
-
-            
-            int counter = list.Count();
-
             Grid grid = new Grid();
             grid.Margin = new Thickness(1);
             grid.Tag = materialType;
@@ -322,7 +317,10 @@ namespace Centurion_v1._0.Centurion.GUI
             comboBox.SelectedIndex = index;
             comboBox.SelectionChanged += ItemSelectionChanged;
             // Counter is the number of rows before this one, so it is the zero-based position this
-            // row will take in the panel.
+            // row will take in the panel. It is counted after the read, so two adds in quick
+            // succession get positions of their own.
+            var list = stackpanelMaterialItems.Children.Cast<UIElement>().ToList();
+            int counter = list.Count();
             comboBox.Tag = counter;
 
             // Remove button
@@ -364,11 +362,6 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private async Task AddNewSubItem(string workType)
         {
-            var list = stackpanelZadani.Children.Cast<UIElement>().ToList();
-
-
-            int counter = list.Count();
-
             // Create a new grid
             Grid workLine = new Grid();
 
@@ -402,6 +395,9 @@ namespace Centurion_v1._0.Centurion.GUI
             // entry, and the handler is attached only after the initial selection.
             comboBlock.SelectedIndex = index;
             comboBlock.SelectionChanged += ItemSelectionChanged;
+            // Counted after the read, as for the material rows.
+            var list = stackpanelZadani.Children.Cast<UIElement>().ToList();
+            int counter = list.Count();
             comboBlock.Tag = counter;
 
             // Remove button
