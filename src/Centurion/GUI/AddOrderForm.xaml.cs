@@ -391,16 +391,16 @@ namespace Centurion_v1._0.Centurion.GUI
         }
 
         /// <summary>
-        /// Clears before fetching, so repeated clicks on the production checkbox rebuild the list
-        /// and do not append to it.
+        /// Clears once the machines are read, so repeated clicks on the production checkbox, even
+        /// while an earlier read is pending, rebuild the list and do not append to it.
         /// </summary>
         private async void LoadEvidenceZarizeni()
         {
-            stackPanelEvidenceStroje.Children.Clear();
             panelEvidenceZarizeni.Visibility = Visibility.Visible;
 
             // Machines come in id order, as the application settings keep them.
             var machines = await MySQLConnector.ReadFullTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlWorkMachinesTypesTableName);
+            stackPanelEvidenceStroje.Children.Clear();
 
             foreach (var doc in machines.Values)
             {
