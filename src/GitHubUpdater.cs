@@ -167,7 +167,17 @@ namespace Centurion_v1._0
             {
                 Credentials = tokenAuth
             };
-            await githubClient.Issue.Create(owner, repo, newIssue);
+            try
+            {
+                await githubClient.Issue.Create(owner, repo, newIssue);
+            }
+            catch (Exception ex)
+            {
+                // A refused ticket (an empty title, for example) or no connection is reported
+                // instead of ending the program.
+                Console.WriteLine($"An error occurred in HandleNewIssue: {ex.Message}");
+                (System.Windows.Application.Current.MainWindow as MainWindow)?.HandleNotification("Error", "Požadavek se nepodařilo odeslat.");
+            }
         }
     }
 }

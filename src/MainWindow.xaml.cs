@@ -474,18 +474,25 @@ namespace Centurion_v1._0
         }
 
 
-        private void ButtonUpdate_Clicked(object sender, RoutedEventArgs e)
+        private async void ButtonUpdate_Clicked(object sender, RoutedEventArgs e)
         {
             Dispatcher.Invoke(() =>
             {
                 HandleUpdateInProgress();
             });
 
-            Dispatcher.Invoke(() =>
+            await Dispatcher.Invoke(() =>
             {
-                GitHubUpdater.HandleNewVersion();
+                return GitHubUpdater.HandleNewVersion();
             });
+
+            // HandleNewVersion comes back only when the update could not be downloaded: the
+            // update is offered again.
+            updateTimer.Stop();
+            HandleAvailableUpdate();
         }
+
+        private DispatcherTimer updateTimer;
 
         private void HandleUpdateInProgress()
         {
@@ -513,6 +520,7 @@ namespace Centurion_v1._0
 
             // Spuštění timeru pro animaci
             timer.Start();
+            updateTimer = timer;
         }
 
         //####################
