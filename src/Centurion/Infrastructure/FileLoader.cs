@@ -238,8 +238,14 @@ namespace Centurion_v1._0.Centurion.Infrastructure
 
                     customDialog.SavingConfirmed += async (testest, filePath) =>
                     {
-                        // The whole remote file is held in memory before it is written; a failed
-                        // download writes an empty or partial local file instead of raising here.
+                        // The whole remote file is held in memory before it is written; a file gone
+                        // since the listing is reported, and no local file is written for it.
+                        if (!await SFTPConnector.CheckFileExists(path))
+                        {
+                            var mainWindow = Application.Current.MainWindow as MainWindow;
+                            mainWindow.Dispatcher.Invoke(() => mainWindow.HandleNotification("Error", "Soubor nenalezen."));
+                            return;
+                        }
                         var memoryStream = await SFTPConnector.DownloadIntoMemory(path);
                         try
                         {
