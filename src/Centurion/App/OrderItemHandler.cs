@@ -133,9 +133,8 @@ namespace Centurion_v1._0.Centurion.App
                 Margin = new System.Windows.Thickness(5),
             };
 
-            // The avatar path uses the username as given; FetchProfilePicture lower-cases it, so
-            // the two can point at different folders for mixed-case names.
-            var userAvatar = await SFTPConnector.LoadImageIntoMemory("//docker/users/" + user + "/profile.png");
+            // The avatar path lower-cases the username, as the user's folder and FetchProfilePicture do.
+            var userAvatar = await SFTPConnector.LoadImageIntoMemory("//docker/users/" + user.ToLower() + "/profile.png");
             var UserAvatar = new System.Windows.Controls.Image
             {
                 Source = userAvatar,
@@ -272,7 +271,7 @@ namespace Centurion_v1._0.Centurion.App
                 Margin = new System.Windows.Thickness(5),
             };
 
-            var userAvatar = await SFTPConnector.LoadImageIntoMemory("//docker/users/" + userData["username"] + "/profile.png");
+            var userAvatar = await SFTPConnector.LoadImageIntoMemory("//docker/users/" + userData["username"].ToLower() + "/profile.png");
             var UserAvatar = new System.Windows.Controls.Image
             {
                 Source = userAvatar,
