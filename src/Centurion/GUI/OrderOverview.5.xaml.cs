@@ -113,7 +113,7 @@ namespace Centurion_v1._0.Centurion.GUI
                 employeesLine = employeesLine.Substring(2);
 
 
-            InstalaceItems.Add(new InstalaceItemModel { Produkt = item.Produkt, Address = item.Address, Material = materialLine, PlannedDateTime = item.PlannedDateTime, ExpectedTime = item.ExpectedTime, Employees = employeesLine, RealTime = item.RealTime, Doprava = item.Doprava, MaterialRaw = materialInDynamics, EmployeesRaw = employeesInDynamics });
+            InstalaceItems.Add(new InstalaceItemModel { Produkt = item.Produkt, Address = item.Address, Material = materialLine, PlannedDateTime = item.PlannedDateTime, ExpectedTime = item.ExpectedTime, Employees = employeesLine, RealTime = item.RealTime, Doprava = item.Doprava, MaterialRaw = materialInDynamics, EmployeesRaw = employeesInDynamics, RowForegroundColor = Brushes.Black });
         }
 
         private async Task DeleteInstalaceItem()
