@@ -1,6 +1,7 @@
 using Amazon.DynamoDBv2.DocumentModel;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -29,7 +30,7 @@ namespace Centurion_v1._0.Design.Forms
         private async void Save_Click(object sender, RoutedEventArgs e)
         {
             // The customer row is built from the raw text boxes. Only the name, date, maturity and
-            // discount are validated; the last two must be whole numbers, as they are stored as numbers.
+            // discount are validated; the last two must be numbers, as they are stored as numbers.
             string itemName = textboxName.Text;
             string itemAddress = textboxAddress.Text;
             string itemMainContact = textboxMainContact.Text;
@@ -45,7 +46,7 @@ namespace Centurion_v1._0.Design.Forms
             var contactAttributeValues = itemContacts.Select(tag => new Amazon.DynamoDBv2.Model.AttributeValue { S = tag }).ToList();
             if (!Tools.CheckUsernameValidity(itemName)) { Console.WriteLine("Error itemName"); return; }
             if (!Tools.CheckReturnTrue(itemSince)) { Console.WriteLine("Error itemSince"); return; }
-            if (!int.TryParse(itemMatur, out int matur) || !int.TryParse(itemDiscount, out int discount)) { Console.WriteLine("Error itemMatur or itemDiscount"); return; }
+            if (!decimal.TryParse(itemMatur, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal matur) || !decimal.TryParse(itemDiscount, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal discount)) { Console.WriteLine("Error itemMatur or itemDiscount"); return; }
 
             string tableName = "Customers";
             List<Document> customers = await AWSConnector.FetchTableContent(tableName);
@@ -68,8 +69,8 @@ namespace Centurion_v1._0.Design.Forms
                { "CustomerAddress", new Amazon.DynamoDBv2.Model.AttributeValue { S = itemAddress } },
                { "CustomerMainContact", new Amazon.DynamoDBv2.Model.AttributeValue { S = itemMainContact } },
                { "CustomerContact", new Amazon.DynamoDBv2.Model.AttributeValue { L = contactAttributeValues } },
-               { "CustomerMatur", new Amazon.DynamoDBv2.Model.AttributeValue { N = matur.ToString() } },
-               { "CustomerDiscount", new Amazon.DynamoDBv2.Model.AttributeValue { N = discount.ToString() } },
+               { "CustomerMatur", new Amazon.DynamoDBv2.Model.AttributeValue { N = matur.ToString(CultureInfo.InvariantCulture) } },
+               { "CustomerDiscount", new Amazon.DynamoDBv2.Model.AttributeValue { N = discount.ToString(CultureInfo.InvariantCulture) } },
                { "CustomerOrders", new Amazon.DynamoDBv2.Model.AttributeValue { IsLSet = true } }
             };
             await AWSConnector.AddTableItem(tableName, itemData, "CustomerName", primaryKey, "string");
