@@ -55,6 +55,8 @@ namespace Centurion_v1._0.Centurion.GUI
         private async void Save_Click(object sender, RoutedEventArgs e)
         {
             if (!CheckFormValues()) { buttonSave.IsEnabled = false; return; };
+            // Off while the insert runs, so a second click does not add the customer twice.
+            buttonSave.IsEnabled = false;
 
             Dictionary<string, dynamic> contactsDictionary = new();
             ContactItemModel contact = new ContactItemModel(textboxMainContact.Text, "-", textboxPhone.Text,textboxEmail.Text);
