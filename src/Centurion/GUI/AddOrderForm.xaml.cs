@@ -84,6 +84,8 @@ namespace Centurion_v1._0.Centurion.GUI
 
             if (!CheckPriznakyField())
                 return;
+            // Off while the order is written, so a second click does not save it twice.
+            ((Button)sender).IsEnabled = false;
 
             string selectedCustomer = ((ComboBoxItem)comboboxCustomers.SelectedItem).Tag.ToString();
             string selectedDeadline = datepickerDeadline.Text;
@@ -378,12 +380,13 @@ namespace Centurion_v1._0.Centurion.GUI
         }
 
         /// <summary>
-        /// The contacts combo lists the selected customer's contacts.
+        /// The contacts combo lists the selected customer's contacts; it is cleared once they are
+        /// read, so a quick change of customer lists only the last one's.
         /// </summary>
         private async void LoadContacts(string customerId)
         {
-            comboboxContacts.Items.Clear();
             var customer = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName, "id", customerId);
+            comboboxContacts.Items.Clear();
             foreach (var contact in App.JsonModule.DeserializeIntoDynamicDictionary(customer["contacts"]).Values)
             {
                 comboboxContacts.Items.Add(new ComboBoxItem { Content = (string)contact["Name"] });
