@@ -356,6 +356,11 @@ namespace Centurion_v1._0.Centurion.GUI {
         }
 
         private async void SaveButton_Clicked(object sender, EventArgs e) {
+            // Maturity and discount are whole-number columns; other text would fail the whole update.
+            if (!int.TryParse(textBoxMatur.Text, out _) || !int.TryParse(textBoxDiscount.Text, out _)) {
+                mainWindow.HandleNotification("Error", "Splatnost a sleva musí být celá čísla.");
+                return;
+            }
             await UploadCustomerChanges();
             btnSave.IsEnabled = false;
         }
