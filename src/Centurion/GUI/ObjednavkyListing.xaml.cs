@@ -78,6 +78,8 @@ namespace Centurion_v1._0.Centurion.GUI
         /// </summary>
         private void DataGrid_PreviewMouseDoubleClick(object sender, RoutedEventArgs e)
         {
+            // A double-click outside the rows (header, empty space) leaves the selected row closed.
+            if (ItemsControl.ContainerFromElement(dataGridObjednavkaItems, e.OriginalSource as DependencyObject) == null) return;
             ObjednavkaItemModel item = dataGridObjednavkaItems.SelectedItem as ObjednavkaItemModel;
             if (item != null) {
                 ObjednavkaOverview objednavkaOverview = new ObjednavkaOverview {
