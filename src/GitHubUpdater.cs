@@ -145,7 +145,7 @@ namespace Centurion_v1._0
 
             if (!downloaded)
             {
-                (System.Windows.Application.Current.MainWindow as MainWindow)?.HandleNotification("Error", "Aktualizaci se nepodařilo stáhnout.");
+                NotifyMainWindow("Error", "Aktualizaci se nepodařilo stáhnout.");
                 return;
             }
 
@@ -176,8 +176,15 @@ namespace Centurion_v1._0
                 // A refused ticket (an empty title, for example) or no connection is reported
                 // instead of ending the program.
                 Console.WriteLine($"An error occurred in HandleNewIssue: {ex.Message}");
-                (System.Windows.Application.Current.MainWindow as MainWindow)?.HandleNotification("Error", "Požadavek se nepodařilo odeslat.");
+                NotifyMainWindow("Error", "Požadavek se nepodařilo odeslat.");
             }
+        }
+
+        // Reports to the main window, as the connectors do; a method of its own, so the async
+        // methods above need no window types until an error is reported.
+        private static void NotifyMainWindow(string title, string message)
+        {
+            (System.Windows.Application.Current?.MainWindow as MainWindow)?.HandleNotification(title, message);
         }
     }
 }
