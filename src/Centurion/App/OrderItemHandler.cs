@@ -209,11 +209,8 @@ namespace Centurion_v1._0.Centurion.App
             // Stored as "userId | action"; the loader splits on '|' and trims the id.
             string parsedrecord = userData["id"] + " | " + action;
 
-            // The server time string is the dictionary key; a second record within the same second
-            // takes a counter after the time, so neither is lost.
-            string time = ServerTime.GetNetworkTime().ToString(), key = time;
-            for (int i = 2; history.ContainsKey(key); i++) { key = time + " (" + i + ")"; }
-            history.Add(key, parsedrecord);
+            // The server time string is the dictionary key (see NewTimeKey).
+            history.Add(NewTimeKey(history), parsedrecord);
 
             string parsedhistory = JsonModule.SerializeDictionary(history);
 
@@ -343,10 +340,7 @@ namespace Centurion_v1._0.Centurion.App
 
             string parsedrecord = userData["id"] + " | " + message;
 
-            // Two messages within the same second: the later one takes a counter after the time.
-            string time = ServerTime.GetNetworkTime().ToString(), key = time;
-            for (int i = 2; chatLog.ContainsKey(key); i++) { key = time + " (" + i + ")"; }
-            chatLog.Add(key, parsedrecord);
+            chatLog.Add(NewTimeKey(chatLog), parsedrecord);
 
             string parsedChatLog = JsonModule.SerializeDictionary(chatLog);
 
@@ -354,6 +348,17 @@ namespace Centurion_v1._0.Centurion.App
 
             await MySQLConnector.CustomQuery(MySQLDefaults.ordersDatabaseName, query);
 
+        }
+
+        /// <summary>
+        /// The key of a new history or chat record: the server time; a second record within the
+        /// same second takes a counter after the time, so neither is lost.
+        /// </summary>
+        private static string NewTimeKey(Dictionary<string, string> records)
+        {
+            string time = ServerTime.GetNetworkTime().ToString(), key = time;
+            for (int i = 2; records.ContainsKey(key); i++) { key = time + " (" + i + ")"; }
+            return key;
         }
     }
 }
