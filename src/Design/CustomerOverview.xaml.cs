@@ -147,12 +147,12 @@ namespace Centurion_v1._0.Design
                 Button stackButton = new Button();
                 stackButton.Background = Brushes.Transparent;
 
-                Document orderrDetails = await AWSConnector.FetchTableItem(ordersTableName, "Id", order, "number");
+                Document orderDetails = await AWSConnector.FetchTableItem(ordersTableName, "Id", order, "number");
 
                 stackButton.HorizontalContentAlignment = HorizontalAlignment.Left;
-                stackButton.Content = order + $" - {(string)orderrDetails["Customer"]}" + $" - {(string)orderrDetails["Subject"]}";
+                stackButton.Content = order + $" - {(string)orderDetails["Customer"]}" + $" - {(string)orderDetails["Subject"]}";
 
-                if ((string)orderrDetails["Priority"] == "1")
+                if ((string)orderDetails["Priority"] == "1")
                 {
                     stackButton.Background = new SolidColorBrush(System.Windows.Media.Color.FromRgb(251, 121, 121));
                 }
