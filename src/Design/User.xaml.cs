@@ -84,15 +84,15 @@ namespace Centurion_v1._0.Design
             // Setting name comes from the control name minus its prefix, so
             // "checkboxUserTestSettings" writes to "TestSettings"; renaming the control changes
             // which item is written.
-            string chechBoxName = Tools.RemoveString(checkBox.Name, "checkboxUser");
+            string settingName = Tools.RemoveString(checkBox.Name, "checkboxUser");
             // A null (indeterminate) state is stored as false.
             bool value = checkBox.IsChecked.GetValueOrDefault();
 
-            Console.WriteLine("Clicked: " +  chechBoxName);
+            Console.WriteLine("Clicked: " +  settingName);
             Console.WriteLine("Set to: " + value.ToString());
 
             // Modify test setting.
-            AWSConnector.ModifyTableItemBool(this.username.ToLower(), "Resource", chechBoxName, "IsActive", value, "string");
+            AWSConnector.ModifyTableItemBool(this.username.ToLower(), "Resource", settingName, "IsActive", value, "string");
         }
 
         private void backButton_Clicked(object sender, EventArgs e)
