@@ -578,8 +578,8 @@ namespace Centurion_v1._0.Design
             List<AttributeValue> userOrders = userOrdersList.Select(tag => new AttributeValue { N = tag }).ToList();
             await AWSConnector.ModifyTableItemListReplace("Users", "Username", removedUsername, "Orders", userOrders, "string");
             // uloz zakaznika pracovnika
-            List<AttributeValue> orderEmplyees = orderUsersList.Select(tag => new AttributeValue { S = tag }).ToList();
-            await AWSConnector.ModifyTableItemListReplace("Orders", "Id", OrderId, "Employees", orderEmplyees, "number");
+            List<AttributeValue> orderEmployees = orderUsersList.Select(tag => new AttributeValue { S = tag }).ToList();
+            await AWSConnector.ModifyTableItemListReplace("Orders", "Id", OrderId, "Employees", orderEmployees, "number");
             // aktualizuj zakazku
             employeeList.RemoveAt(position - 1);
             List<string> userList = new List<string>();
