@@ -565,8 +565,7 @@ namespace Centurion_v1._0.Design
             Grid removedGrid = employeeList[position - 1] as Grid;
             // Lower-cased so it matches the form stored in the Employees list and the Users key.
             string removedUsername = removedGrid.Tag.ToString().ToLower();
-            Document temporaryDoc = await AWSConnector.FetchTableItem("Users", "Username", removedUsername, "string");
-            Document userDoc = temporaryDoc;
+            Document userDoc = await AWSConnector.FetchTableItem("Users", "Username", removedUsername, "string");
             Document orderDoc = await AWSConnector.FetchTableItem("Orders", "Id", OrderId, "number");
             List<string> userOrdersList = userDoc["Orders"].AsListOfString();
             List<string> orderUsersList = orderDoc["Employees"].AsListOfString();
@@ -598,8 +597,7 @@ namespace Centurion_v1._0.Design
         /// </summary>
         private async void UsersSelection_ItemSelected(object sender, string selectedItem)
         {
-            Document temporaryDoc = await AWSConnector.FetchTableItem("Users", "Username", selectedItem, "string");
-            Document user = temporaryDoc;
+            Document user = await AWSConnector.FetchTableItem("Users", "Username", selectedItem, "string");
             // aktualizuj uzivatelovo
             AddEmployee(user);
             // uloz uzivateli
