@@ -288,8 +288,7 @@ namespace Centurion_v1._0.Design
             List<AttributeValue> listGrafikaItems = orderGrafikaItems.Select(tag => new AttributeValue { S = tag }).ToList();
             List<string> orderPrintItems = order["PrintItems"].AsListOfString();
             List<AttributeValue> listPrintItems = orderPrintItems.Select(tag => new AttributeValue { S = tag }).ToList();
-            Dictionary<string, AttributeValue> orderData = new Dictionary<string, AttributeValue>();
-            orderData = new Dictionary<string, AttributeValue>
+            Dictionary<string, AttributeValue> orderData = new Dictionary<string, AttributeValue>
             {
                 { "Id", new AttributeValue { N = OrderId } },
                 { "Customer", new AttributeValue { S = itemCustomer } },
