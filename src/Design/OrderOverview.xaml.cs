@@ -82,7 +82,7 @@ namespace Centurion_v1._0.Design
             datepickerDeadline.Text = (string)order["Deadline"];
             // Priority is stored as a 1-based string and the priority list is sorted by Id, so the
             // combo index is one less. For example, priority "3" selects index 2.
-            comboboxPriority.SelectedIndex = (int.Parse((string)order["Priority"])) - 1;
+            comboboxPriority.SelectedIndex = int.Parse((string)order["Priority"]) - 1;
             // Status is stored as a number that is used directly as the combo index. This matches
             // the Statuses table sorted by Id from 0.
             comboboxStatus.SelectedIndex = int.Parse((string)order["Status"]);
