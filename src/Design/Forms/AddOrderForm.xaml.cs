@@ -80,7 +80,6 @@ namespace Centurion_v1._0.Design.Forms
                 { "PrintItems", new Amazon.DynamoDBv2.Model.AttributeValue { IsLSet = true } },
                 { "WorkItems", new Amazon.DynamoDBv2.Model.AttributeValue { IsLSet = true } }
             };
-            string primaryKey = itemId;
             var itemIdList = new List<string> { itemId };
             var listIds = itemIdList.Select(tag => new Amazon.DynamoDBv2.Model.AttributeValue { N = tag }).ToList();
             // The order row reserved by SetOrderNumber is overwritten with the full data. After
