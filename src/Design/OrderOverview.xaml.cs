@@ -82,7 +82,7 @@ namespace Centurion_v1._0.Design
             datepickerDeadline.Text = (string)order["Deadline"];
             // Priority is stored as a 1-based string and the priority list is sorted by Id, so the
             // combo index is one less. For example, priority "3" selects index 2.
-            comboboxPriority.SelectedIndex = (int.Parse((string)order["Priority"])) - 1;
+            comboboxPriority.SelectedIndex = int.Parse((string)order["Priority"]) - 1;
             // Status is stored as a number that is used directly as the combo index. This matches
             // the Statuses table sorted by Id from 0.
             comboboxStatus.SelectedIndex = int.Parse((string)order["Status"]);
@@ -288,8 +288,7 @@ namespace Centurion_v1._0.Design
             List<AttributeValue> listGrafikaItems = orderGrafikaItems.Select(tag => new AttributeValue { S = tag }).ToList();
             List<string> orderPrintItems = order["PrintItems"].AsListOfString();
             List<AttributeValue> listPrintItems = orderPrintItems.Select(tag => new AttributeValue { S = tag }).ToList();
-            Dictionary<string, AttributeValue> orderData = new Dictionary<string, AttributeValue>();
-            orderData = new Dictionary<string, AttributeValue>
+            Dictionary<string, AttributeValue> orderData = new Dictionary<string, AttributeValue>
             {
                 { "Id", new AttributeValue { N = OrderId } },
                 { "Customer", new AttributeValue { S = itemCustomer } },
@@ -565,8 +564,7 @@ namespace Centurion_v1._0.Design
             Grid removedGrid = employeeList[position - 1] as Grid;
             // Lower-cased so it matches the form stored in the Employees list and the Users key.
             string removedUsername = removedGrid.Tag.ToString().ToLower();
-            Document temporaryDoc = await AWSConnector.FetchTableItem("Users", "Username", removedUsername, "string");
-            Document userDoc = temporaryDoc;
+            Document userDoc = await AWSConnector.FetchTableItem("Users", "Username", removedUsername, "string");
             Document orderDoc = await AWSConnector.FetchTableItem("Orders", "Id", OrderId, "number");
             List<string> userOrdersList = userDoc["Orders"].AsListOfString();
             List<string> orderUsersList = orderDoc["Employees"].AsListOfString();
@@ -578,8 +576,8 @@ namespace Centurion_v1._0.Design
             List<AttributeValue> userOrders = userOrdersList.Select(tag => new AttributeValue { N = tag }).ToList();
             await AWSConnector.ModifyTableItemListReplace("Users", "Username", removedUsername, "Orders", userOrders, "string");
             // uloz zakaznika pracovnika
-            List<AttributeValue> orderEmplyees = orderUsersList.Select(tag => new AttributeValue { S = tag }).ToList();
-            await AWSConnector.ModifyTableItemListReplace("Orders", "Id", OrderId, "Employees", orderEmplyees, "number");
+            List<AttributeValue> orderEmployees = orderUsersList.Select(tag => new AttributeValue { S = tag }).ToList();
+            await AWSConnector.ModifyTableItemListReplace("Orders", "Id", OrderId, "Employees", orderEmployees, "number");
             // aktualizuj zakazku
             employeeList.RemoveAt(position - 1);
             List<string> userList = new List<string>();
@@ -598,8 +596,7 @@ namespace Centurion_v1._0.Design
         /// </summary>
         private async void UsersSelection_ItemSelected(object sender, string selectedItem)
         {
-            Document temporaryDoc = await AWSConnector.FetchTableItem("Users", "Username", selectedItem, "string");
-            Document user = temporaryDoc;
+            Document user = await AWSConnector.FetchTableItem("Users", "Username", selectedItem, "string");
             // aktualizuj uzivatelovo
             AddEmployee(user);
             // uloz uzivateli
