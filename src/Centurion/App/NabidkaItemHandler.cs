@@ -153,7 +153,7 @@ namespace Centurion_v1._0.Centurion.App
                     FileName = fileName
                 };
 
-                saveFileConstructor.SavingConfirmed += async (testest, savePath) =>
+                saveFileConstructor.SavingConfirmed += async (_, savePath) =>
                 {
                     MemoryStream ms = await SFTPConnector.DownloadIntoMemory(path);
                     try
@@ -181,7 +181,7 @@ namespace Centurion_v1._0.Centurion.App
                     Console.WriteLine("Saving confirmed. File path: " + savePath);
                 };
 
-                saveFileConstructor.SavingCancelled += (testest, args) =>
+                saveFileConstructor.SavingCancelled += (_, args) =>
                 {
                     Console.WriteLine("Saving cancelled.");
                 };

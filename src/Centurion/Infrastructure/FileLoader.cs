@@ -236,7 +236,7 @@ namespace Centurion_v1._0.Centurion.Infrastructure
                         FileName = file // Set the default filename
                     };
 
-                    customDialog.SavingConfirmed += async (testest, filePath) =>
+                    customDialog.SavingConfirmed += async (_, filePath) =>
                     {
                         // The whole remote file is held in memory before it is written; a file gone
                         // since the listing is reported, and no local file is written for it.
@@ -270,7 +270,7 @@ namespace Centurion_v1._0.Centurion.Infrastructure
                         Console.WriteLine("Saving confirmed. File path: " + filePath);
                     };
 
-                    customDialog.SavingCancelled += (testest, args) =>
+                    customDialog.SavingCancelled += (_, args) =>
                     {
                         Console.WriteLine("Saving cancelled.");
                     };
