@@ -77,11 +77,11 @@ namespace Centurion_v1._0.Centurion.App
         }
 
         /// <summary>
-        /// The value is written to the priority column even though the parameter is named status.
+        /// The value is written to the priority column.
         /// </summary>
-        public static async Task UpdateOrderPriority(string OrderId, string status)
+        public static async Task UpdateOrderPriority(string OrderId, string priority)
         {
-            await MySQLConnector.UpdateTableValue(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId, "priority", status);
+            await MySQLConnector.UpdateTableValue(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId, "priority", priority);
         }
 
         public static async Task UpdateOrderStatus(string OrderId, string status)
