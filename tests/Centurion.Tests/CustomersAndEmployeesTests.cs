@@ -26,7 +26,7 @@ namespace Centurion.Tests
                 "INSERT INTO `users` (`username`, `fullname`, `status`, `orders`) VALUES (@value, 'Jan Dvořák', 1, '{\"" + orderId + "\":\"14.12.2026\"}');", username);
 
             var user = await UserItemHandler.GetUserDataByUsername(username);
-            var orders = await UserItemHandler.SortUsersOrders(user["orders"]);
+            var orders = await UserItemHandler.ParseUsersOrders(user["orders"]);
 
             Assert.Equal("Jan Dvořák", user["fullname"]);
             Assert.Equal("Cedule", (await OrderItemHandler.GetOrderDataById(orders.Keys.Single()))["subject"]);

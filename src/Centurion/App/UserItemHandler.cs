@@ -39,7 +39,7 @@ namespace Centurion_v1._0.Centurion.App
                     var userItem = new UserItemModel(user);
                     // Only the orders dictionary is filled here; ProfilePicture is left unset,
                     // unlike LoadItem.
-                    userItem.OrdersDictionary = await SortUsersOrders(userItem.OrdersData);
+                    userItem.OrdersDictionary = await ParseUsersOrders(userItem.OrdersData);
 
                     UserItems.Add(userItem);
                 }
@@ -64,7 +64,7 @@ namespace Centurion_v1._0.Centurion.App
 
             var user = new UserItemModel(rawUserData);
             user.ProfilePicture = await FetchProfilePicture(user.Username);
-            user.OrdersDictionary = await SortUsersOrders(user.OrdersData);
+            user.OrdersDictionary = await ParseUsersOrders(user.OrdersData);
 
             return user;
         }
@@ -77,7 +77,7 @@ namespace Centurion_v1._0.Centurion.App
 
         /* Parse the user's orders data into a dictionary */
 
-        public static async Task<Dictionary<string, string>> SortUsersOrders(string OrdersData)
+        public static async Task<Dictionary<string, string>> ParseUsersOrders(string OrdersData)
         {
             var ordersData = JsonModule.DeserializeIntoDictionary(OrdersData);
 

@@ -108,7 +108,7 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             // Keys of the result are order ids, and they become both button labels and the Tag
             // that opens the order.
-            UserData.OrdersDictionary = await UserItemHandler.SortUsersOrders(
+            UserData.OrdersDictionary = await UserItemHandler.ParseUsersOrders(
                 UserData.OrdersData);
 
             // A null or empty result shows one grey placeholder line instead of any buttons.
