@@ -561,17 +561,15 @@ namespace Centurion_v1._0
             string clientId = AppDefaults.amazonClientId;
             RegionEndpoint region = AppDefaults.amazonRegion;
             string identityPoolId = AppDefaults.amazonIdentityPoolId;
-            string UserName = username;
-            string Password = password;
 
             AmazonCognitoIdentityProviderClient provider = new AmazonCognitoIdentityProviderClient(new AnonymousAWSCredentials(), region);
             CognitoUserPool userPool = new CognitoUserPool(poolId, clientId, provider);
-            CognitoUser user = userPool.GetUser(UserName);
+            CognitoUser user = userPool.GetUser(username);
 
 
 
             InitiateSrpAuthRequest authRequest = new InitiateSrpAuthRequest() {
-                Password = Password
+                Password = password
             };
             Dispatcher.Invoke(() => {
                 HandleNotification("Alert", "Přihlašování...");
@@ -585,7 +583,7 @@ namespace Centurion_v1._0
                 AuthFlowResponse authResponse = await user.StartWithSrpAuthAsync(authRequest).ConfigureAwait(false);
                 if (authResponse.ChallengeName == ChallengeNameType.NEW_PASSWORD_REQUIRED)
                 {
-                    passwordCache = Password;
+                    passwordCache = password;
                     Dispatcher.Invoke(() => {
                         HandlePrompt("PasswordChange");
                     });
