@@ -83,9 +83,9 @@ namespace Centurion_v1._0
             loginCounter++;
             username = loginUsername.Text;
             string password = loginPassword.Password;
-            if ((username.Length < 3)) { loginError.Content = "Špatné přihlašovací údaje"; return; }
+            if (username.Length < 3) { loginError.Content = "Špatné přihlašovací údaje"; return; }
             if (!Tools.CheckUsernameValidity(username)) { loginError.Content = "Špatné přihlašovací údaje"; return; }
-            if ((password.Length < 8)) { loginError.Content = "Špatné přihlašovací údaje"; return; }
+            if (password.Length < 8) { loginError.Content = "Špatné přihlašovací údaje"; return; }
             if (!Tools.CheckPasswordValidity(password)) { loginError.Content = "Špatné přihlašovací údaje"; return; }
 
             authToken = await AmazonLogin(username, password);

@@ -99,7 +99,7 @@ namespace Centurion_v1._0.Centurion.App
 
             if (file != null && file.Length > 0)
             {
-                SFTPConnector.UploadByteFile(file, uploadFolder, (objednavkaItem.Id).ToString() + ".pdf");
+                SFTPConnector.UploadByteFile(file, uploadFolder, objednavkaItem.Id.ToString() + ".pdf");
             }
         }
 
