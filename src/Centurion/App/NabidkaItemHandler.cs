@@ -32,7 +32,7 @@ namespace Centurion_v1._0.Centurion.App
 
         public static async Task<ObservableCollection<NabidkaItemModel>> LoadItems(ObservableCollection<NabidkaItemModel> NabidkaItems, string OrderId)
         {
-            Dictionary<string, Dictionary<string, string>> nabidkaItems = await MySQLConnector.ReadRowsFromTable(MySQLDefaults.documentsDatabaseName, MySQLDefaults.mysqlNabidkaItemsTableName, "order_id", OrderId, "*"); ;
+            Dictionary<string, Dictionary<string, string>> nabidkaItems = await MySQLConnector.ReadRowsFromTable(MySQLDefaults.documentsDatabaseName, MySQLDefaults.mysqlNabidkaItemsTableName, "order_id", OrderId, "*");
 
             if (!nabidkaItems.Any())
             {
@@ -93,7 +93,7 @@ namespace Centurion_v1._0.Centurion.App
 
             byte[] file;
 
-            file = PDFConstructor.CreateNewPDFByteFile("Zakázka: " + OrderId + " | Nabidka: " + nabidkaItem.Id); ;
+            file = PDFConstructor.CreateNewPDFByteFile("Zakázka: " + OrderId + " | Nabidka: " + nabidkaItem.Id);
 
             string uploadFolder = "//docker/production/documents/nabidky/";
 

@@ -31,7 +31,7 @@ namespace Centurion_v1._0.Centurion.App
 
         public static async Task<ObservableCollection<ObjednavkaItemModel>> LoadItems(ObservableCollection<ObjednavkaItemModel> ObjednavkaItems, string OrderId)
         {
-            Dictionary<string, Dictionary<string, string>> objednavkaItems = await MySQLConnector.ReadRowsFromTable(MySQLDefaults.documentsDatabaseName, MySQLDefaults.mysqlObjednavkyItemsTableName, "order_id", OrderId, "*"); ;
+            Dictionary<string, Dictionary<string, string>> objednavkaItems = await MySQLConnector.ReadRowsFromTable(MySQLDefaults.documentsDatabaseName, MySQLDefaults.mysqlObjednavkyItemsTableName, "order_id", OrderId, "*");
 
             if (!objednavkaItems.Any())
             {
@@ -93,7 +93,7 @@ namespace Centurion_v1._0.Centurion.App
 
             byte[] file;
 
-            file = PDFConstructor.CreateNewPDFByteFile("Zakázka: " + OrderId + " | Objednávka: " + objednavkaItem.Id); ;
+            file = PDFConstructor.CreateNewPDFByteFile("Zakázka: " + OrderId + " | Objednávka: " + objednavkaItem.Id);
 
             string uploadFolder = "//docker/production/documents/objednavky/";
 
