@@ -106,9 +106,7 @@ namespace Centurion_v1._0
             bool downloaded = true;
             try
             {
-                var repoContents = await githubClient.Repository.Content.GetAllContents(owner, repo, appFolder);
-
-                var contents = repoContents;
+                var contents = await githubClient.Repository.Content.GetAllContents(owner, repo, appFolder);
 
                 await Task.Run(() =>
                 {
