@@ -180,9 +180,9 @@ namespace Centurion_v1._0
 
         // Reports to the main window, as the connectors do; a method of its own, so the async
         // methods above need no window types until an error is reported.
-        private static void NotifyMainWindow(string title, string message)
+        private static void NotifyMainWindow(string type, string message)
         {
-            (System.Windows.Application.Current?.MainWindow as MainWindow)?.HandleNotification(title, message);
+            (System.Windows.Application.Current?.MainWindow as MainWindow)?.HandleNotification(type, message);
         }
     }
 }

@@ -147,19 +147,19 @@ namespace Centurion_v1._0.Centurion.Infrastructure
         /// <summary>
         /// Without WPF (tests) the message stays on the console only.
         /// </summary>
-        private static void NotifyMainWindow(string title, string message)
+        private static void NotifyMainWindow(string type, string message)
         {
             if (Type.GetType("System.Windows.Application, PresentationFramework") != null)
             {
-                NotifyWindow(title, message);
+                NotifyWindow(type, message);
             }
         }
 
-        private static void NotifyWindow(string title, string message)
+        private static void NotifyWindow(string type, string message)
         {
             if (System.Windows.Application.Current?.MainWindow is MainWindow mainWindow)
             {
-                mainWindow.Dispatcher.Invoke(() => mainWindow.HandleNotification(title, message));
+                mainWindow.Dispatcher.Invoke(() => mainWindow.HandleNotification(type, message));
             }
         }
     }

@@ -491,11 +491,11 @@ namespace Centurion_v1._0.Centurion.Infrastructure
         /// Does nothing when the main window is not a MainWindow. Dispatcher.Invoke blocks until
         /// the UI thread handles the message, and it is safe to call from the UI thread itself.
         /// </summary>
-        private static void NotifyMainWindow(string title, string message)
+        private static void NotifyMainWindow(string type, string message)
         {
             if (System.Windows.Application.Current.MainWindow is MainWindow mainWindow)
             {
-                mainWindow.Dispatcher.Invoke(() => mainWindow.HandleNotification(title, message));
+                mainWindow.Dispatcher.Invoke(() => mainWindow.HandleNotification(type, message));
             }
         }
     }
