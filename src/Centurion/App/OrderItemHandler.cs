@@ -134,10 +134,10 @@ namespace Centurion_v1._0.Centurion.App
             };
 
             // The avatar path lower-cases the username, as the user's folder and FetchProfilePicture do.
-            var userAvatar = await SFTPConnector.LoadImageIntoMemory("//docker/users/" + user.ToLower() + "/profile.png");
+            var profilePicture = await SFTPConnector.LoadImageIntoMemory("//docker/users/" + user.ToLower() + "/profile.png");
             var UserAvatar = new System.Windows.Controls.Image
             {
-                Source = userAvatar,
+                Source = profilePicture,
                 Width = 30,
                 Height = 30,
                 Margin = new System.Windows.Thickness(5),
@@ -268,10 +268,10 @@ namespace Centurion_v1._0.Centurion.App
                 Margin = new System.Windows.Thickness(5),
             };
 
-            var userAvatar = await SFTPConnector.LoadImageIntoMemory("//docker/users/" + userData["username"].ToLower() + "/profile.png");
+            var profilePicture = await SFTPConnector.LoadImageIntoMemory("//docker/users/" + userData["username"].ToLower() + "/profile.png");
             var UserAvatar = new System.Windows.Controls.Image
             {
-                Source = userAvatar,
+                Source = profilePicture,
                 Width = 30,
                 Height = 30,
                 Margin = new System.Windows.Thickness(5),
