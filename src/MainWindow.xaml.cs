@@ -680,9 +680,9 @@ namespace Centurion_v1._0
             Button clickedButton = (Button)sender;
             if(clickedButton.Name == "UserSettings")
             {
-                HandleWorkspace(clickedButton.Name.ToString(), "Uživatel");
+                HandleWorkspace(clickedButton.Name, "Uživatel");
             }
-            else HandleWorkspace(clickedButton.Name.ToString(), clickedButton.Content.ToString());
+            else HandleWorkspace(clickedButton.Name, clickedButton.Content.ToString());
         }
 
         private void ButtonSupport_Clicked(object sender, RoutedEventArgs e)

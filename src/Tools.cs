@@ -210,7 +210,7 @@ namespace Centurion_v1._0
 
         public static Color TranslateColorFromString(string itemValue)
         {
-            string[] rgbValues = itemValue.ToString().Split(',');
+            string[] rgbValues = itemValue.Split(',');
             Color color = new Color();
 
             if (rgbValues.Length == 3 && int.TryParse(rgbValues[0], out int r) && int.TryParse(rgbValues[1], out int g) && int.TryParse(rgbValues[2], out int b))
