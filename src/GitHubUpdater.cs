@@ -106,9 +106,7 @@ namespace Centurion_v1._0
             bool downloaded = true;
             try
             {
-                var repoContents = await githubClient.Repository.Content.GetAllContents(owner, repo, appFolder);
-
-                var contents = repoContents;
+                var contents = await githubClient.Repository.Content.GetAllContents(owner, repo, appFolder);
 
                 await Task.Run(() =>
                 {
@@ -182,9 +180,9 @@ namespace Centurion_v1._0
 
         // Reports to the main window, as the connectors do; a method of its own, so the async
         // methods above need no window types until an error is reported.
-        private static void NotifyMainWindow(string title, string message)
+        private static void NotifyMainWindow(string type, string message)
         {
-            (System.Windows.Application.Current?.MainWindow as MainWindow)?.HandleNotification(title, message);
+            (System.Windows.Application.Current?.MainWindow as MainWindow)?.HandleNotification(type, message);
         }
     }
 }

@@ -83,9 +83,9 @@ namespace Centurion_v1._0
             loginCounter++;
             username = loginUsername.Text;
             string password = loginPassword.Password;
-            if ((username.Length < 3)) { loginError.Content = "Špatné přihlašovací údaje"; return; }
+            if (username.Length < 3) { loginError.Content = "Špatné přihlašovací údaje"; return; }
             if (!Tools.CheckUsernameValidity(username)) { loginError.Content = "Špatné přihlašovací údaje"; return; }
-            if ((password.Length < 8)) { loginError.Content = "Špatné přihlašovací údaje"; return; }
+            if (password.Length < 8) { loginError.Content = "Špatné přihlašovací údaje"; return; }
             if (!Tools.CheckPasswordValidity(password)) { loginError.Content = "Špatné přihlašovací údaje"; return; }
 
             authToken = await AmazonLogin(username, password);
@@ -561,17 +561,15 @@ namespace Centurion_v1._0
             string clientId = AppDefaults.amazonClientId;
             RegionEndpoint region = AppDefaults.amazonRegion;
             string identityPoolId = AppDefaults.amazonIdentityPoolId;
-            string UserName = username;
-            string Password = password;
 
             AmazonCognitoIdentityProviderClient provider = new AmazonCognitoIdentityProviderClient(new AnonymousAWSCredentials(), region);
             CognitoUserPool userPool = new CognitoUserPool(poolId, clientId, provider);
-            CognitoUser user = userPool.GetUser(UserName);
+            CognitoUser user = userPool.GetUser(username);
 
 
 
             InitiateSrpAuthRequest authRequest = new InitiateSrpAuthRequest() {
-                Password = Password
+                Password = password
             };
             Dispatcher.Invoke(() => {
                 HandleNotification("Alert", "Přihlašování...");
@@ -585,7 +583,7 @@ namespace Centurion_v1._0
                 AuthFlowResponse authResponse = await user.StartWithSrpAuthAsync(authRequest).ConfigureAwait(false);
                 if (authResponse.ChallengeName == ChallengeNameType.NEW_PASSWORD_REQUIRED)
                 {
-                    passwordCache = Password;
+                    passwordCache = password;
                     Dispatcher.Invoke(() => {
                         HandlePrompt("PasswordChange");
                     });
@@ -682,9 +680,9 @@ namespace Centurion_v1._0
             Button clickedButton = (Button)sender;
             if(clickedButton.Name == "UserSettings")
             {
-                HandleWorkspace(clickedButton.Name.ToString(), "Uživatel");
+                HandleWorkspace(clickedButton.Name, "Uživatel");
             }
-            else HandleWorkspace(clickedButton.Name.ToString(), clickedButton.Content.ToString());
+            else HandleWorkspace(clickedButton.Name, clickedButton.Content.ToString());
         }
 
         private void ButtonSupport_Clicked(object sender, RoutedEventArgs e)

@@ -32,7 +32,7 @@ namespace Centurion_v1._0.Centurion.App
 
         public static async Task<ObservableCollection<NabidkaItemModel>> LoadItems(ObservableCollection<NabidkaItemModel> NabidkaItems, string OrderId)
         {
-            Dictionary<string, Dictionary<string, string>> nabidkaItems = await MySQLConnector.ReadRowsFromTable(MySQLDefaults.documentsDatabaseName, MySQLDefaults.mysqlNabidkaItemsTableName, "order_id", OrderId, "*"); ;
+            Dictionary<string, Dictionary<string, string>> nabidkaItems = await MySQLConnector.ReadRowsFromTable(MySQLDefaults.documentsDatabaseName, MySQLDefaults.mysqlNabidkaItemsTableName, "order_id", OrderId, "*");
 
             if (!nabidkaItems.Any())
             {
@@ -93,13 +93,13 @@ namespace Centurion_v1._0.Centurion.App
 
             byte[] file;
 
-            file = PDFConstructor.CreateNewPDFByteFile("Zakázka: " + OrderId + " | Nabidka: " + nabidkaItem.Id); ;
+            file = PDFConstructor.CreateNewPDFByteFile("Zakázka: " + OrderId + " | Nabidka: " + nabidkaItem.Id);
 
             string uploadFolder = "//docker/production/documents/nabidky/";
 
             if (file != null && file.Length > 0)
             {
-                SFTPConnector.UploadByteFile(file, uploadFolder, (nabidkaItem.Id).ToString() + ".pdf");
+                SFTPConnector.UploadByteFile(file, uploadFolder, nabidkaItem.Id.ToString() + ".pdf");
             }
         }
 
@@ -153,7 +153,7 @@ namespace Centurion_v1._0.Centurion.App
                     FileName = fileName
                 };
 
-                saveFileConstructor.SavingConfirmed += async (testest, savePath) =>
+                saveFileConstructor.SavingConfirmed += async (_, savePath) =>
                 {
                     MemoryStream ms = await SFTPConnector.DownloadIntoMemory(path);
                     try
@@ -181,7 +181,7 @@ namespace Centurion_v1._0.Centurion.App
                     Console.WriteLine("Saving confirmed. File path: " + savePath);
                 };
 
-                saveFileConstructor.SavingCancelled += (testest, args) =>
+                saveFileConstructor.SavingCancelled += (_, args) =>
                 {
                     Console.WriteLine("Saving cancelled.");
                 };
