@@ -111,9 +111,9 @@ namespace Centurion_v1._0.Centurion.GUI
         /// The combobox index must follow the item order in the XAML. An unknown status falls back
         /// to the first item.
         /// </summary>
-        private async Task LoadStatus(ObjednavkaItemModel.ObjednavkaStatus nabidkaStatus)
+        private async Task LoadStatus(ObjednavkaItemModel.ObjednavkaStatus objednavkaStatus)
         {
-            switch (nabidkaStatus)
+            switch (objednavkaStatus)
             {
                 case ObjednavkaItemModel.ObjednavkaStatus.CekaNaSchvaleni:
                     comboboxStatus.SelectedIndex = 0;
@@ -140,22 +140,22 @@ namespace Centurion_v1._0.Centurion.GUI
         private async Task LoadSoubory(List<string> AdditionalFiles)
         {
             stackpanelSoubory.Children.Clear();
-            var operationFile = $"//docker/production/documents/objednavky/{ExistingValues.Id}.pdf";
-            if (await SFTPConnector.CheckFileExists(operationFile))
+            var documentPath = $"//docker/production/documents/objednavky/{ExistingValues.Id}.pdf";
+            if (await SFTPConnector.CheckFileExists(documentPath))
             {
-                await FileLoader.LoadSingleSftpFile(operationFile, stackpanelSoubory);
+                await FileLoader.LoadSingleSftpFile(documentPath, stackpanelSoubory);
             }
 
             if (AdditionalFiles.Any())
             {
-                string andFileUrl = "//docker/production/documents/objednavky/";
+                string path = "//docker/production/documents/objednavky/";
                 foreach (var file in AdditionalFiles)
                 {
                     // Entries whose file is not on the server are skipped silently and stay in the
                     // list.
-                    if (!await SFTPConnector.CheckFileExists(andFileUrl + file)) continue;
+                    if (!await SFTPConnector.CheckFileExists(path + file)) continue;
 
-                    await FileLoader.LoadSingleSftpFile(andFileUrl + file, stackpanelSoubory);
+                    await FileLoader.LoadSingleSftpFile(path + file, stackpanelSoubory);
                 }
             }
         }
@@ -297,9 +297,9 @@ namespace Centurion_v1._0.Centurion.GUI
                     // Jméno souboru
                     string fileName = System.IO.Path.GetFileName(files[i]);
                     // Jméno souboru - s unikátní zárukou
-                    string fileNameWithId = Regex.Replace(ServerTime.GetNetworkTime().ToString(), @"\D", "");
+                    string validTime = Regex.Replace(ServerTime.GetNetworkTime().ToString(), @"\D", "");
                     // Cílová složka je vždy docker/prod/dokumenty/objednavky
-                    string targetFile = ExistingValues.Id.ToString() + '_' + fileNameWithId + '_' + fileName;
+                    string targetFile = ExistingValues.Id.ToString() + '_' + validTime + '_' + fileName;
                     // The stored name is order id, then the server time reduced to its digits,
                     // then the original name. This keeps uploads of the same file apart when they
                     // happen at different times.
@@ -398,9 +398,9 @@ namespace Centurion_v1._0.Centurion.GUI
                 // Jméno souboru
                 string fileName = System.IO.Path.GetFileName(filePath);
                 // Jméno souboru - s unikátní zárukou
-                string fileNameWithId = Regex.Replace(ServerTime.GetNetworkTime().ToString(), @"\D", "");
+                string validTime = Regex.Replace(ServerTime.GetNetworkTime().ToString(), @"\D", "");
                 // Cílová složka je vždy docker/prod/dokumenty/objednavky
-                string targetFile = ExistingValues.Id.ToString() + '_' + fileNameWithId + '_' + fileName;
+                string targetFile = ExistingValues.Id.ToString() + '_' + validTime + '_' + fileName;
                 SFTPConnector.UploadTheFile(filePath, @"//docker/production/documents/objednavky", targetFile);
                 // Pro dispatcher a jiné vlákno
                 this.Dispatcher.Invoke(() => { mainWindow.HandleNotification("Success", "Podklad přidán."); });
