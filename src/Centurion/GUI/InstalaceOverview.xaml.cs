@@ -99,20 +99,20 @@ namespace Centurion_v1._0.Centurion.GUI
             zadani.ExpectedTime = this.textboxExpectedTime.Text;
             
             var ddockUsers = dockUsers;
-            List<string> userstoString = new List<string>();
+            List<string> usernames = new List<string>();
 
             // Every child of dockUsers is expected to be a Grid built by AddEmployee, whose Tag
             // holds the username; any other child would fail on the cast result.
             foreach (var child in ddockUsers.Children.Cast<UIElement>().ToList())    
             {
-                Grid stkp = child as Grid;
-                userstoString.Add(stkp.Tag.ToString());
-                Console.WriteLine("Pridany capek: " + stkp.Tag.ToString());
+                Grid employeeGrid = child as Grid;
+                usernames.Add(employeeGrid.Tag.ToString());
+                Console.WriteLine("Pridany capek: " + employeeGrid.Tag.ToString());
             }
 
             // Usernames are serialised as a JSON array, e.g. ["a","b"] for two rows, which is the
             // form EmployeesRaw is read back from.
-            zadani.Employees = JsonModule.SerializeDynamic(userstoString);
+            zadani.Employees = JsonModule.SerializeDynamic(usernames);
             zadani.RealTime = this.textboxRealTime.Text;
             zadani.Material = JsonModule.SerializeDynamic(new List<string>());
             zadani.Doprava = this.textboxDoprava.Text;
@@ -194,17 +194,17 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             Button senttingButton = (Button)sender;
             Grid parentGrid = new Grid();
-            Grid uo = senttingButton.Parent as Grid;
-            if (uo != null)
+            Grid parent = senttingButton.Parent as Grid;
+            if (parent != null)
             {
-                parentGrid = uo;
+                parentGrid = parent;
             }
             else return;
 
-            StackPanel uop = parentGrid.Parent as StackPanel;
-            if (uop != null)
+            StackPanel stackPanel = parentGrid.Parent as StackPanel;
+            if (stackPanel != null)
             {
-                uop.Children.Remove(parentGrid);
+                stackPanel.Children.Remove(parentGrid);
                 btnSave.IsEnabled = true;
             }
         }
@@ -221,13 +221,13 @@ namespace Centurion_v1._0.Centurion.GUI
             btnSave.IsEnabled = true;
 
             // Remove container for user selection
-            UsersSelection uos = sender as UsersSelection;
+            UsersSelection usersSelection = sender as UsersSelection;
             // Both handlers are unsubscribed before the frame is emptied so the discarded control
             // holds no reference back to this form.
-            if (uos != null)
+            if (usersSelection != null)
             {
-                uos.ItemSelected -= UsersSelection_ItemSelected;
-                uos.SelectionCanceled -= UsersSelection_SelectionCanceled;
+                usersSelection.ItemSelected -= UsersSelection_ItemSelected;
+                usersSelection.SelectionCanceled -= UsersSelection_SelectionCanceled;
                 frameContentLoader.Content = null;
             }
         }
@@ -235,11 +235,11 @@ namespace Centurion_v1._0.Centurion.GUI
         private void UsersSelection_SelectionCanceled(object sender, EventArgs e)
         {
             //remove container for user selection
-            UsersSelection uos = sender as UsersSelection;
-            if (uos != null)
+            UsersSelection usersSelection = sender as UsersSelection;
+            if (usersSelection != null)
             {
-                uos.ItemSelected -= UsersSelection_ItemSelected;
-                uos.SelectionCanceled -= UsersSelection_SelectionCanceled;
+                usersSelection.ItemSelected -= UsersSelection_ItemSelected;
+                usersSelection.SelectionCanceled -= UsersSelection_SelectionCanceled;
                 frameContentLoader.Content = null;
             }
         }
@@ -328,7 +328,7 @@ namespace Centurion_v1._0.Centurion.GUI
         /// The button content becomes a two-column grid: the name takes the remaining width and the
         /// job title sits at its natural width in gray.
         /// </summary>
-        private void SetUserButtonValues(Button button, string username, string jobtitle)
+        private void SetUserButtonValues(Button button, string fullname, string jobtitle)
         {
             // Create and configure Grid
             var grid = new Grid();
@@ -336,7 +336,7 @@ namespace Centurion_v1._0.Centurion.GUI
             // Create TextBlocks
             var textBlock1 = new TextBlock
             {
-                Text = username
+                Text = fullname
             };
 
             var textBlock2 = new TextBlock
