@@ -98,12 +98,11 @@ namespace Centurion_v1._0.Centurion.GUI
             zadani.PlannedDateTime = this.textboxPlannedDateTime.Text;
             zadani.ExpectedTime = this.textboxExpectedTime.Text;
             
-            var ddockUsers = dockUsers;
             List<string> usernames = new List<string>();
 
             // Every child of dockUsers is expected to be a Grid built by AddEmployee, whose Tag
             // holds the username; any other child would fail on the cast result.
-            foreach (var child in ddockUsers.Children.Cast<UIElement>().ToList())    
+            foreach (var child in dockUsers.Children.Cast<UIElement>().ToList())    
             {
                 Grid employeeGrid = child as Grid;
                 usernames.Add(employeeGrid.Tag.ToString());
@@ -268,13 +267,11 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private bool CheckInput()
         {
-            bool everythingIsOk = true;
-
             // The product must pass the dangerous-symbol check and have at least two characters; a
             // failure marks the field red and disables Save.
             if (!Tools.CheckDangerousSymbols(this.textboxProdukt.Text) || this.textboxProdukt.Text.Length < 2) { HandleIncorrectInput(this.textboxProdukt); return false; }
 
-            return everythingIsOk;
+            return true;
         }
 
         /// <summary>
