@@ -43,26 +43,26 @@ namespace Centurion_v1._0.Centurion.GUI {
 
             // Loaded runs again when the control is re-added, so the list is refilled, not appended to.
             usersListbox.Items.Clear();
-            foreach (var box in employeeList) {
+            foreach (var employee in employeeList) {
 
-                ListBoxItem mailbox = new ListBoxItem();
+                ListBoxItem item = new ListBoxItem();
 
-                mailbox.Content = box["fullname"];
-                mailbox.Tag = box["username"];
-                usersListbox.Items.Add(mailbox);
+                item.Content = employee["fullname"];
+                item.Tag = employee["username"];
+                usersListbox.Items.Add(item);
             }
 
         }
 
         private void Users_SelectionChanged(object sender, SelectionChangedEventArgs e) {
 
-            ListBoxItem me = usersListbox.SelectedItem as ListBoxItem;
+            ListBoxItem selectedItem = usersListbox.SelectedItem as ListBoxItem;
 
-            if (me != null) {
+            if (selectedItem != null) {
                 buttonAdd.IsEnabled = true;
                 // Selection is remembered here so Add and Return report the login (Tag), not the
                 // displayed full name.
-                employeeValue = me.Tag.ToString();
+                employeeValue = selectedItem.Tag.ToString();
             } else {
                 buttonAdd.IsEnabled = false;
                 employeeValue = null;
