@@ -267,11 +267,11 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private void ArchiveButton_Clicked(object sender, EventArgs e)
         {
-            string privilegeId = (sender as System.Windows.Controls.Button).Tag.ToString();
+            string newsId = (sender as System.Windows.Controls.Button).Tag.ToString();
 
             ConfirmChange confirmChange = new ConfirmChange();
             confirmChange.Description = "Archivovat novinku?";
-            confirmChange.Value = privilegeId;
+            confirmChange.Value = newsId;
             confirmChange.InputConfirmed += RecordConfirmArchive_Confirmed;
             confirmChange.InputCancelled += ConfirmChange_Cancelled;
             mainWindow.frameFormLoader.Content = confirmChange;
@@ -312,11 +312,11 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private void DeleteButton_Clicked(object sender, EventArgs e)
         {
-            string privilegeId = (sender as System.Windows.Controls.Button).Tag.ToString();
+            string newsId = (sender as System.Windows.Controls.Button).Tag.ToString();
 
             ConfirmChange confirmChange = new ConfirmChange();
             confirmChange.Description = "Novinka bude permanentně odstraněna.";
-            confirmChange.Value = privilegeId;
+            confirmChange.Value = newsId;
             confirmChange.InputConfirmed += RecordConfirmRemoval_Confirmed;
             confirmChange.InputCancelled += ConfirmChange_Cancelled;
             mainWindow.frameFormLoader.Content = confirmChange;
@@ -385,11 +385,11 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private void PublishArchivedRecordButton_Clicked(object sender, EventArgs e)
         {
-            string privilegeId = (sender as System.Windows.Controls.Button).Tag.ToString();
+            string newsId = (sender as System.Windows.Controls.Button).Tag.ToString();
 
             ConfirmChange confirmChange = new ConfirmChange();
             confirmChange.Description = "Odarchivovat novinku?";
-            confirmChange.Value = privilegeId;
+            confirmChange.Value = newsId;
             confirmChange.InputConfirmed += ArchivedRecordConfirmPublishing_Confirmed;
             confirmChange.InputCancelled += ConfirmChange_Cancelled;
             mainWindow.frameFormLoader.Content = confirmChange;
@@ -397,11 +397,11 @@ namespace Centurion_v1._0.Centurion.GUI
 
         private void DeleteArchiveButton_Clicked(object sender, EventArgs e)
         {
-            string privilegeId = (sender as System.Windows.Controls.Button).Tag.ToString();
+            string newsId = (sender as System.Windows.Controls.Button).Tag.ToString();
 
             ConfirmChange confirmChange = new ConfirmChange();
             confirmChange.Description = "Novinka bude permanentně odstraněna.";
-            confirmChange.Value = privilegeId;
+            confirmChange.Value = newsId;
             confirmChange.InputConfirmed += ArchivedRecordConfirmRemoval_Confirmed;
             confirmChange.InputCancelled += ConfirmChange_Cancelled;
             mainWindow.frameFormLoader.Content = confirmChange;
