@@ -109,8 +109,8 @@ namespace Centurion_v1._0.Centurion.GUI
         private void ResetError(object inputObject)
         {
             // Used only as a TextChanged handler, so the sender is always a TextBox here.
-            var parent = (inputObject as TextBox);
-            parent.BorderBrush = AppDefaults.grayBorder;
+            var textBox = (inputObject as TextBox);
+            textBox.BorderBrush = AppDefaults.grayBorder;
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace Centurion_v1._0.Centurion.GUI
             zadani.Mnozstvi = textboxMnozstvi.Text;
 
             // Materialy
-            List<string> materialDictionary = new List<string>();
+            List<string> materialList = new List<string>();
 
             var list = stackpanelMaterialItems.Children.Cast<UIElement>().ToList();
             foreach (var item in list)
@@ -147,10 +147,10 @@ namespace Centurion_v1._0.Centurion.GUI
                 // Grid.Tag holds the selected material name. ItemSelectionChanged keeps it in step
                 // with the combo box, so the grid, not the combo box, is the source of the saved
                 // value.
-                materialDictionary.Add(grid.Tag.ToString());
+                materialList.Add(grid.Tag.ToString());
             }
 
-            zadani.MaterialRaw = JsonModule.SerializeDynamic(materialDictionary);
+            zadani.MaterialRaw = JsonModule.SerializeDynamic(materialList);
            
             // Zpracovani
             if (ExistingValues != null && ExistingValues.Any())
@@ -293,7 +293,7 @@ namespace Centurion_v1._0.Centurion.GUI
             // Get data from database
             var values = await MySQLConnector.ReadFullTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlMaterialItemTypesTableName);
             int index = 0;
-            int temp = 0;
+            int position = 0;
             foreach (var value in values)
             {
                 var entry = value.Value;
@@ -305,12 +305,12 @@ namespace Centurion_v1._0.Centurion.GUI
                 // stays 0 and the first material in the table is selected.
                 if (grid.Tag.ToString() == comboboxItem.Content.ToString())
                 {
-                    index = temp;
+                    index = position;
                 }
 
                 comboBox.Items.Add(comboboxItem);
 
-                temp++;
+                position++;
             }
             // SelectionChanged is subscribed after SelectedIndex is set, so the initial selection
             // neither overwrites Grid.Tag nor enables Save.
@@ -374,7 +374,7 @@ namespace Centurion_v1._0.Centurion.GUI
             // Get data from database
             var values = await MySQLConnector.ReadFullTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlWorkItemTypesTableName);
             int index = 0;
-            int temp = 0;
+            int position = 0;
             foreach (var value in values)
             {
                 var entry = value.Value;
@@ -384,12 +384,12 @@ namespace Centurion_v1._0.Centurion.GUI
                 comboboxItem.Tag = entry["value"].ToString();
                 if (workLine.Tag.ToString() == comboboxItem.Content.ToString())
                 {
-                    index = temp;
+                    index = position;
                 }
 
                 comboBlock.Items.Add(comboboxItem);
 
-                temp++;
+                position++;
             }
             // This works as in the material rows: a name that is not found falls back to the first
             // entry, and the handler is attached only after the initial selection.
