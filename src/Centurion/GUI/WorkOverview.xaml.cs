@@ -109,7 +109,7 @@ namespace Centurion_v1._0.Centurion.GUI
         private void ResetError(object inputObject)
         {
             // Used only as a TextChanged handler, so the sender is always a TextBox here.
-            var textBox = (inputObject as TextBox);
+            var textBox = inputObject as TextBox;
             textBox.BorderBrush = AppDefaults.grayBorder;
         }
 
@@ -214,9 +214,7 @@ namespace Centurion_v1._0.Centurion.GUI
                 // Create a new grid
                 Grid grid = new Grid();
 
-                TextBlock zpracovaniBlock = new TextBlock();
-                // This is the same TextBlock object under a second name, not a copy.
-                TextBlock zpracovaniBlockId = zpracovaniBlock;
+                TextBlock zpracovaniBlockId = new TextBlock();
                 zpracovaniBlockId.Text = item.Key + " - ";
 
                 TextBlock zpracovaniBlockCompleted = new TextBlock();
