@@ -332,9 +332,9 @@ namespace Centurion_v1._0.Centurion.GUI
             else
             {
                 itemColor = Color.FromRgb(
-                    (byte)255,
-                    (byte)255,
-                    (byte)255
+                    255,
+                    255,
+                    255
                 );
             }
             this.ColorPickerVyrobaCompletedItem.SelectedColor = itemColor;

@@ -115,7 +115,7 @@ namespace Centurion_v1._0.Centurion.GUI
             content.Height = 22;
             content.VerticalAlignment = VerticalAlignment.Stretch;
             content.Margin = new Thickness(4);
-            content.Background = new SolidColorBrush((Tools.TranslateColorFromString(orderPriority["colour"])));
+            content.Background = new SolidColorBrush(Tools.TranslateColorFromString(orderPriority["colour"]));
             // The colour string is translated twice, once for the badge and once for the model's
             // brush, so both always match.
             order.PriorityBackground = new SolidColorBrush(Tools.TranslateColorFromString(orderPriority["colour"]));
