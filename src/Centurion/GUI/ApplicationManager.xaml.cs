@@ -355,7 +355,6 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             Xceed.Wpf.Toolkit.ColorPicker colorPicker = (Xceed.Wpf.Toolkit.ColorPicker)sender;
             Color valueColor = (Color)colorPicker.SelectedColor;
-            string tag = colorPicker.Tag.ToString();
             string rgbValue = string.Format("{0},{1},{2}", valueColor.R, valueColor.G, valueColor.B);
             await ChangeVyrobaGeneralColor(rgbValue);
         }
