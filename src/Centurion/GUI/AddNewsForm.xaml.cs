@@ -68,9 +68,9 @@ namespace Centurion_v1._0.Centurion.GUI
 
             // Off while the insert runs, so a second click does not publish the item twice.
             btnSave.IsEnabled = false;
-            string quary = string.Format("INSERT INTO `{0}` (`id`, `date`, `text`, `author`,`visible`) VALUES (NULL, '{1}', '{2}', '{3}', '1');",
+            string query = string.Format("INSERT INTO `{0}` (`id`, `date`, `text`, `author`,`visible`) VALUES (NULL, '{1}', '{2}', '{3}', '1');",
                             MySQLDefaults.mysqlNewsTableName, ServerTime.GetNetworkTime(), EscapeSql(textboxObsah.Text), EscapeSql(mainWindow.username.ToLower()));
-            await MySQLConnector.CustomQuery(MySQLDefaults.appUtilitiesDatabaseName, quary);
+            await MySQLConnector.CustomQuery(MySQLDefaults.appUtilitiesDatabaseName, query);
 
             mainWindow.ClearFormLoader();
             Dispatcher.Invoke(() => mainWindow.HandleNotification("Success", "Novinka publikována."));
