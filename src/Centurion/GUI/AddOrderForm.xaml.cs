@@ -405,13 +405,13 @@ namespace Centurion_v1._0.Centurion.GUI
             var machines = await MySQLConnector.ReadFullTable(MySQLDefaults.appWorkflowDatabaseName, MySQLDefaults.mysqlWorkMachinesTypesTableName);
             stackPanelEvidenceStroje.Children.Clear();
 
-            foreach (var doc in machines.Values)
+            foreach (var machine in machines.Values)
             {
                 StackPanel print_zarizeniEvidenceItemPanel = new StackPanel();
                 print_zarizeniEvidenceItemPanel.Orientation = Orientation.Horizontal;
                 // The tag is the key under which this machine's flag is saved, so names must be
                 // unique.
-                print_zarizeniEvidenceItemPanel.Tag = doc["name"];
+                print_zarizeniEvidenceItemPanel.Tag = machine["name"];
 
                 CheckBox print_zarizeniPrintCheckBox = new CheckBox();
                 print_zarizeniPrintCheckBox.Margin = new Thickness(5);
@@ -421,7 +421,7 @@ namespace Centurion_v1._0.Centurion.GUI
 
                 TextBlock print_zarizeniTextBlock = new TextBlock();
                 print_zarizeniTextBlock.Margin = new Thickness(5);
-                print_zarizeniTextBlock.Text = doc["name"];
+                print_zarizeniTextBlock.Text = machine["name"];
 
                 print_zarizeniEvidenceItemPanel.Children.Add(print_zarizeniTextBlock);
 
