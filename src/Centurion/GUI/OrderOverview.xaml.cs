@@ -496,8 +496,7 @@ namespace Centurion_v1._0.Centurion.GUI
                 return;
             }
             var item = comboboxCustomer.SelectedItem as ComboBoxItem;
-            var row = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName, "id", item.Tag.ToString());
-            var customerData = row;
+            var customerData = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName, MySQLDefaults.mysqlCustomersTableName, "id", item.Tag.ToString());
             // An empty contacts value is skipped, so the primary contact text keeps the previous
             // customer's contact.
             if (!string.IsNullOrEmpty(customerData["contacts"]))
