@@ -309,12 +309,12 @@ namespace Centurion_v1._0.Centurion.GUI
             buttonWorkItemDelete.IsEnabled = false;
             WorkItems.Clear();
             var order = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId);
-            var workitemids = Centurion.App.JsonModule.DeserializeIntoDynamicDictionary(order["vyroba_work_items"]);
+            var storedWorkItems = Centurion.App.JsonModule.DeserializeIntoDynamicDictionary(order["vyroba_work_items"]);
 
             // A null or empty map leaves the grid empty and the delete button disabled.
-            if (workitemids == null || workitemids.Count() < 1) { return; }
+            if (storedWorkItems == null || storedWorkItems.Count() < 1) { return; }
 
-            foreach (var workitem in workitemids)
+            foreach (var workitem in storedWorkItems)
             {
                 WorkItemModel workitemmodel = new WorkItemModel(workitem.Value);
                 CreateWorkItem(workitemmodel);
@@ -326,11 +326,11 @@ namespace Centurion_v1._0.Centurion.GUI
             buttonGrafikaItemDelete.IsEnabled = false;
             GrafikaItems.Clear();
             var order = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId);
-            var grafikaitemids = Centurion.App.JsonModule.DeserializeIntoDynamicDictionary(order["vyroba_grafika_items"]);
+            var storedGrafikaItems = Centurion.App.JsonModule.DeserializeIntoDynamicDictionary(order["vyroba_grafika_items"]);
 
-            if (grafikaitemids == null || grafikaitemids.Count() < 1) { return; }
+            if (storedGrafikaItems == null || storedGrafikaItems.Count() < 1) { return; }
 
-            foreach (var item in grafikaitemids)
+            foreach (var item in storedGrafikaItems)
             {
                 await CreateGrafikaItem(item.Value);
             }
@@ -341,11 +341,11 @@ namespace Centurion_v1._0.Centurion.GUI
             buttonPrintItemDelete.IsEnabled = false;
             PrintItems.Clear();
             var order = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId);
-            var printitemids = Centurion.App.JsonModule.DeserializeIntoDynamicDictionary(order["vyroba_print_items"]);
+            var storedPrintItems = Centurion.App.JsonModule.DeserializeIntoDynamicDictionary(order["vyroba_print_items"]);
 
-            if (printitemids == null || printitemids.Count() < 1) { return; }
+            if (storedPrintItems == null || storedPrintItems.Count() < 1) { return; }
 
-            foreach (var item in printitemids)
+            foreach (var item in storedPrintItems)
             {
                 await CreatePrintItem(item.Value);
             }
@@ -356,11 +356,11 @@ namespace Centurion_v1._0.Centurion.GUI
             buttonDilnaItemDelete.IsEnabled = false;
             DilnaItems.Clear();
             var order = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId);
-            var dilnaitemids = Centurion.App.JsonModule.DeserializeIntoDynamicDictionary(order["vyroba_dilna_items"]);
+            var storedDilnaItems = Centurion.App.JsonModule.DeserializeIntoDynamicDictionary(order["vyroba_dilna_items"]);
 
-            if (dilnaitemids == null || dilnaitemids.Count() < 1) { return; }
+            if (storedDilnaItems == null || storedDilnaItems.Count() < 1) { return; }
 
-            foreach (var item in dilnaitemids)
+            foreach (var item in storedDilnaItems)
             {
                 await CreateDilnaItem(item.Value);
             }
@@ -371,11 +371,11 @@ namespace Centurion_v1._0.Centurion.GUI
             buttonInstalaceItemDelete.IsEnabled = false;
             InstalaceItems.Clear();
             var order = await MySQLConnector.ReadRowFromTable(MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId);
-            var instalaceitemids = Centurion.App.JsonModule.DeserializeIntoDynamicDictionary(order["vyroba_instalace_items"]);
+            var storedInstalaceItems = Centurion.App.JsonModule.DeserializeIntoDynamicDictionary(order["vyroba_instalace_items"]);
 
-            if (instalaceitemids == null || instalaceitemids.Count() < 1) { return; }
+            if (storedInstalaceItems == null || storedInstalaceItems.Count() < 1) { return; }
 
-            foreach (var item in instalaceitemids)
+            foreach (var item in storedInstalaceItems)
             {
                 await CreateInstalaceItem(item.Value);
             }
