@@ -25,8 +25,8 @@ namespace Centurion_v1._0.Centurion.GUI
             var button = sender as Button;
             int workerIndex = int.Parse(button.Tag.ToString());
             var childs = dockUsers.Children.Cast<object>().ToList();
-            var stackpanel = childs[workerIndex - 1] as Grid;
-            string username = stackpanel.Tag.ToString().ToLower();
+            var userLine = childs[workerIndex - 1] as Grid;
+            string username = userLine.Tag.ToString().ToLower();
 
             var userData = await MySQLConnector.ReadRowFromTable(
                                         MySQLDefaults.appIdentitiesDatabaseName,
@@ -204,12 +204,12 @@ namespace Centurion_v1._0.Centurion.GUI
             }
         }
 
-        private async Task LoadEvidenceZarizeni(string orderData)
+        private async Task LoadEvidenceZarizeni(string machinesJson)
         {
             stackPanelEvidenceStroje.Children.Clear();
             panelEvidenceZarizeni.Visibility = Visibility.Visible;
 
-            var data = JsonModule.DeserializeIntoDictionary(orderData);
+            var data = JsonModule.DeserializeIntoDictionary(machinesJson);
 
             foreach (var machine in data)
             {
@@ -432,8 +432,8 @@ namespace Centurion_v1._0.Centurion.GUI
                 };
                 json.Add(i.ToString(), workData);
             }
-            string j = JsonModule.SerializeDynamic(json);
-            string query = $"UPDATE `{MySQLDefaults.mysqlActiveOrdersTableName}` SET `vyroba_work_items` = '{EscapeSqlValue(j)}' WHERE `{MySQLDefaults.mysqlActiveOrdersTableName}`.`id` = '{EscapeSqlValue(OrderId)}';";
+            string workItemsJson = JsonModule.SerializeDynamic(json);
+            string query = $"UPDATE `{MySQLDefaults.mysqlActiveOrdersTableName}` SET `vyroba_work_items` = '{EscapeSqlValue(workItemsJson)}' WHERE `{MySQLDefaults.mysqlActiveOrdersTableName}`.`id` = '{EscapeSqlValue(OrderId)}';";
             await MySQLConnector.CustomQuery(MySQLDefaults.ordersDatabaseName, query);
             await LoadWorkItemsData();
         }
