@@ -74,18 +74,9 @@ namespace Centurion_v1._0.Centurion.GUI
                 dataDictionary.Add(index.ToString(), inputDict);
             }
             string jsonData = JsonModule.SerializeDynamic(dataDictionary);
-            string query = "UPDATE `" + MySQLDefaults.mysqlActiveOrdersTableName + "` SET `vyroba_print_items` = '" + EscapeSqlString(jsonData) + "' WHERE `" + MySQLDefaults.mysqlActiveOrdersTableName + "`.`id` = '" + EscapeSqlString(this.OrderId) + "';";
+            string query = "UPDATE `" + MySQLDefaults.mysqlActiveOrdersTableName + "` SET `vyroba_print_items` = '" + EscapeSqlValue(jsonData) + "' WHERE `" + MySQLDefaults.mysqlActiveOrdersTableName + "`.`id` = '" + EscapeSqlValue(this.OrderId) + "';";
             await MySQLConnector.CustomQuery(MySQLDefaults.ordersDatabaseName, query);
             await LoadPrintItemsData();
-        }
-
-        private static string EscapeSqlString(string value)
-        {
-            if (value == null)
-            {
-                return "";
-            }
-            return value.Replace("\\", "\\\\").Replace("'", "''");
         }
 
         private void PrintOverview_OverviewCancelled(object sender, EventArgs e)
