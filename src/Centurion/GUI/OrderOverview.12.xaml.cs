@@ -113,7 +113,7 @@ namespace Centurion_v1._0.Centurion.GUI
                 // The colour string from the priority row is converted by
                 // Tools.TranslateColorFromString; an unreadable value throws and lands in the
                 // catch below.
-                content.Background = new SolidColorBrush((Tools.TranslateColorFromString(priority["colour"])));
+                content.Background = new SolidColorBrush(Tools.TranslateColorFromString(priority["colour"]));
                 this.spPriority.Children.Add(content);
 
                 // load status information
@@ -125,7 +125,7 @@ namespace Centurion_v1._0.Centurion.GUI
                 content2.Height = 22;
                 content2.VerticalAlignment = VerticalAlignment.Center;
                 content2.Margin = new Thickness(4);
-                content2.Background = new SolidColorBrush((Tools.TranslateColorFromString(status["colour"])));
+                content2.Background = new SolidColorBrush(Tools.TranslateColorFromString(status["colour"]));
                 this.spStatus.Children.Add(content2);
 
                 // load manager profile information

@@ -226,7 +226,7 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             if (sender is TabControl tabControl && e.OriginalSource == sender)
             {
-                string selectedTabItemName = ((tabControl.SelectedItem as TabItem).Header).ToString();
+                string selectedTabItemName = (tabControl.SelectedItem as TabItem).Header.ToString();
                 switch (selectedTabItemName)
                 {
                     case "Evidence":

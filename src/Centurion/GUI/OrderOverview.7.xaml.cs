@@ -37,14 +37,14 @@ namespace Centurion_v1._0.Centurion.GUI
             foreach (dynamic lol in dataList)
             {
                 Dictionary<string, string> row = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName,
-                                    (MySQLDefaults.mysqlUsersTableName),
+                                    MySQLDefaults.mysqlUsersTableName,
                                     "username",
-                                    (lol.ToString()).Trim());
+                                    lol.ToString().Trim());
                 // Each name is prefixed with ", ", so two logins give ", Ann, Bob" before
                 // trimming.
                 employees = employees + ", " + row["fullname"];
             }
-            if ((dataList.Any()))
+            if (dataList.Any())
             {
                 // Drops the leading ", " left by the loop; skipped when there are no employees,
                 // leaving an empty string.
