@@ -23,7 +23,7 @@ namespace Centurion_v1._0.Centurion.GUI
         /// each call finishes, not the order calls start; an exception thrown here is not returned
         /// to the caller.
         /// </summary>
-        async void InitOrderOverview(dynamic item)
+        async void CreateInstalaceItemWithEmployeeNames(dynamic item)
         {
             Brush color = Brushes.Black;
             // Any non-empty transport value, even whitespace, turns the row green; an empty one
@@ -33,18 +33,18 @@ namespace Centurion_v1._0.Centurion.GUI
                 color = await FetchGreenLineBrush();
             }
             string employees = "";
-            object[] dataList = JsonModule.DeserializeIntoDynamicArray(item.Employees.ToString());
-            foreach (dynamic lol in dataList)
+            object[] employeeLogins = JsonModule.DeserializeIntoDynamicArray(item.Employees.ToString());
+            foreach (dynamic login in employeeLogins)
             {
                 Dictionary<string, string> row = await MySQLConnector.ReadRowFromTable(MySQLDefaults.appIdentitiesDatabaseName,
                                     MySQLDefaults.mysqlUsersTableName,
                                     "username",
-                                    lol.ToString().Trim());
+                                    login.ToString().Trim());
                 // Each name is prefixed with ", ", so two logins give ", Ann, Bob" before
                 // trimming.
                 employees = employees + ", " + row["fullname"];
             }
-            if (dataList.Any())
+            if (employeeLogins.Any())
             {
                 // Drops the leading ", " left by the loop; skipped when there are no employees,
                 // leaving an empty string.
@@ -57,7 +57,7 @@ namespace Centurion_v1._0.Centurion.GUI
                 PlannedDateTime = item.PlannedDateTime.ToString(),
                 ExpectedTime = item.ExpectedTime.ToString(),
                 RealTime = item.RealTime.ToString(),
-                EmployeesRaw = dataList,
+                EmployeesRaw = employeeLogins,
                 Employees = employees,
                 MaterialRaw = codes,
                 Material = "",
