@@ -50,7 +50,6 @@ namespace Centurion_v1._0.Centurion.GUI
                 // leaving an empty string.
                 employees = employees.Substring(2);
             }
-            object[] codes = { };
             InstalaceItems.Add(new InstalaceItemModel {
                 Produkt = item.Produkt.ToString(),
                 Address = item.Address.ToString(),
@@ -59,7 +58,7 @@ namespace Centurion_v1._0.Centurion.GUI
                 RealTime = item.RealTime.ToString(),
                 EmployeesRaw = employeeLogins,
                 Employees = employees,
-                MaterialRaw = codes,
+                MaterialRaw = new object[] { },
                 Material = "",
                 Doprava = item.Doprava.ToString(),
                 RowForegroundColor = color
