@@ -36,15 +36,14 @@ namespace Centurion_v1._0.Centurion.GUI
 						detailOverview.NabidkaId = nabidkaItem.Id.ToString();
 						detailOverview.BoxStatus = "Editace nabídky";
 						detailOverview.ExistingValues = nabidkaItem;
-						NabidkaOverview nabidkaOverview = detailOverview;
 						// The same form class is used for creating and editing. The handler
 						// attached here ("Edited") or in the add buttons ("Created") decides what
 						// happens with the result.
-						nabidkaOverview.NabidkaItem += NabidkaOverview_NabidkaItemEdited;
-						nabidkaOverview.OverviewCancelled += NabidkaOverview_OverviewCancelled;
+						detailOverview.NabidkaItem += NabidkaOverview_NabidkaItemEdited;
+						detailOverview.OverviewCancelled += NabidkaOverview_OverviewCancelled;
 						// Setting the frame content shows the form in place of whatever the frame
 						// held before.
-						mainWindow.frameFormLoader.Content = nabidkaOverview;
+						mainWindow.frameFormLoader.Content = detailOverview;
 					}
 					break;
 			case "dataGridObjednavkaItems":
@@ -55,10 +54,9 @@ namespace Centurion_v1._0.Centurion.GUI
 						detailOverview.ObjednavkaId = objednavkaItem.Id.ToString();
 						detailOverview.BoxStatus = "Editace objednávky";
 						detailOverview.ExistingValues = objednavkaItem;
-						ObjednavkaOverview objednavkaOverview = detailOverview;
-						objednavkaOverview.ObjednavkaItem += ObjednavkaOverview_ObjednavkaItemEdited;
-						objednavkaOverview.OverviewCancelled += ObjednavkaOverview_OverviewCancelled;
-						mainWindow.frameFormLoader.Content = objednavkaOverview;
+						detailOverview.ObjednavkaItem += ObjednavkaOverview_ObjednavkaItemEdited;
+						detailOverview.OverviewCancelled += ObjednavkaOverview_OverviewCancelled;
+						mainWindow.frameFormLoader.Content = detailOverview;
 					}
 					break;
 			case "dataGridWorkItems":
@@ -69,10 +67,9 @@ namespace Centurion_v1._0.Centurion.GUI
 						detailOverview.OrderId = OrderId;
 						detailOverview.BoxStatus = "Editace zadání";
 						detailOverview.ExistingValues = workItem;
-						WorkOverview workOverview = detailOverview;
-						workOverview.WorkItem += WorkOverview_WorkItemEdited;
-						workOverview.OverviewCanceled += WorkOverview_OverviewCancelled;
-						mainWindow.frameFormLoader.Content = workOverview;
+						detailOverview.WorkItem += WorkOverview_WorkItemEdited;
+						detailOverview.OverviewCanceled += WorkOverview_OverviewCancelled;
+						mainWindow.frameFormLoader.Content = detailOverview;
 					}
 					break;
 			case "dataGridGrafikaItems":
@@ -83,10 +80,9 @@ namespace Centurion_v1._0.Centurion.GUI
 						detailOverview.OrderId = OrderId;
 						detailOverview.BoxStatus = "Editace zadání";
 						detailOverview.ExistingValues = grafikaItem;
-						GrafikaOverview grafikaOverview = detailOverview;
-						grafikaOverview.GrafikaItem += GrafikaOverview_GrafikaItemEdited;
-						grafikaOverview.OverviewCanceled += GrafikaOverview_OverviewCancelled;
-						mainWindow.frameFormLoader.Content = grafikaOverview;
+						detailOverview.GrafikaItem += GrafikaOverview_GrafikaItemEdited;
+						detailOverview.OverviewCanceled += GrafikaOverview_OverviewCancelled;
+						mainWindow.frameFormLoader.Content = detailOverview;
 					}
 					break;
 			case "dataGridPrintItems":
@@ -97,10 +93,9 @@ namespace Centurion_v1._0.Centurion.GUI
 						detailOverview.OrderId = OrderId;
 						detailOverview.BoxStatus = "Editace zadání";
 						detailOverview.ExistingValues = printItem;
-						PrintOverview printOverview = detailOverview;
-						printOverview.PrintItem += PrintOverview_PrintItemEdited;
-						printOverview.OverviewCanceled += PrintOverview_OverviewCancelled;
-						mainWindow.frameFormLoader.Content = printOverview;
+						detailOverview.PrintItem += PrintOverview_PrintItemEdited;
+						detailOverview.OverviewCanceled += PrintOverview_OverviewCancelled;
+						mainWindow.frameFormLoader.Content = detailOverview;
 					}
 					break;
 			case "dataGridDilnaItems":
@@ -111,10 +106,9 @@ namespace Centurion_v1._0.Centurion.GUI
 						detailOverview.OrderId = OrderId;
 						detailOverview.BoxStatus = "Editace zadání";
 						detailOverview.ExistingValues = dilnaItem;
-						DilnaOverview dilnaOverview = detailOverview;
-						dilnaOverview.DilnaItem += DilnaOverview_DilnaItemEdited;
-						dilnaOverview.OverviewCanceled += DilnaOverview_OverviewCancelled;
-						mainWindow.frameFormLoader.Content = dilnaOverview;
+						detailOverview.DilnaItem += DilnaOverview_DilnaItemEdited;
+						detailOverview.OverviewCanceled += DilnaOverview_OverviewCancelled;
+						mainWindow.frameFormLoader.Content = detailOverview;
 					}
 					break;
 			case "dataGridInstalaceItems":
@@ -125,10 +119,9 @@ namespace Centurion_v1._0.Centurion.GUI
 						detailOverview.OrderId = OrderId;
 						detailOverview.BoxStatus = "Editace zadání";
 						detailOverview.ExistingValues = instalaceItem;
-						InstalaceOverview instalaceOverview = detailOverview;
-						instalaceOverview.InstalaceItem += InstalaceOverview_InstalaceItemEdited;
-						instalaceOverview.OverviewCanceled += InstalaceOverview_OverviewCancelled;
-						mainWindow.frameFormLoader.Content = instalaceOverview;
+						detailOverview.InstalaceItem += InstalaceOverview_InstalaceItemEdited;
+						detailOverview.OverviewCanceled += InstalaceOverview_OverviewCancelled;
+						mainWindow.frameFormLoader.Content = detailOverview;
 					}
 					break;
 			}
@@ -235,10 +228,9 @@ namespace Centurion_v1._0.Centurion.GUI
 				var detailOverview = new NabidkaOverview();
 				detailOverview.OrderId = OrderId;
 				detailOverview.BoxStatus = "Nová nabídka";
-				NabidkaOverview nabidkaOverview = detailOverview;
-				nabidkaOverview.NabidkaItem += NabidkaOverview_NabidkaItemCreated;
-				nabidkaOverview.OverviewCancelled += NabidkaOverview_OverviewCancelled;
-				mainWindow.frameFormLoader.Content = nabidkaOverview;
+				detailOverview.NabidkaItem += NabidkaOverview_NabidkaItemCreated;
+				detailOverview.OverviewCancelled += NabidkaOverview_OverviewCancelled;
+				mainWindow.frameFormLoader.Content = detailOverview;
 		}
 
 		private void AddObjednavkaItemButton_Clicked(object sender, EventArgs e)
@@ -248,10 +240,9 @@ namespace Centurion_v1._0.Centurion.GUI
 			var detailOverview = new ObjednavkaOverview();
 			detailOverview.OrderId = OrderId; 
 			detailOverview.BoxStatus = "Nová objednávka"; 
-			ObjednavkaOverview objednavkaOverview = detailOverview; 
-			objednavkaOverview.ObjednavkaItem += ObjednavkaOverview_ObjednavkaItemCreated; 
-			objednavkaOverview.OverviewCancelled += ObjednavkaOverview_OverviewCancelled; 
-			mainWindow.frameFormLoader.Content = objednavkaOverview; 
+			detailOverview.ObjednavkaItem += ObjednavkaOverview_ObjednavkaItemCreated; 
+			detailOverview.OverviewCancelled += ObjednavkaOverview_OverviewCancelled; 
+			mainWindow.frameFormLoader.Content = detailOverview; 
 		}
 
 		private void AddWorkItemButton_Clicked(object sender, System.EventArgs e)
@@ -259,10 +250,9 @@ namespace Centurion_v1._0.Centurion.GUI
 				var detailOverview = new WorkOverview();
 				detailOverview.OrderId = OrderId;
 				detailOverview.BoxStatus = "Nové zadání";
-				WorkOverview workOverview = detailOverview;
-				workOverview.WorkItem += WorkOverview_WorkItemCreated;
-				workOverview.OverviewCanceled += WorkOverview_OverviewCancelled;
-				mainWindow.frameFormLoader.Content = workOverview;
+				detailOverview.WorkItem += WorkOverview_WorkItemCreated;
+				detailOverview.OverviewCanceled += WorkOverview_OverviewCancelled;
+				mainWindow.frameFormLoader.Content = detailOverview;
 			
 		}
 
@@ -279,10 +269,9 @@ namespace Centurion_v1._0.Centurion.GUI
 				var detailOverview = new GrafikaOverview();
 				detailOverview.OrderId = OrderId;
 				detailOverview.BoxStatus = "Nové zadání";
-				GrafikaOverview grafikaOverview = detailOverview;
-				grafikaOverview.GrafikaItem += GrafikaOverview_GrafikaItemCreated;
-				grafikaOverview.OverviewCanceled += GrafikaOverview_OverviewCancelled;
-				mainWindow.frameFormLoader.Content = grafikaOverview;
+				detailOverview.GrafikaItem += GrafikaOverview_GrafikaItemCreated;
+				detailOverview.OverviewCanceled += GrafikaOverview_OverviewCancelled;
+				mainWindow.frameFormLoader.Content = detailOverview;
 			
 		}
 
@@ -296,10 +285,9 @@ namespace Centurion_v1._0.Centurion.GUI
 				var detailOverview = new PrintOverview();
 				detailOverview.OrderId = OrderId;
 				detailOverview.BoxStatus = "Nové zadání";
-				PrintOverview printOverview = detailOverview;
-				printOverview.PrintItem += PrintOverview_PrintItemCreated;
-				printOverview.OverviewCanceled += PrintOverview_OverviewCancelled;
-				mainWindow.frameFormLoader.Content = printOverview;
+				detailOverview.PrintItem += PrintOverview_PrintItemCreated;
+				detailOverview.OverviewCanceled += PrintOverview_OverviewCancelled;
+				mainWindow.frameFormLoader.Content = detailOverview;
 			
 		}
 
@@ -314,10 +302,9 @@ namespace Centurion_v1._0.Centurion.GUI
 				var detailOverview = new DilnaOverview();
 				detailOverview.OrderId = OrderId;
 				detailOverview.BoxStatus = "Nové zadání";
-				DilnaOverview dilnaOverview = detailOverview;
-				dilnaOverview.DilnaItem += DilnaOverview_DilnaItemCreated;
-				dilnaOverview.OverviewCanceled += DilnaOverview_OverviewCancelled;
-				mainWindow.frameFormLoader.Content = dilnaOverview;
+				detailOverview.DilnaItem += DilnaOverview_DilnaItemCreated;
+				detailOverview.OverviewCanceled += DilnaOverview_OverviewCancelled;
+				mainWindow.frameFormLoader.Content = detailOverview;
 			
 		}
 
@@ -331,10 +318,9 @@ namespace Centurion_v1._0.Centurion.GUI
 				var detailOverview = new InstalaceOverview();
 				detailOverview.OrderId = OrderId;
 				detailOverview.BoxStatus = "Nové zadání";
-				InstalaceOverview instalaceOverview = detailOverview;
-				instalaceOverview.InstalaceItem += InstalaceOverview_InstalaceItemCreated;
-				instalaceOverview.OverviewCanceled += InstalaceOverview_OverviewCancelled;
-				mainWindow.frameFormLoader.Content = instalaceOverview;
+				detailOverview.InstalaceItem += InstalaceOverview_InstalaceItemCreated;
+				detailOverview.OverviewCanceled += InstalaceOverview_OverviewCancelled;
+				mainWindow.frameFormLoader.Content = detailOverview;
 			
 		}
 
