@@ -145,14 +145,14 @@ namespace Centurion_v1._0.Centurion.GUI
 			// All four flags are read again on every click, whichever box was clicked, so the
 			// saved JSON always holds the full current state. IsChecked is a nullable bool, and
 			// ToString().ToLower() gives "true" or "false" for the saved value.
-			var JT = new Dictionary<string, string>
+			var jobType = new Dictionary<string, string>
 			{
 				{ "Vyroba", checkBoxEvidencePriznakyVyroba.IsChecked.ToString().ToLower() },
 				{ "PouzeSluzba", checkBoxEvidencePriznakyPouzeSluzba.IsChecked.ToString().ToLower() },
 				{ "Prodej", checkBoxEvidencePriznakyProdej.IsChecked.ToString().ToLower() },
 				{ "Subdodavka", checkBoxEvidencePriznakySubdodavka.IsChecked.ToString().ToLower() }
 			};
-			var json = JsonModule.SerializeDictionary(JT);
+			var json = JsonModule.SerializeDictionary(jobType);
 			// This replaces the whole evidence_job_type value of this order's row with the JSON
 			// built above, so no earlier flags are merged.
 			var query = $"UPDATE `{MySQLDefaults.mysqlActiveOrdersTableName}` SET `evidence_job_type` = '{json}' WHERE `{MySQLDefaults.mysqlActiveOrdersTableName}`.`id` = {OrderId};";
@@ -194,10 +194,10 @@ namespace Centurion_v1._0.Centurion.GUI
 				for (int index = 0; index < pole.Count(); index++)
 				{
 					//vytvorim nazev souboru
-					string nazevImgCesty = Path.GetFileName(pole[index]);
+					string nazevSouboru = Path.GetFileName(pole[index]);
 					// This uses the same per-order folder as the file picker. One notification is
 					// shown per file, so dropping three files shows three notifications.
-					SFTPConnector.UploadTheFile(pole[index], "//docker/production/orders/" + OrderId + "/evidence/", nazevImgCesty ?? "");
+					SFTPConnector.UploadTheFile(pole[index], "//docker/production/orders/" + OrderId + "/evidence/", nazevSouboru ?? "");
 					Dispatcher.Invoke(() => { mainWindow.HandleNotification("Success", "Podklad přidán."); });
 				}
 			}
