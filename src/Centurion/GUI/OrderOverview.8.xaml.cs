@@ -20,11 +20,11 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             await CreateGrafikaItem(grafikaItem);
 
-            GrafikaOverview tabContent = sender as GrafikaOverview;
-            if (tabContent != null)
+            GrafikaOverview grafikaOverview = sender as GrafikaOverview;
+            if (grafikaOverview != null)
             {
-                tabContent.GrafikaItem -= GrafikaOverview_GrafikaItemCreated;
-                tabContent.OverviewCanceled -= GrafikaOverview_OverviewCancelled;
+                grafikaOverview.GrafikaItem -= GrafikaOverview_GrafikaItemCreated;
+                grafikaOverview.OverviewCanceled -= GrafikaOverview_OverviewCancelled;
             }
             await UploadGrafikaItems();
             Dispatcher.Invoke(() =>
@@ -37,11 +37,11 @@ namespace Centurion_v1._0.Centurion.GUI
         {
             await CreateDilnaItem(dilnaItem);
 
-            DilnaOverview tabContent = sender as DilnaOverview;
-            if (tabContent != null)
+            DilnaOverview dilnaOverview = sender as DilnaOverview;
+            if (dilnaOverview != null)
             {
-                tabContent.DilnaItem -= DilnaOverview_DilnaItemCreated;
-                tabContent.OverviewCanceled -= DilnaOverview_OverviewCancelled;
+                dilnaOverview.DilnaItem -= DilnaOverview_DilnaItemCreated;
+                dilnaOverview.OverviewCanceled -= DilnaOverview_OverviewCancelled;
             }
 
             await UploadDilnaItems();
@@ -55,11 +55,11 @@ namespace Centurion_v1._0.Centurion.GUI
             // The edit is saved through the create path.
             await CreateDilnaItem(dilnaItem);
 
-            DilnaOverview tabContent = sender as DilnaOverview;
-            if (tabContent != null)
+            DilnaOverview dilnaOverview = sender as DilnaOverview;
+            if (dilnaOverview != null)
             {
-                tabContent.DilnaItem -= DilnaOverview_DilnaItemEdited;
-                tabContent.OverviewCanceled -= DilnaOverview_OverviewCancelled;
+                dilnaOverview.DilnaItem -= DilnaOverview_DilnaItemEdited;
+                dilnaOverview.OverviewCanceled -= DilnaOverview_OverviewCancelled;
             }
 
             await UploadDilnaItems();
