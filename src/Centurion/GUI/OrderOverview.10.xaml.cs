@@ -28,10 +28,10 @@ namespace Centurion_v1._0.Centurion.GUI
             }
 
             // The notification is shown through this control's dispatcher.
-            Dispatcher.Invoke(new Action(() =>
+            Dispatcher.Invoke(() =>
             {
                 mainWindow.HandleNotification("Success", $"Nabídka přidána k zakázce {OrderId}");
-            }));
+            });
 
 
             await LoadNabidkaData();
@@ -47,10 +47,10 @@ namespace Centurion_v1._0.Centurion.GUI
                 objednavkaOverview.OverviewCancelled -= ObjednavkaOverview_OverviewCancelled;
             }
 
-            Dispatcher.Invoke(new Action(() =>
+            Dispatcher.Invoke(() =>
             {
                 mainWindow.HandleNotification("Success", $"Objednávka přidána k zakázce {OrderId}");
-            }));
+            });
 
             await LoadObjednavkaData();
         }
