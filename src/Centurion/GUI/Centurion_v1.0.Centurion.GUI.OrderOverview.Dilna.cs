@@ -24,11 +24,11 @@ namespace Centurion_v1._0.Centurion.GUI
 
             DilnaItems.Clear();
 
-            Dictionary<string, string> orderMachine = await MySQLConnector.ReadRowFromTable(
+            Dictionary<string, string> orderRow = await MySQLConnector.ReadRowFromTable(
                 MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId);
 
             // Each value in this dictionary is a JSON entry that CreateDilnaItem parses again.
-            Dictionary<string, dynamic> dilnaItems = JsonModule.DeserializeIntoDynamicDictionary(orderMachine["vyroba_dilna_items"]);
+            Dictionary<string, dynamic> dilnaItems = JsonModule.DeserializeIntoDynamicDictionary(orderRow["vyroba_dilna_items"]);
 
             if (dilnaItems == null || dilnaItems.Count() < 1)
                 return;

@@ -23,10 +23,10 @@ namespace Centurion_v1._0.Centurion.GUI
 
             GrafikaItems.Clear();
 
-            Dictionary<string, string> orderMachine = await MySQLConnector.ReadRowFromTable(
+            Dictionary<string, string> orderRow = await MySQLConnector.ReadRowFromTable(
                 MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId);
 
-            Dictionary<string, dynamic> grafikaItems = JsonModule.DeserializeIntoDynamicDictionary(orderMachine["vyroba_grafika_items"]);
+            Dictionary<string, dynamic> grafikaItems = JsonModule.DeserializeIntoDynamicDictionary(orderRow["vyroba_grafika_items"]);
 
             if (grafikaItems == null || grafikaItems.Count() < 1)
                 return;

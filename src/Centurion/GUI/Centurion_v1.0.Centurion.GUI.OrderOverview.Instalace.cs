@@ -24,10 +24,10 @@ namespace Centurion_v1._0.Centurion.GUI
 
             InstalaceItems.Clear();
 
-            Dictionary<string, string> orderMachine = await MySQLConnector.ReadRowFromTable(
+            Dictionary<string, string> orderRow = await MySQLConnector.ReadRowFromTable(
                 MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId);
 
-            Dictionary<string, dynamic> instalaceItems = JsonModule.DeserializeIntoDynamicDictionary(orderMachine["vyroba_instalace_items"]);
+            Dictionary<string, dynamic> instalaceItems = JsonModule.DeserializeIntoDynamicDictionary(orderRow["vyroba_instalace_items"]);
 
             if (instalaceItems == null || instalaceItems.Count() < 1)
                 return;

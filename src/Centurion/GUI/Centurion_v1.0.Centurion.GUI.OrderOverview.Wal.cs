@@ -29,12 +29,12 @@ namespace Centurion_v1._0.Centurion.GUI
 
             // Indexing the column by name throws KeyNotFoundException if the returned row lacks
             // "vyroba_wal_items".
-            Dictionary<string, string> orderMachine = await MySQLConnector.ReadRowFromTable(
+            Dictionary<string, string> orderRow = await MySQLConnector.ReadRowFromTable(
                 MySQLDefaults.ordersDatabaseName, MySQLDefaults.mysqlActiveOrdersTableName, "id", OrderId);
 
             // The column holds one JSON object per item, keyed by entry; each value is parsed
             // again on its own in CreateWalItem.
-            Dictionary<string, dynamic> walItems = JsonModule.DeserializeIntoDynamicDictionary(orderMachine["vyroba_wal_items"]);
+            Dictionary<string, dynamic> walItems = JsonModule.DeserializeIntoDynamicDictionary(orderRow["vyroba_wal_items"]);
 
             // A null result or an empty set of entries leaves the grid empty with no error.
             if (walItems == null || walItems.Count() < 1)
